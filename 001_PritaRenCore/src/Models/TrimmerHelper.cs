@@ -1,0 +1,48 @@
+namespace PritaRen.Core.Models
+{
+    /// <summary>
+    /// Classifies Trimmer values. The enum's numbering pairs a normal member with its reversed
+    /// twin.
+    /// </summary>
+    public static class TrimmerHelper
+    {
+        public static bool IsButton(Trimmer t)
+        {
+            switch (t)
+            {
+                case Trimmer.EButton:
+                case Trimmer.HButton:
+                case Trimmer.LeftButton:
+                case Trimmer.RightButton:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        public static bool IsTrimmer(Trimmer trimmer)
+        {
+            // Clears the low bit so the reversed variant maps onto its normal member. For example,
+            // 5 becomes 4. This relies on every normal member having an even value.
+            Trimmer t = (Trimmer)(((int)trimmer / 2) * 2);
+            switch (t)
+            {
+                case Trimmer.ATrimmerNorm:
+                case Trimmer.BTrimmerNorm:
+                case Trimmer.CTrimmerNorm:
+                case Trimmer.DTrimmerNorm:
+                case Trimmer.FTrimmerNorm:
+                case Trimmer.GTrimmerNorm:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        public static bool IsReversed(Trimmer trimmer)
+        {
+            // An odd value marks the reversed variant of a trimmer.
+            return ((int)trimmer % 2) == 1;
+        }
+    }
+}

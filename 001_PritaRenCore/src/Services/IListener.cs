@@ -1,0 +1,10 @@
+namespace PritaRen.Core.Services
+{
+    /// <summary>
+    /// Receiver of published messages of type T.
+    /// </summary>
+    public interface IListener<T>
+    {
+        void MessageReceived(T theEvent);
+    }
+}

@@ -1,0 +1,27 @@
+using PritaRen.Core.Models;
+
+namespace PritaRen.Core.ViewModels
+{
+    public class SetupLightsViewModel : PritaRenViewModel
+    {
+        public SystemSettings Settings { get { return PritaRenViewModel.Settings; } }
+        public Model CurrentModel { get { return Settings.CurrentModel; } }
+        public override void InitFromBundle(string jsosnParams)
+        {
+            base.InitFromBundle(jsosnParams);
+        }
+
+        /// <summary>
+        /// Only the base's shown flag is updated; no monitor binding is made here.
+        /// </summary>
+        public override void OnViewShowing()
+        {
+            base.OnViewShowing();
+        }
+
+        public override void OnViewHiding()
+        {
+            base.OnViewHiding();
+        }        
+    }
+}

@@ -1,0 +1,18 @@
+using PritaRen.Core;
+using System;
+using System.Runtime.InteropServices;
+
+namespace PritaRen.UI
+{
+    /// <summary>
+    /// Specific to MvvmCross.  Needed to send data to registered listeners.  Must be
+    /// a struct in order to marshal properly.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Size = 2)]
+    [Serializable]
+    public struct CenterReportEvent
+    {
+        public ECPSIDS AnalogID;
+        public byte Alarm;
+    }
+}

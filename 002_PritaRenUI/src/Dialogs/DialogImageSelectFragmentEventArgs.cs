@@ -1,0 +1,13 @@
+using Android.Net;
+using System;
+
+namespace PritaRen.UI.Dialogs
+{
+    /// <summary>
+    /// Result of an image selection dialog, holding the chosen image's URI.
+    /// </summary>
+    public class DialogImageSelectFragmentEventArgs : DialogResultEventArgs
+    {
+        public Uri SelectedImageUri { get; set; }
+    }
+}
