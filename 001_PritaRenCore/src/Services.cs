@@ -17,11 +17,11 @@ namespace PritaRen.Core
 {
     public enum AppStateEventType
     {
-        Started,
-        Resumed,
+        Start,
+        Resume,
         Paused,
-        Stopped,
-        Destroyed,
+        Stop,
+        Destroy,
         /// <summary>
         /// Comes in addition to the standard lifecycle stages and marks the user choosing to leave
         /// the app.
