@@ -8,5 +8,6 @@ namespace PritaRen.Core
         CR_INH  = 0,
         CR_TONE = 1,
         CR_VIBE = 2,
+        Enabled = CR_TONE,
     }
 }

@@ -281,5 +281,15 @@ namespace PritaRen.Core
         /// Highest valid ID; 0xFF is never assigned.
         /// </summary>
         ID_MAX = 0xFE,
+
+        /* Names the device code uses; the values with no ID_ twin sit in unused slots. */
+        None = ID_INHIBIT, TX_BATT_VOLTAGE = 0x43, RX_BATT_VOLTAGE = 0x44,
+        ModelTrimmer1 = ID_TRIM_A, ModelTrimmer2 = ID_TRIM_B, ModelTrimmer3 = ID_TRIM_C, ModelTrimmer4 = ID_TRIM_D, ModelTrimmer5 = ID_TRIM_F, ModelTrimmer6 = ID_TRIM_G,
+        TRIM_A = ID_TRIM_A, TRIM_B = ID_TRIM_B, TRIM_C = ID_TRIM_C, TRIM_D = ID_TRIM_D, TRIM_E = ID_SWITCH_E, TRIM_F = ID_TRIM_F, TRIM_G = ID_TRIM_G,
+        TRIM_H = ID_SWITCH_H, TRIM_I = ID_SWITCH_I, TRIM_J = 0x7B, TRIM_K = 0x7C, TRIM_DR = 0x7D, ST_B0 = 0x7E,
+        ModelDigSwitch1 = 0x59, ModelDigSwitch2 = 0x5A, ModelDigSwitchType1 = 0xF5, ModelDigSwitchType2 = 0xF6, ModelDigSwitchType3 = 0xF7, ModelName = 0xF8,
+        ModelRoss = ID_SWITCH_ALWAYS_P1, ModelRudderSteering = ID_TRIM_BASE, ModelRocker = ID_TRIM_EX_BASE, ModelTertPosPri = ID_SERVO_BASE,
+        ModelSteeringExpo = ID_EXPO_WHEEL, ModelThrottleExpo = ID_EXPO_THROTTLE, SteeringCurveType = ID_CRVMIXER_STR, ThrottleCurveType = ID_CRVMIXER_THR,
+        PMixSourceTarget0 = ID_PMIX_BASE, PMixSourceTarget15 = ID_PMIX_LAST,
     }
 }

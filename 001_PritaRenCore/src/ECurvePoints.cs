@@ -13,5 +13,6 @@ namespace PritaRen.Core
         CURVE_PTS_6POINT = 6,
         CURVE_PTS_7POINT = 7,
         CURVE_PTS_SPLINE_ACTIVE = 0x40,
+        Three = CURVE_PTS_3POINT, InvertTop = CURVE_PTS_3POINT_MODIFIER, AllowSCurve = CURVE_PTS_SPLINE_ACTIVE,
     }
 }

@@ -14,6 +14,7 @@ namespace PritaRen.Core
         DMODE_3_ACTIVE = 0x08,
         DMODE_4_ACTIVE = 0x10,
         DMODE_ALL_ACTIVE = 0x1F,
+        Normal = DMODE_0_ACTIVE, Sport = DMODE_1_ACTIVE, Rock = DMODE_2_ACTIVE, Snow = DMODE_3_ACTIVE, Stunt = DMODE_4_ACTIVE,
     }
 
     /// <summary>
@@ -26,5 +27,6 @@ namespace PritaRen.Core
         DMODE_2 = 2,
         DMODE_3 = 3,
         DMODE_4 = 4,
+        Normal = DMODE_0, Sport = DMODE_1, Rock = DMODE_2, Snow = DMODE_3, Stunt = DMODE_4,
     }
 }

@@ -9,5 +9,6 @@ namespace PritaRen.Core
         GLUE_RAW_KNOB,          //PITA_KNOB
         GLUE_RAW_THROTTLE,      //WHEEL_STICK
         GLUE_RAW_STEERING,      //THROTTLE_STICK
+        Throttle = GLUE_RAW_THROTTLE, Push = GLUE_RAW_STEERING, Steering = GLUE_RAW_KNOB, CONDITIONAL = GLUE_RAW_KNOB, // CPService's calibration order 2,3,1; the knob centers
     }
 }

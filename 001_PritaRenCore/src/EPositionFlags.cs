@@ -14,5 +14,6 @@ namespace PritaRen.Core
         POS_3_ACTIVE = 0x08,
         POS_4_ACTIVE = 0x10,
         POS_ALL_ACTIVE = 0x1f,
+        High = POS_1_ACTIVE,
     }
 }

@@ -37,6 +37,8 @@ namespace PritaRen.Core
         VSOURCE_SWTRN = 53,
         VSOURCE_SWCLR = 54,        //the new roller offset here
         VSOURCE_SWBCK = 55,
-        VSOURCE_SWROL = 56
+        VSOURCE_SWROL = 56,
+        Aux_1 = VSOURCE_AX1,
+        TertServoPri = (byte)ECPSIDS.ID_CHANOUT_MIXER_BASE, // base of mix targets, cast back to ECPSIDS
     }
 }

@@ -37,6 +37,7 @@ namespace PritaRen.Core
         /// stepping through modes.
         /// </summary>
         MODE_COUNT,
+        UseBoth = MODE_AWS, UseRear = MODE_REAR,
     };
 
     /// <summary>
@@ -83,7 +84,8 @@ namespace PritaRen.Core
     public enum EAWSTrim : byte
     {
         RW_TRIM_NONE = 0,
-        RW_TRIM_FRONT
+        RW_TRIM_FRONT,
+        No = RW_TRIM_NONE, Yes = RW_TRIM_FRONT
     };
     #endregion
 }

@@ -8,5 +8,6 @@ namespace PritaRen.Core
         FW_MODE_UNKNOWN = 0,
         FW_MODE_BOOTLOADER,
         FW_MODE_APP,
+        Bootloader = FW_MODE_BOOTLOADER,
     }
 }

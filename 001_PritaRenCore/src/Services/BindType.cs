@@ -12,6 +12,7 @@ namespace PritaRen.Core.Services
         DsmR11ms = 4,
         Dsm216_5ms = 6,
         DsmR22ms = 9,
+        Unknown = NotBound, PWM_5_5ms = DsmR5ms, PWM_11ms = DsmR11ms, AFHDS_OL = Dsm216_5ms, PWM_22ms = DsmR22ms, Nack = 0x0E,
         /* Could be a 14 bit mode if the bind information is within another thread */
     }
 }

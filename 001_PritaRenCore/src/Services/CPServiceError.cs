@@ -21,5 +21,7 @@ namespace PritaRen.Core.Services
         WRITE_TO_READ_ONLY = -8,
         OPERATION_FAILED = -9,
         NOT_SUPPORTED = -10,
+        NoError = SUCCESS, Succeed = SUCCESS, TimeoutError = TIMEOUT,
+        ErrorUpdateFail = -23, // managed-side failure of a firmware update, below every SG3ERR code
     }
 }
