@@ -13,5 +13,8 @@ namespace PritaRen.Core.Models
         Release,
         Trim,
         Center,
+        Click = 4,
+        ShortClick = 5,
+        LongClick = 6,
     }
 }

@@ -6,6 +6,8 @@ namespace PritaRen.Core.Models
     public enum CurveShape : int
     {
         Linear = 0,
-        Rounded = 1
+        Rounded = 1,
+        SCurve = 2,
+        Straight = Linear
     }
 }

@@ -7,6 +7,8 @@ namespace PritaRen.Core.Models
     {
         BottomLeft = 0,
         TopRight,
+        NegativeAndZero = BottomLeft,
+        ZeroAndPositive = TopRight,
     }
 
 }

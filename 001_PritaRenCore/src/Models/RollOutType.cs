@@ -7,5 +7,6 @@ namespace PritaRen.Core.Models
     {
         Calculated = 0,
         Manual,
+        tire = 2,
     }
 }

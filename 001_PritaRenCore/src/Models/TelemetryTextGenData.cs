@@ -25,9 +25,30 @@ namespace PritaRen.Core.Models
             { 
                 // Reads 13 ASCII bytes starting at index 1 and trims the trailing padding, which
                 // was zeroed by the packet setter. The packet must be at least 14 bytes long.
-                return Encoding.ASCII.GetString(packet_processed, 1, 0x0D).TrimEnd(); 
+                return Encoding.ASCII.GetString(packet_processed, 1, 0x0D).TrimEnd('\0').TrimEnd(); 
             }
         }
+
+        /// <summary>
+        /// The lines collected so far by the holder in MonitorStatus, by line number (0 is the
+        /// title); a line never received reads as empty.
+        /// </summary>
+        private readonly string[] _lines = new string[13];
+
+        public string Line(int lineNumber)
+        {
+            return _lines[lineNumber] ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Line numbers past the last line are dropped.
+        /// </summary>
+        internal void SetLine(TelemetryTextGenData packet)
+        {
+            if (packet.lineNumber < _lines.Length)
+                _lines[packet.lineNumber] = packet.Text;
+        }
+
         public byte[] packet
         {
             get { return _packet_raw; }

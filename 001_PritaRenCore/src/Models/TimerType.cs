@@ -7,6 +7,8 @@ namespace PritaRen.Core.Models
     {
         CountUp = 0,
         CountDown,
-        Repeat
+        Repeat,
+        Stopwatch = CountUp,
+        XCTA = Repeat
     }
 }

@@ -9,6 +9,9 @@ namespace PritaRen.Core.Models
         ThreePosition,
         ThreePositionLinear,
         Toggle,
-        Momentary
+        Momentary,
+        Cyclic = TwoPosition,
+        Stepped = ThreePosition,
+        Locked = ThreePositionLinear,
     }
 }

@@ -6,7 +6,7 @@ namespace PritaRen.Core.Models
     /// </summary>
     public static class TrimmerHelper
     {
-        public static bool IsButton(Trimmer t)
+        public static bool IsButton(this Trimmer t)
         {
             switch (t)
             {
@@ -20,7 +20,7 @@ namespace PritaRen.Core.Models
             }
         }
 
-        public static bool IsTrimmer(Trimmer trimmer)
+        public static bool IsTrimmer(this Trimmer trimmer)
         {
             // Clears the low bit so the reversed variant maps onto its normal member. For example,
             // 5 becomes 4. This relies on every normal member having an even value.
@@ -33,6 +33,12 @@ namespace PritaRen.Core.Models
                 case Trimmer.DTrimmerNorm:
                 case Trimmer.FTrimmerNorm:
                 case Trimmer.GTrimmerNorm:
+                case Trimmer.RudDig1:
+                case Trimmer.ThrottleDig1:
+                case Trimmer.ThrottleDig3:
+                case Trimmer.AuxDig1:
+                case Trimmer.AuxDig3:
+                case Trimmer.AuxDig5:
                     return true;
                 default:
                     return false;

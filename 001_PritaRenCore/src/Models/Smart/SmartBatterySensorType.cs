@@ -9,6 +9,9 @@ namespace PritaRen.Core.Models.Smart
         Battery_Cells = 0x26,
         Battery_Id = 0x27,
         Battery_Limits = 0x28,
-        Battery_Realtime = 0x29
+        Battery_Realtime = 0x29,
+        BatterySensor13 = Battery_Cells,
+        BatterySensor14 = Battery_Id,
+        BatterySensor16 = Battery_Realtime
     }
 }

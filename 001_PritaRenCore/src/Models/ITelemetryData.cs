@@ -1,0 +1,9 @@
+namespace PritaRen.Core.Models
+{
+    /// <summary>
+    /// Marks a decoded telemetry record.
+    /// </summary>
+    public interface ITelemetryData
+    {
+    }
+}
