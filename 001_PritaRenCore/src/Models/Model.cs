@@ -29,6 +29,7 @@ namespace PritaRen.Core.Models
         private string _modelColorHex = ThemeColorHelper.GetDefaultModelColorHex();
         private string _modelImagePath;
         private BindType _bindingType;
+        private Receiver _receiver;
         private bool _receiverSupportsTelemetry;
         private bool _receiverSupportsDSM2Only;
         private int _receiverNumChannels = CHANNEL_COUNT;
@@ -66,6 +67,7 @@ namespace PritaRen.Core.Models
         private TimerSettings _timer2Settings = new TimerSettings();
         private TimerSettings _timer3Settings = new TimerSettings();
         private TelemFileSetup _telemFileSettings = new TelemFileSetup();
+        private System.TimeSpan _driveTime;
 
         /// <summary>
         /// Runs after deserialization and from Init: fills in a missing colour, every servo
@@ -218,6 +220,17 @@ namespace PritaRen.Core.Models
             {
                 if (Equals(_bindingType, value)) return;
                 _bindingType = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public Receiver Receiver
+        {
+            get { return _receiver; }
+            set
+            {
+                if (Equals(_receiver, value)) return;
+                _receiver = value;
                 OnPropertyChanged();
             }
         }
@@ -651,6 +664,20 @@ namespace PritaRen.Core.Models
             {
                 if (_telemFileSettings == value) return;
                 _telemFileSettings = value;
+                OnPropertyChanged();
+            }
+        }
+
+        /// <summary>
+        /// Time the transmitter has been on with this model active.
+        /// </summary>
+        public System.TimeSpan DriveTime
+        {
+            get { return _driveTime; }
+            set
+            {
+                if (Equals(_driveTime, value)) return;
+                _driveTime = value;
                 OnPropertyChanged();
             }
         }

@@ -22,6 +22,7 @@ namespace PritaRen.Core.Services
         OPERATION_FAILED = -9,
         NOT_SUPPORTED = -10,
         NoError = SUCCESS, Succeed = SUCCESS, TimeoutError = TIMEOUT,
+        isSyncingDown = TIMEOUT, RadioNotConnected = -22, // a busy CP does not answer in time; -22 is SG3ERR_NO_RESPONSE, no answer on the device link
         ErrorUpdateFail = -23, // managed-side failure of a firmware update, below every SG3ERR code
     }
 }

@@ -1,0 +1,9 @@
+namespace PritaRen.Core.Constants.PritaRen
+{
+    /// <summary>
+    /// Imported by the main screen; the sounds themselves are named by AlertSound.
+    /// </summary>
+    public static class SoundConstants
+    {
+    }
+}
