@@ -93,7 +93,7 @@ namespace PritaRen.UI
                 catch (SG3CPApiException e)
                 {
                     System.Console.WriteLine("Exception caught while monitoring CP inputs: " + e.Message);
-                    if (ECPError.isSyncingDown == e.Error)
+                    if (CPServiceError.isSyncingDown == e.Error)
                     {
                         continue;
                     }
@@ -106,7 +106,8 @@ namespace PritaRen.UI
         {
             if (_monitor.InputValuesNeeded)
             {
-                // Battery voltages are read only while the monitor asks for them.
+                // The CP answers these two ids with the wheel and throttle input percents; they are
+                // read only while a screen asks for them.
                 var tx = _cpService.GetInputValue(ECPSIDS.TX_BATT_VOLTAGE);
                 var rx = _cpService.GetInputValue(ECPSIDS.RX_BATT_VOLTAGE);
                 _monitor.SetInputValues(tx, rx);

@@ -22,8 +22,6 @@ using MvvmCross.Binding.BindingContext;
 
 using ACR = PritaRen.UI.Resource;
 
-using apbc = PritaRen.Core.Services.ApbcOutputTestHelper;
-
 namespace PritaRen.UI
 {
     public static class ContextExtensions
@@ -67,6 +65,15 @@ namespace PritaRen.UI
         public static Color GetColorExt(this Context context, int colorResource)
         {
             return new Color(ContextCompat.GetColor(context, colorResource));
+        }
+
+        /// <summary>
+        /// Inflates the layout with its bindings to the owner's view model; without a parent the
+        /// view is not attached.
+        /// </summary>
+        public static View BindingInflate(this IMvxAndroidBindingContextOwner owner, int resourceId, ViewGroup viewGroup = null)
+        {
+            return MvvmCross.Binding.Droid.BindingContext.MvxBindingContextOwnerExtensions.BindingInflate(owner, resourceId, viewGroup);
         }
     }
 }

@@ -188,7 +188,7 @@ namespace PritaRen.UI
                 Trimmer trimmer = (Trimmer)trimmerOrder[i];
 
                 // Do not display this option
-                if (trimmer == Trimmer.NONE)
+                if (trimmer == Trimmer.None)
                 {
                     continue;
                 }

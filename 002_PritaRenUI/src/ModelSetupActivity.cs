@@ -434,7 +434,7 @@ namespace PritaRen.UI
                 yesNoFragment.NoButtonText = Resource.String.dialog_bt_no;
                 yesNoFragment.Dismissed += new System.Action<DialogResultEventArgs>((dissmissedArgs) =>
                 {
-                    if (dissmissedArgs.Result == DialogResult.Yes)
+                    if (dissmissedArgs.Result == DialogResult.Ok)
                     {
                         this.ViewModel.ExitToDashboard();
                     }

@@ -256,8 +256,7 @@ namespace Android.App
         {
             var type = AndroidHost.AppAssembly.GetTypes().Concat(typeof(Fragment).Assembly.GetTypes())
                 .FirstOrDefault(t => typeof(Fragment).IsAssignableFrom(t) && !t.IsAbstract
-                                     && ((t.GetCustomAttributes(typeof(RegisterAttribute), false).FirstOrDefault() as RegisterAttribute)?.Name == fname
-                                         || string.Equals(t.FullName, fname, StringComparison.OrdinalIgnoreCase)));
+                                     && (t.GetCustomAttributes(typeof(RegisterAttribute), false).FirstOrDefault() as RegisterAttribute)?.Name == fname);
             if (type == null) throw new InvalidOperationException("Unable to instantiate fragment " + fname + ": make sure class name exists");
             return (Fragment)Activator.CreateInstance(type);
         }

@@ -19,7 +19,10 @@ namespace Android.OS
         internal Thread Thread { get; private set; }
         internal Action<Exception> Uncaught;
 
-        public static Looper MainLooper => AndroidHost.MainLooper;
+        // Once the host has stopped, what the app still posts to the main thread is dropped.
+        private static readonly Looper Stopped = new Looper { _quit = true };
+
+        public static Looper MainLooper => AndroidHost.MainLooper ?? Stopped;
 
         public static Looper MyLooper() => _current;
 

@@ -68,6 +68,8 @@ namespace Android.Views
             var visibility = attrs.GetAttributeValue(XmlAttributes.Android, "visibility");
             if (visibility != null) _visibility = (ViewStates)Enum.Parse(typeof(ViewStates), visibility, true);
             Enabled = attrs.GetAttributeValue(XmlAttributes.Android, "enabled") != "false";
+            var background = attrs.GetAttributeValue(XmlAttributes.Android, "background");
+            if (background != null) Background = background.StartsWith("#") ? new ColorDrawable(Color.ParseColor(background)) : new Drawable();
         }
 
         public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }

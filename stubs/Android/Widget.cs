@@ -123,8 +123,9 @@ namespace Android.Widget
 
     public class Button : TextView
     {
-        public Button(Context context) : base(context) { }
-        public Button(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public Button(Context context) : base(context) { Background = new Drawable(); }
+        // A button's theme gives it a background drawable when the layout names none.
+        public Button(Context context, IAttributeSet attrs) : base(context, attrs) { Background ??= new Drawable(); }
         public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs) { }
     }
 

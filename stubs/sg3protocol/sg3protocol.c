@@ -13,14 +13,16 @@
  *
  * Input file: one command a line, words apart by blanks, numbers decimal or 0x-hex, '#' starts a comment.
  *   stick steering|throttle|knob <value>  analog input, also its raw calibration reading (centre 1500, or the
- *                                         calibrated neutral); reaching or crossing the centre sends STICKCENTER
+ *                                         calibrated neutral); reaching or crossing the centre sends STICKCENTER.
+ *                                         As a percent of its travel (500 each side, or the calibrated one) it is
+ *                                         servo output 0, 1 or 2; getOutputValue gives the wheel's for
+ *                                         TX_BATT_VOLTAGE and the throttle's for RX_BATT_VOLTAGE, as the app reads them
  *   trim <control> up|down                a trim click: the trim of the current drive mode moves by its steps
  *                                         (setTrimSteps, 1 if unset) within -100..100; sends TRIMCHANGED
- *   button <control> press|release        sends BUTTONPRESSED with the position: 1 pressed, 0 released; a switch
+ *   button <control> press|release        sends BUTTONPRESSED with the position: 0 pressed, 1 released; a switch
  *                                         made toggle (setSwitchIsToggle) flips on each press instead
  *   drivemode <position>                  the drive-mode switch at position 0-4; the drive mode is that entry of
  *                                         the drive-mode table (setDriveModeTable); sends DRIVEMODECHANGED
- *   battery tx|rx <value>                 transmitter or receiver battery voltage (getOutputValue)
  *   telemetry qos <A> <B> <L> <R> <F> <H> <volts>
  *   telemetry rpm <microseconds> <packvolts> <temperature>
  *   telemetry esc <rpm> <volts> <tempFET> <current> <tempBEC> <currentBEC> <voltsBEC> <throttle> <power>
@@ -30,7 +32,8 @@
  *   <control> is A..K, DR or B0 (ECPSIDS.TRIM_A..TRIM_K, TRIM_DR, ST_B0) or a number (any ECPSIDS).
  *
  * Firmware file (.sax) for updateUsingSaxFile: "SAX <major>.<minor>.<build>" on its first line, the image after
- * it. The CP takes it in bootloader mode (executeBootloader) and then runs the new version.
+ * it. The CP takes it in bootloader mode (executeBootloader) and then runs the new version, also after a later
+ * initLibSG3 while SG3_FIRMWARE_VERSION stays as it was.
  */
 #include <pthread.h>
 #include <stdint.h>
@@ -61,7 +64,7 @@ static struct
     uint8_t product, fw[3], fw_mode, factory, model_match, dump_open;
     uint8_t bind_state, bind_type, asked_bind_type, frame_rate, rf_on;
     int64_t bind_started;
-    int16_t analog[3], tx_volts, rx_volts;                  /* analog: steering, throttle, knob */
+    int16_t analog[3];                                      /* steering, throttle, knob */
     int16_t cal[4][3];                                      /* by glue index: max, min, neutral */
     uint8_t dm_switch, dm_table[NDM], dm_pos, dm;
     struct
@@ -91,6 +94,8 @@ static struct
 } st;
 
 static pthread_mutex_t mx = PTHREAD_MUTEX_INITIALIZER;
+static char flashed_over[32];                               /* SG3_FIRMWARE_VERSION when the firmware was updated */
+static uint8_t flashed[3];
 static sg3_callback event_cb, telemetry_cb;
 static pthread_t reader_thread;
 static volatile int reading;
@@ -118,6 +123,8 @@ static void power_up(void)
     st.product = (s = getenv("SG3_PRODUCT_CODE")) ? atoi(s) : 1;
     if (!(s = getenv("SG3_FIRMWARE_VERSION")) || sscanf(s, "%hhu.%hhu.%hhu", &st.fw[0], &st.fw[1], &st.fw[2]) != 3)
         st.fw[0] = 2, st.fw[1] = 3, st.fw[2] = 0;
+    if (flashed[0] | flashed[1] | flashed[2] && !strcmp(flashed_over, s ? s : ""))
+        memcpy(st.fw, flashed, 3);
     st.factory = (s = getenv("SG3_FACTORY_MODE")) && atoi(s);
     st.fw_mode = FW_MODE_APP;
     st.rf_on = 1;
@@ -146,6 +153,14 @@ static int control(const char *name)
     for (size_t i = 0; i < sizeof names / sizeof names[0]; i++)
         if (!strcmp(name, names[i].name)) return names[i].id;
     return num(name) & 0xFF;
+}
+
+static int percent(int i)                                   /* an analog input as a percent of its travel */
+{
+    int16_t *cal = st.cal[3 - i];
+    int c = cal[0] != cal[1] ? cal[2] : CENTER, v = st.analog[i];
+    int travel = cal[0] == cal[1] ? 500 : v > c ? cal[0] - c : c - cal[1];
+    return travel > 0 ? (v - c) * 100 / travel : 0;
 }
 
 static int stick(const char *which, int v)
@@ -184,7 +199,7 @@ static void button(uint8_t id, int press)
     int toggle = D(id).toggle;
     if (toggle && press) D(id).position ^= 1;
     else if (!toggle) D(id).position = press;
-    uint8_t ev[2] = { id, D(id).position };                 /* ButtonEvent */
+    uint8_t ev[2] = { id, !D(id).position };                /* ButtonEvent */
     pthread_mutex_unlock(&mx);
     if (press || !toggle) notify(event_cb, EV_BUTTON, ev);
 }
@@ -239,13 +254,6 @@ static void input(char *line)
         uint8_t ev = st.dm = st.dm_table[st.dm_pos];        /* DriveModeEvent */
         pthread_mutex_unlock(&mx);
         notify(event_cb, EV_DRIVE_MODE, &ev);
-        ok = 1;
-    }
-    else if (n == 3 && !strcmp(w[0], "battery") && (!strcmp(w[1], "tx") || !strcmp(w[1], "rx")))
-    {
-        pthread_mutex_lock(&mx);
-        *(w[1][0] == 't' ? &st.tx_volts : &st.rx_volts) = num(w[2]);
-        pthread_mutex_unlock(&mx);
         ok = 1;
     }
     else if (!strcmp(w[0], "telemetry")) ok = telemetry(w + 1, n - 1);
@@ -371,7 +379,9 @@ int updateUsingSaxFile(const char *contents, int size, progress_callback progres
         done += size - done < 1024 ? size - done : 1024;
         if (progress) progress(100.0f * done / size);
     }
-    DO(memcpy(st.fw, v, 3), st.fw_mode = FW_MODE_APP)
+    const char *s = getenv("SG3_FIRMWARE_VERSION");
+    snprintf(flashed_over, sizeof flashed_over, "%s", s ? s : "");
+    DO(memcpy(flashed, v, 3), memcpy(st.fw, v, 3), st.fw_mode = FW_MODE_APP)
 }
 
 /* ---- Model match, drive modes, switches ---- */
@@ -383,13 +393,13 @@ int setDriveModeTable(const uint8_t *table) DO(memcpy(st.dm_table, table, NDM), 
 int getCurrentDriveMode(uint8_t *mode) DO(*mode = st.dm)
 int setSwitchIsToggle(uint8_t id, int value) DO(D(id).toggle = value != 0)
 
-/* ---- Servo outputs: channels 0-2 follow steering, throttle and knob (reversed if set), the others rest at the
- * centre ---- */
+/* ---- Servo outputs, in percent: channels 0-2 follow steering, throttle and knob (reversed if set), the others
+ * rest at the centre ---- */
 
 int getOutputValue(uint8_t device, int16_t *value)
 {
     if (device != TX_BATT_VOLTAGE && device != RX_BATT_VOLTAGE) return SG3ERR_UNKNOWN_FIELD;
-    DO(*value = device == TX_BATT_VOLTAGE ? st.tx_volts : st.rx_volts)
+    DO(*value = percent(device - TX_BATT_VOLTAGE))
 }
 
 int getAllChannelMonitorData(uint16_t *channels)
@@ -397,8 +407,8 @@ int getAllChannelMonitorData(uint16_t *channels)
     pthread_mutex_lock(&mx);
     for (int i = 0; i < NSERVO; i++)
     {
-        int v = i < 3 ? st.analog[i] : CENTER;
-        channels[i] = S(i).reverse ? 2 * CENTER - v : v;
+        int v = i < 3 ? percent(i) : 0;
+        channels[i] = S(i).reverse ? -v : v;
     }
     pthread_mutex_unlock(&mx);
     return SG3ERR_SUCCESS;

@@ -12,13 +12,6 @@ namespace PritaRen.Tests
 {
     public class ModelTests
     {
-        private class Strings : ILocalizedStringService
-        {
-            public string DefaultUsername => "Driver";
-            public string DefaultDriveModeName => "Mode";
-            public string DefaultModelName => "Car";
-            public string DefaultMixName => "Mix";
-        }
 
         /// <summary>
         /// A CP that answers the trim percent of a trimmer with its enum value.
@@ -33,7 +26,7 @@ namespace PritaRen.Tests
 
         public ModelTests()
         {
-            Mvx.RegisterSingleton<ILocalizedStringService>(new Strings());
+            Mvx.RegisterSingleton<ILocalizedStringService>(new TestStrings());
         }
 
         [Fact]

@@ -17,19 +17,6 @@ namespace PritaRen.Tests
     /// </summary>
     public class ServiceTests
     {
-        private class Strings : ILocalizedStringService
-        {
-            public string DefaultUsername => "Driver";
-            public string DefaultDriveModeName => "Mode";
-            public string DefaultModelName => "Car";
-            public string DefaultMixName => "Mix";
-        }
-
-        private class Store : IPersistenceService
-        {
-            public bool PopulateInto(string key, object target) => false;
-            public void SavePublicValues(string key, object source) { }
-        }
 
         /// <summary>
         /// Records every call; the drive mode is the one the switch stands on.
@@ -53,8 +40,8 @@ namespace PritaRen.Tests
         public ServiceTests()
         {
             Mvx.ClearAll();
-            Mvx.RegisterSingleton<ILocalizedStringService>(new Strings());
-            Mvx.RegisterSingleton<IPersistenceService>(new Store());
+            Mvx.RegisterSingleton<ILocalizedStringService>(new TestStrings());
+            Mvx.RegisterSingleton<IPersistenceService>(new TestStore());
             var cp = DispatchProxy.Create<ICPService, Recorder>();
             Mvx.RegisterSingleton(cp);
             _cp = (Recorder)(object)cp;

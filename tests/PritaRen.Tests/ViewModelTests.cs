@@ -20,19 +20,6 @@ namespace PritaRen.Tests
     /// </summary>
     public class ViewModelTests
     {
-        private class Strings : ILocalizedStringService
-        {
-            public string DefaultUsername => "Driver";
-            public string DefaultDriveModeName => "Mode";
-            public string DefaultModelName => "Car";
-            public string DefaultMixName => "Mix";
-        }
-
-        private class Store : IPersistenceService
-        {
-            public bool PopulateInto(string key, object target) => false;
-            public void SavePublicValues(string key, object source) { }
-        }
 
         /// <summary>
         /// A CP that records every call and answers with its version data and protocol.
@@ -102,8 +89,8 @@ namespace PritaRen.Tests
             Mvx.RegisterSingleton<ICPService>(cp);
             Mvx.RegisterSingleton<IFirmwareManager>(_firmware);
             Mvx.RegisterSingleton<ICPBackgroundMonitor>(_monitor);
-            Mvx.RegisterSingleton<ILocalizedStringService>(new Strings());
-            Mvx.RegisterSingleton<IPersistenceService>(new Store());
+            Mvx.RegisterSingleton<ILocalizedStringService>(new TestStrings());
+            Mvx.RegisterSingleton<IPersistenceService>(new TestStore());
             Mvx.RegisterSingleton<IMvxViewPresenter>(_presenter);
             _app = new App();
         }

@@ -26,15 +26,17 @@ namespace PritaRen.Core.Models
         JKnob = 24,
         ScrollWheelScrollDown = 28,
         ScrollWheelScrollUp,
-        // The names the device code uses. Each digital trimmer pair and each switch with a toggle
-        // form keeps the even value for its plain side and the odd one for its other side.
-        RudDig1 = 30, RudDig2, ThrottleDig1, ThrottleDig2, ThrottleDig3, ThrottleDig4,
-        AuxDig1, AuxDig2, AuxDig3, AuxDig4, AuxDig5, AuxDig6,
+        // The names the device code uses. The digital trimmer pairs are trims A, B, C, D, F and G
+        // (ECPSIDS.ModelTrimmer1-6); each switch with a toggle form keeps the even value for its
+        // plain side and the odd one for its other side.
+        RudDig1 = ATrimmerNorm, RudDig2, ThrottleDig1 = BTrimmerNorm, ThrottleDig2, ThrottleDig3 = CTrimmerNorm, ThrottleDig4,
+        AuxDig1 = DTrimmerNorm, AuxDig2, AuxDig3 = FTrimmerNorm, AuxDig4, AuxDig5 = GTrimmerNorm, AuxDig6,
         DemoSw = 42, DemoSwToggle, InputA, InputAToggle, InputB = 46, AuxToggleSw = 48,
-        TrimmerSW = 50, TrimmerPot = 52, Steering = 54, Throttle = 56, MICRO_CHANNEL = 58,
-        // Switch ids reported by the device, spaced by two so none reads as a reversed side.
-        Aux1 = 60, Aux2 = 62, Aux3 = 64, Aux4 = 66, Aux5 = 68, Aux6 = 70, Aux7 = 72,
-        Aux8 = 74, Aux9 = 76, Aux10 = 78, Aux11 = 80, Aux12 = 82, Aux13 = 84,
+        TrimmerSW = ISwitchNorm, TrimmerPot = JKnob, Steering = 54, Throttle = 56, MICRO_CHANNEL = 58,
+        // The controls as the device's events name them (ECPSIDS.TRIM_A ... ST_B0); K, DR and B0 have
+        // no other name and are spaced by two so none reads as a reversed side.
+        Aux1 = ATrimmerNorm, Aux2 = BTrimmerNorm, Aux3 = CTrimmerNorm, Aux4 = DTrimmerNorm, Aux5 = EButton, Aux6 = FTrimmerNorm,
+        Aux7 = GTrimmerNorm, Aux8 = HButton, Aux9 = ISwitchNorm, Aux10 = JKnob, Aux11 = 80, Aux12 = 82, Aux13 = 84,
         NotAssigned = -2,
         Error = -1,
     }

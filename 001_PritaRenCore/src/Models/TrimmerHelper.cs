@@ -33,12 +33,6 @@ namespace PritaRen.Core.Models
                 case Trimmer.DTrimmerNorm:
                 case Trimmer.FTrimmerNorm:
                 case Trimmer.GTrimmerNorm:
-                case Trimmer.RudDig1:
-                case Trimmer.ThrottleDig1:
-                case Trimmer.ThrottleDig3:
-                case Trimmer.AuxDig1:
-                case Trimmer.AuxDig3:
-                case Trimmer.AuxDig5:
                     return true;
                 default:
                     return false;

@@ -7,7 +7,7 @@ using Android.Provider;
 using Android.Support.V4.Provider;
 using Java.Security.Spec;
 using PritaRen.Core.Models;
-using PritaRen.Core.Utility;
+using Path = System.IO.Path;
 using PritaRen.UI.Dialogs;
 using System;
 using System.Collections.Generic;

@@ -127,9 +127,8 @@ namespace PritaRen.UI.DX6RApp
                 if (CPApi.getSerialNumber(val, val.Length) == CPServiceError.TimeoutError)
                     ExWrap(CPApi.getSerialNumber(val, val.Length), _MAX_TIMEOUT_ALLOWED);
             }
-            // The full 32-byte buffer is decoded, so any unused trailing bytes stay in the
-            // returned string.
-            return System.Text.Encoding.ASCII.GetString(val);
+            // The unused zero bytes after the serial number are left out.
+            return System.Text.Encoding.ASCII.GetString(val).TrimEnd('\0');
         }
 
         public VersionData GetVersionData()
@@ -1391,7 +1390,7 @@ namespace PritaRen.UI.DX6RApp
         /// </summary>
         private ECPSIDS GetExtendedDevID(ECPSIDS devID)
         {
-            return (ECPSIDS)(byte)(ECPSIDS.ModelRocker + ((byte)devID - (byte)ECPSIDS.ModelRudderSteering));
+            return (ECPSIDS)(byte)((byte)ECPSIDS.ModelRocker + ((byte)devID - (byte)ECPSIDS.ModelRudderSteering));
         }
 
         /// <summary>

@@ -96,12 +96,13 @@ namespace PritaRen.UI.DX6RApp
 
 #pragma warning disable IDE0060
         /// <summary>
-        /// NoOptimization keeps this empty method as it is, because its delegate is handed to
-        /// native code as a progress callback.
+        /// NoOptimization keeps this method as it is, because its delegate is handed to native
+        /// code as a progress callback; the progress, in percent, goes to the log.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoOptimization)]
         private void CPUpdateProgressCallback(float progress)
         {
+            Console.WriteLine("CP update progress {0:0}%", progress);
         }
 #pragma warning restore
 

@@ -624,10 +624,10 @@ namespace PritaRen.UI.Dialogs
                 switch (msg.What)
                 {
                     
-                    case (int)BluetoothCommunicationNotification.MESSAGE_STATE_CHANGE:
+                    case (int)BluetoothMessageTypes.MESSAGE_STATE_CHANGE:
                         _dialogBluetoothFragment.SetStateAndUi((BluetoothServiceStates)msg.Arg1);
                         break;
-                    case (int)BluetoothCommunicationNotification.MESSAGE_READ:
+                    case (int)BluetoothMessageTypes.MESSAGE_READ:
                         Java.Lang.String readMessage = new Java.Lang.String((byte[])msg.Obj, 0, msg.Arg1);
                         _dialogBluetoothFragment.receiveModelInformation(readMessage);
                         break;

@@ -184,7 +184,7 @@ namespace PritaRen.UI.Dialogs
 			}
 		}
 
-		private void LaunchSystemFilePicker()
+		private void HandleSelectExternalImageClicked()
 		{
 			var intent = new Intent(Intent.ActionOpenDocument);
 			intent.SetType("image/*");

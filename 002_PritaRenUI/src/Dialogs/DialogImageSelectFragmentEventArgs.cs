@@ -8,6 +8,6 @@ namespace PritaRen.UI.Dialogs
     /// </summary>
     public class DialogImageSelectFragmentEventArgs : DialogResultEventArgs
     {
-        public Uri SelectedImageUri { get; set; }
+        public Android.Net.Uri SelectedImageUri { get; set; }
     }
 }

@@ -39,7 +39,7 @@ namespace PritaRen.UI.Dialogs
 					DismissAndRaiseEvent(DialogResult.Ok, null);
 				};
 			}
-			else if (DialogButtonStyle == DialogYesNoButtonStyle.Both)
+			else if (DialogButtonStyle == DialogYesNoButtonStyle.Dual)
 			{
 				var okBtn = view.FindViewById<Button>(Resource.Id.btn_dialog_ok);
 				okBtn.Text = Resources.GetString(YesButtonText);

@@ -49,9 +49,9 @@ namespace PritaRen.UI.Fragments
             int fragmentIndex = 0;
             switch (page)
             {
-                case DashboardPageChangeAction.PageHome: return 0;
-                // The telemetry page is always the last page, whatever the page count.
-                case DashboardPageChangeAction.PageTelemetry: return _pager.Adapter.Count - 1;
+                case DashboardPageChangeAction.Dashboard: return 0;
+                // The telemetry page comes right after the home page (DashboardViewModel.Pages).
+                case DashboardPageChangeAction.Telemetry: return 1;
             }
             return fragmentIndex;
         }

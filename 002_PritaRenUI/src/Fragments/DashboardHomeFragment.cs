@@ -14,6 +14,7 @@ using PritaRen.Core.ViewModels;
 using PritaRen.UI.Common;
 using PritaRen.UI.Views;
 using CoreTimerType = PritaRen.Core.Models.TimerType;
+using ITimer = PritaRen.Core.Services.ITimer;
 
 namespace PritaRen.UI.Fragments
 {
@@ -156,7 +157,7 @@ namespace PritaRen.UI.Fragments
             switch (type)
             {
                 case CoreTimerType.Stopwatch: return isActive ? Resource.Drawable.ic_timer_stopwatch_active : Resource.Drawable.ic_timer_stopwatch;
-                case CoreTimerType.Countdown: return isActive ? Resource.Drawable.ic_timer_countdown_active : Resource.Drawable.ic_timer_countdown;
+                case CoreTimerType.CountDown: return isActive ? Resource.Drawable.ic_timer_countdown_active : Resource.Drawable.ic_timer_countdown;
                 // XCTA and any unknown type share one icon.
                 case CoreTimerType.XCTA: default: return isActive ? Resource.Drawable.ic_timer_xcta_active : Resource.Drawable.ic_timer_xcta;
             }
@@ -173,7 +174,7 @@ namespace PritaRen.UI.Fragments
             switch (timerType)
             {
                 case CoreTimerType.Stopwatch: img.SetImageResource(Resource.Drawable.ic_timer_display_stopwatch); break;
-                case CoreTimerType.Countdown: img.SetImageResource(Resource.Drawable.ic_timer_display_countdown); break;
+                case CoreTimerType.CountDown: img.SetImageResource(Resource.Drawable.ic_timer_display_countdown); break;
                 case CoreTimerType.XCTA: default: img.SetImageResource(Resource.Drawable.ic_timer_display_xcta); break;
             }
         }

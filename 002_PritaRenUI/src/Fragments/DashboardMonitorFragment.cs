@@ -11,6 +11,7 @@ namespace PritaRen.UI.Fragments
     /// <summary>
     /// Monitor screen with one slider per driving aid; inactive features take no space.
     /// </summary>
+    [Android.Runtime.Register("pritaren.ui.fragments.DashboardMonitorFragment")]
     public class DashboardMonitorFragment : PritaRenFragmentBase<DashboardMonitorViewModel>
     {
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)

@@ -17,6 +17,7 @@ namespace PritaRen.UI.Fragments
     /// Dashboard that lays out active feature buttons in rows of three, shows aux channel buttons
     /// and a telemetry text button that hides itself when data goes stale.
     /// </summary>
+    [Android.Runtime.Register("pritaren.ui.fragments.DashboardSetupFragment")]
     public class DashboardSetupFragment : PritaRenFragmentBase<DashboardSetupViewModel>
     {
         private Timer _telemTimer;

@@ -612,7 +612,7 @@ namespace PritaRen.UI.Fragments
                         {
                             Model model = ViewModel.CurrentModel;
                             //we store RollOut in hundreds to avoid float in databse - convert here to get actual number
-                            float scalar = ViewModel.UnitsMode == Units.Imperial ? 0.0000372822719f : 0.000060f;
+                            float scalar = ViewModel.UnitsMode == Units.ImperialUS ? 0.0000372822719f : 0.000060f;
                             dispSpeed    = dispSpeed    * model.RollOut * scalar;
                             dispSpeedMin = dispSpeedMin * model.RollOut * scalar;
                             dispSpeedMax = dispSpeedMax * model.RollOut * scalar;

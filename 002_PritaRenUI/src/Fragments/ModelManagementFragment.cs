@@ -87,7 +87,7 @@ namespace PritaRen.UI.Fragments
 				// given.
 				dialog.Dismissed += (args) => 
 				{
-					if (args.Result == DialogYesNoResult.Yes)
+					if (args.Result == DialogResult.Ok)
 						onConfirm();
 
 					UIVisibilityChangeHelper.SetDecorViewVisibility(Activity, false);
@@ -95,7 +95,7 @@ namespace PritaRen.UI.Fragments
 				dialog.Show(FragmentManager, "SettingsDialog");
 		}
 
-		void ShowImportDialog()
+		void HandleImportFromSDClicked(object sender, EventArgs e)
 		{
 			var list = _storage.ListAllModelBackups();
 			var dialog = new DialogFileImportFragment(
@@ -111,7 +111,7 @@ namespace PritaRen.UI.Fragments
 
 		void ImportSelectedModels(DialogFileImportFragmentEventArgs args)
 		{
-			if (args.Result != DialogFileImportFragmentResult.OK)
+			if (args.Result != DialogResult.Ok)
 				return;
 
 			// Every selected file is attempted; a single dialog reports failure if one or more
@@ -142,7 +142,7 @@ namespace PritaRen.UI.Fragments
 
 		void ReceiveBluetoothModel(DialogBluetoothFragmentEventArgs args)
 		{
-			if (args.Result != DialogBluetoothResult.OK)
+			if (args.Result != DialogResult.Ok)
 				return;
 
 			var result = ViewModel.ImportModel(args.modelJSON);

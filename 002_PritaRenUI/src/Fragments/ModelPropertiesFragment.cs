@@ -111,11 +111,11 @@ namespace PritaRen.UI.Fragments
         /// </summary>
         private void BluetoothTransferModel()
         {
-            var dialog = new DialogBluetoothFragment(importMode: false, modelJson: ViewModel.GetEditingModelBackupJson());
+            var dialog = new DialogBluetoothFragment(isReceiver: false, modelJson: ViewModel.GetEditingModelBackupJson());
             dialog.Show(FragmentManager, "BluetoothImportDialog");
         }
 
-        private void SaveToSdCard()
+        private void HandleExport()
         {
             // Name with non-alphanumerics stripped plus a local timestamp, e.g. "My Car!" gives
             // "MyCar20240101_013000" plus the suffix. hh is a 12-hour clock, so morning and
@@ -154,7 +154,7 @@ namespace PritaRen.UI.Fragments
             {
                 switch (result.Result)
                 {
-                    case DialogImageSelectResult.Ok:
+                    case DialogResult.Ok:
                     {
                         if (result.SelectedImageUri != null)
                         {
@@ -168,7 +168,7 @@ namespace PritaRen.UI.Fragments
                         }
                             break;
                     }
-                    case DialogImageSelectResult.Cancel:
+                    case DialogResult.Cancel:
                     {
                         break;
                     }
@@ -202,7 +202,7 @@ namespace PritaRen.UI.Fragments
                 var colorsDialog = new DialogColorsFragment(ViewModel.EditingModel.ModelColorHex);
                 colorsDialog.Dismissed += result =>
                 {
-                    if (result.Result == DialogColorResult.Ok)
+                    if (result.Result == DialogResult.Ok)
                     {
                         ViewModel.UpdateColor(result.ColorHex);
                         // The app theme changes only when the edited model is the active one.

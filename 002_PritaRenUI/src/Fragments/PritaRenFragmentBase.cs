@@ -103,16 +103,16 @@ namespace PritaRen.UI.Fragments
         /// </summary>
         private void HandleTrimmerClicked(object sender, Core.Models.ClickEventArgs e)
         {
-            if (e.ClickType == Core.Models.ClickType.Trimmer)
+            if (e.ClickType == Core.Models.ClickType.Trim)
             {
-                if (e.Trimmer == Core.Models.Trimmer.ScrollUpTrimmer)
+                if (e.Trimmer == Core.Models.Trimmer.ScrollWheelScrollUp)
                 {
                     Android.App.Application.SynchronizationContext.Post(_ =>
                     {
                         Scroll(0, +50);
                     }, null);
                 }
-                else if (e.Trimmer == Core.Models.Trimmer.ScrollDownTrimmer)
+                else if (e.Trimmer == Core.Models.Trimmer.ScrollWheelScrollDown)
                 {
                     Android.App.Application.SynchronizationContext.Post(_ =>
                     {

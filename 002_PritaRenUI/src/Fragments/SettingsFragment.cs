@@ -179,7 +179,7 @@ namespace PritaRen.UI.Fragments
             ViewModel.RestoreClicked -= HandleRestoreClicked;
         }
 
-        private void ShowFileSelectDialog()
+        private void HandleRestoreClicked(object sender, EventArgs e)
         {
             var systemFiles = _storage.ListAllSystemBackups();
             var dlg = new DialogFileImportFragment(Resource.String.restore_settings, Resource.String.select_file, Resource.String.CANCEL,false,systemFiles);
@@ -212,7 +212,7 @@ namespace PritaRen.UI.Fragments
             });
         }
 
-        private void ShowFileSaveDialog()
+        private void HandleBackupClicked(object sender, EventArgs e)
         {
             // Lets the user choose a folder; the backup is written once the result comes back.
             Intent intent = new Intent("android.intent.action.OPEN_DOCUMENT_TREE");

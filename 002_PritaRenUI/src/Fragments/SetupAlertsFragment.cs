@@ -109,7 +109,7 @@ namespace PritaRen.UI.Fragments
 
             // In English units the telemetry-speed heading is replaced with the mph string. Other
             // unit modes keep the title set in the layout.
-            if (ViewModel.UnitsMode == Units.English)
+            if (ViewModel.UnitsMode == Units.ImperialUS)
             {
                 MainView.FindViewById<TextView>(Resource.Id.alert_heading_title).Text = Resources.GetString(Resource.String.setup_alert_telemspeed_heading_mph);
             }
@@ -139,7 +139,7 @@ namespace PritaRen.UI.Fragments
             // Heading and speed label text come from UnitsStringService, so they follow the
             // current unit mode rather than the layout's defaults.
             view.FindViewById<Heading>(Resource.Id.heading_telemetry).Title = Resources.GetString(UnitsStringService.GetAlertsTelemetrySpeedHeading());
-            view.FindViewById<TextView>(Resource.Id.txt_reportspeed).Text = UnitsStringService.GetSpeedAbbreviationLowercase();
+            view.FindViewById<TextView>(Resource.Id.txt_reportspeed).Text = Resources.GetString(UnitsStringService.GetSpeedAbbreviationLowercase());
         }
 
         /// <summary>

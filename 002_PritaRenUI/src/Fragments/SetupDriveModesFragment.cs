@@ -240,7 +240,7 @@ namespace PritaRen.UI.Fragments
             };
             confirmDialog.Dismissed += (DialogResultEventArgs x) =>
             {
-                if (x.Result == DialogResult.Yes)
+                if (x.Result == DialogResult.Ok)
                 {
                     // Ok to delete
 

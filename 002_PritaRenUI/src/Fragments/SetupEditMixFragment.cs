@@ -185,7 +185,7 @@ namespace PritaRen.UI.Fragments
         private void TurnOnTrimmerSettings(TrimmerBehavior behavior)
         {
             // Enable/disable view according to the trimmer type.
-            if (behavior == TrimmerBehavior.TwoPositionsWithMiddle)
+            if (behavior == TrimmerBehavior.ThreePosition)
             {
                 // Trim steps apply only to the two-position-with-middle behavior.
                 _trimSteps.Visibility = ViewStates.Visible;
@@ -228,7 +228,7 @@ namespace PritaRen.UI.Fragments
 
                 yesNoDialog.Dismissed += (x) =>
                 {
-                    if (x.Result == DialogResult.Yes)
+                    if (x.Result == DialogResult.Ok)
                     {
                         ViewModel.DeleteMix();
                     }
@@ -267,7 +267,7 @@ namespace PritaRen.UI.Fragments
             {
                 // The manager gets the model's button for the button-activation use; it is
                 // released whenever another activation type is showing.
-                _trimmerMgr.UnassignTrimmer(ViewModel.Mix.ActivationOtfButton, TrimmerUse.SetupMixButtonActivationSource);
+                _trimmerMgr.UnassignTrimmer(ViewModel.Mix.ActivationOtfButton, TrimmerUse.MixActivation);
             }
         }
 
@@ -280,7 +280,7 @@ namespace PritaRen.UI.Fragments
             // Unassign the mix input from the model when the source type is changed to something else
             if (_inputGroup.Visibility == ViewStates.Gone && isOnClick)
             {
-                _trimmerMgr.UnassignTrimmer(ViewModel.Mix.InputOtfButton, TrimmerUse.SetupMixButtonSource);
+                _trimmerMgr.UnassignTrimmer(ViewModel.Mix.InputOtfButton, TrimmerUse.MixInput);
             }
         }
 

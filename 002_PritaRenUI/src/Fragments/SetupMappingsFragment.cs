@@ -81,6 +81,7 @@ namespace PritaRen.UI.Fragments
 
 			return temp.OrderBy(x => x.Item1)
 				.Select(x => x.Item2)
+				.Distinct()
 				.ToArray();
 		}
 

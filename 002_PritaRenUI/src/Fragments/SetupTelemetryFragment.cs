@@ -164,7 +164,7 @@ namespace PritaRen.UI.Fragments
             // Any sensor type other than magnet has no poles, so PoleCount is forced to None.
             if (!_sensorTypeRadio.Checked)
             {
-                ViewModel.CurrentModel.PoleCount = PoleCount.None;
+                ViewModel.CurrentModel.PoleCount = PoleCount.A_None;
             }
         }
 

@@ -60,7 +60,7 @@ namespace PritaRen.UI.Fragments
             }
 
             // Idle-up is only shown for nitro-powered models.
-            if (ViewModel.CurrentModel.Power == Core.Models.PowerSystem.Nitro)
+            if (ViewModel.CurrentModel.Power == Core.Models.PowerSystem.GasNitro)
             {
                 _idleUpLayout.Visibility = ViewStates.Visible;
             }

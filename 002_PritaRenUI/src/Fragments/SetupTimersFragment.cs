@@ -182,7 +182,7 @@ namespace PritaRen.UI.Fragments
             // The action runs only on Yes. Any other dismissal does nothing.
             dialog.Dismissed += (DialogResultEventArgs x) => 
             {
-                if (x.Result == DialogResult.Yes)
+                if (x.Result == DialogResult.Ok)
                 {
                     action();
                 }

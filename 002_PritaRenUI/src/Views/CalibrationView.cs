@@ -128,7 +128,7 @@ namespace PritaRen.UI.Views
 					}
 					catch (SG3CPApiException ex)
 					{
-						if (ex.Error == SG3CPApiExceptionError.RadioNotConnected)
+						if (ex.Error == CPServiceError.RadioNotConnected)
 						{
 							// Squelch errors if we are temporarily disconnected
 							// This could happen during firmware update

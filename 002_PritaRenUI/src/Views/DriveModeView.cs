@@ -115,7 +115,7 @@ namespace PritaRen.UI.Views
 			var dialog = new DialogColorsFragment(DriveMode.FlagColorHex, -1);
 			dialog.Dismissed += (DialogColorResultEventArgs result) =>
 			{
-				if (result.Result == DialogColorResult.Ok)
+				if (result.Result == DialogResult.Ok)
 				{
 					DriveMode.FlagColorHex = result.ColorHex;
 					SetFlagColorsInUI(this);

@@ -250,7 +250,7 @@ namespace PritaRen.UI.Views
             {
                 switch (Mvx.Resolve<SystemSettings>().UnitsMode)
                 {
-                    case Units.Imperial:
+                    case Units.ImperialUS:
                         _gasUnitsLabelStr = Context.Resources.GetString(Resource.String.gauge_degrees_fahreheit_label);
                         break;
                     default:

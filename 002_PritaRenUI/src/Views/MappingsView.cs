@@ -24,7 +24,7 @@ namespace PritaRen.UI.Views
 			_inflater = LayoutInflater.FromContext(context);
 		}
 
-		public void SetModel(Model model, Dictionary<int,string> auxFeatures)
+		public void SetModel(Model model, Dictionary<int,string> auxFeatures = null)
 		{
 			_model = model;
 			UpdateModel(auxFeatures);

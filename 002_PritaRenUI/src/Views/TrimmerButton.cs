@@ -59,7 +59,7 @@ namespace PritaRen.UI.Views
             // SelectedTrimmerChanged.
             dialog.Dismissed += args =>
             {
-                if (args.Result == Result.Ok)
+                if (args.Result == DialogResult.Ok)
                     SelectedTrimmer = args.SelectedTrimmer;
             };
 

@@ -10,7 +10,6 @@ using Android.Support.V4.Content;
 using Android.App;
 using Android.Support.V4.App;
 using Newtonsoft.Json.Linq;
-using PritaRen.Core.Common;
 
 namespace PritaRen.UI.Views
 {

@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using Android.App;
+using Android.Support.V4.View;
+using Android.Views;
+using Android.Widget;
+using MvvmCross.Core.ViewModels;
+using MvvmCross.Core.Views;
+using MvvmCross.Platform;
+using PritaRen.Core.Models;
+using PritaRen.Core.Services;
+using PritaRen.Core.ViewModels;
+using PritaRen.UI;
+using PritaRen.UI.Common;
+using PritaRen.UI.Views;
+using Xunit;
+
+namespace PritaRen.Tests
+{
+    /// <summary>
+    /// The app on the Android host stand-in, started as Android starts it, with its first model set
+    /// up in the wizard on a telemetry receiver. Each test starts on the dashboard and ends there.
+    /// </summary>
+    public class UiTests : IClassFixture<UiTests.RunningApp>
+    {
+        public class RunningApp : IDisposable
+        {
+            private readonly string _data = Path.Combine(Path.GetTempPath(), "pritaren-ui-" + Guid.NewGuid().ToString("N"));
+
+            public RunningApp()
+            {
+                AndroidHost.Settings[AndroidHost.DataDirSetting] = _data;
+                AndroidHost.Start(typeof(SplashScreenActivity).Assembly);
+                Until(() => PritaRenActivityManager.CurrentActivity is ModelSetupActivity);
+                Input("tap old_receiver_12");
+                Input("tap model_setup_done_btn_top");
+                Until(() => PritaRenActivityManager.CurrentActivity is MainActivity);
+            }
+
+            public void Dispose()
+            {
+                OnUi(() => { Main.FinishAffinity(); return 0; });
+                AndroidHost.WaitIdle();
+                AndroidHost.Stop();
+                AndroidHost.Settings.Remove(AndroidHost.DataDirSetting);
+                Directory.Delete(_data, true);
+            }
+        }
+
+        public UiTests(RunningApp app)
+        {
+            // A test that failed half-way may have left its screen or a dialog open.
+            for (var i = 0; i < 3 && ShownInFrame() != null; i++) Input("back");
+        }
+
+        private static MainActivity Main => (MainActivity)PritaRenActivityManager.CurrentActivity;
+
+        private static SystemSettings Settings => Mvx.Resolve<SystemSettings>();
+
+        [Fact]
+        public void SetupButtonShowsItsScreenInTheMainFrameAndBackReturnsToTheDashboard()
+        {
+            Input("tap row1_btn2");
+            var screen = ShownInFrame();
+            Assert.NotNull(screen);
+            Assert.NotNull(OnUi(() => screen.FindViewById(Resource.Id.channelPropsExpo)));
+            Assert.True(Mvx.Resolve<SetupThrottleBrakeViewModel>().IsShown);
+            Input("back");
+            Assert.Null(ShownInFrame());
+        }
+
+        [Fact]
+        public void SliderMovedOnASetupScreenChangesTheModelThroughItsBinding()
+        {
+            Input("tap row1_btn2");
+            var screen = ShownInFrame();
+            var throttleBrake = Settings.CurrentModel.CurrentDriveMode.ThrottleBrake;
+            var rate = throttleBrake.ThrottleRate - 10;
+            OnUi(() => Descendants(screen).OfType<Slider>().Single(s => s.Label == "Throttle rate").CurrentValue = rate);
+            Assert.Equal(rate, throttleBrake.ThrottleRate);
+            Input("back");
+        }
+
+        [Fact]
+        public void TheWizardsReceiverChoiceGivesTheDashboardItsTelemetryPageAsSecondPage()
+        {
+            Assert.Equal(Receiver.SR4000T_Telemetry, Settings.CurrentModel.Receiver);
+            // As PritaRenViewModel.ShowDashboardPage asks for a page while the dashboard is not shown.
+            var request = new MvxViewModelRequest(typeof(DashboardViewModel), MvxBundle.FromObject(new DashboardViewModelArgs { Page = DashboardPageChangeAction.Telemetry }));
+            OnUi(() => { Mvx.Resolve<IMvxViewPresenter>().Show(request); return 0; });
+            Until(() => Mvx.Resolve<DashboardViewModel>().Pages[Main.FindViewById<ViewPager>(Resource.Id.dashViewPager).CurrentItem] is DashboardTelemetryViewModel);
+        }
+
+        [Fact]
+        public void ConfirmingTheResetOnTheTimersScreenResetsTheModelDriveTime()
+        {
+            var modelTime = Mvx.Resolve<TimerService>().GetTimer(TimerManager.MODEL_ID);
+            Until(() => modelTime.Value >= TimeSpan.FromSeconds(2));
+            OnUi(() => Descendants(Main.Window.DecorView).OfType<Button>().First(b => b.Text == "Timers").PerformClick());
+            AndroidHost.WaitIdle();
+            Input("tap setup_timers_confirm_resetmodeltimer");
+            Input("tap btn_dialog_ok");
+            Assert.True(modelTime.Value < TimeSpan.FromSeconds(2));
+            Assert.True(Settings.CurrentModel.DriveTime < TimeSpan.FromSeconds(2));
+            Input("back");
+        }
+
+        private static void Input(string line)
+        {
+            Assert.Null(AndroidHost.Input(line));
+            AndroidHost.WaitIdle();
+        }
+
+        private static void Until(Func<bool> condition)
+        {
+            for (var deadline = DateTime.UtcNow.AddSeconds(20); !OnUi(condition); Thread.Sleep(50))
+                Assert.True(DateTime.UtcNow < deadline, "timed out on:\n" + AndroidHost.Screen());
+        }
+
+        /// <summary>
+        /// The view of the screen shown in MainActivity's frame over the dashboard, or null.
+        /// </summary>
+        private static View ShownInFrame() => OnUi(() =>
+        {
+            var frame = Main.FindViewById<FrameLayout>(Resource.Id.content_frame);
+            var top = frame.GetChildAt(frame.ChildCount - 1);
+            return top.Id == Resource.Id.DashboardSectionContainerFragment ? null : top;
+        });
+
+        private static List<View> Descendants(View view)
+        {
+            var all = new List<View> { view };
+            for (var i = 0; view is ViewGroup group && i < group.ChildCount; i++) all.AddRange(Descendants(group.GetChildAt(i)));
+            return all;
+        }
+
+        /// <summary>
+        /// Runs on the app's UI thread, as the views must be used.
+        /// </summary>
+        private static T OnUi<T>(Func<T> action)
+        {
+            T result = default;
+            ExceptionDispatchInfo error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                Application.SynchronizationContext.Post(_ =>
+                {
+                    try { result = action(); }
+                    catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
+                    finally { done.Set(); }
+                }, null);
+                Assert.True(done.Wait(10000), "the UI thread did not answer; the app: " + AndroidHost.Ended);
+            }
+            error?.Throw();
+            return result;
+        }
+    }
+}
