@@ -269,6 +269,9 @@ namespace Android.App
         {
             var words = (line ?? "").Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) return null;
+            // A view without an id is named by its text in quotes, as the screen shows it: tap "Start".
+            var quoted = System.Text.RegularExpressions.Regex.Match(line.Trim(), "^(\\S+) (\"[^\"]*)\" ?(.*)$");
+            if (quoted.Success) words = new[] { quoted.Groups[1].Value, quoted.Groups[2].Value, quoted.Groups[3].Value }.Where(x => x != "").ToArray();
             if (words[0] == "quit")
             {
                 Kill("quit");
@@ -388,7 +391,7 @@ namespace Android.App
             var id = Resources.Table.Id("id", name);
             var dialog = top.Dialogs.LastOrDefault(d => d.IsShowing);
             var root = (dialog?.Window ?? top.Window).DecorView;
-            var found = All(root).Where(v => v.Id == id && id != 0).ToList();
+            var found = All(root).Where(v => name.StartsWith("\"") ? (v as TextView)?.Text == name.Substring(1) : v.Id == id && id != 0).ToList();
             return found.FirstOrDefault(Shown) ?? found.FirstOrDefault();
         }
 
@@ -560,6 +563,9 @@ namespace Android.App
             try
             {
                 Start(app);
+                // Input is read on its own thread, so the screen is printed whenever it changes, not only after a line.
+                var lines = new System.Collections.Concurrent.BlockingCollection<string>();
+                new Thread(() => { string l; while ((l = input.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
                 string shown = null;
                 while (true)
                 {
@@ -568,8 +574,12 @@ namespace Android.App
                     if (screen != shown) output.Write(shown = screen);
                     if (_ended != null) break;
                     output.Flush();
-                    var line = input.ReadLine();
-                    if (line == null || line.Trim() == "quit") break;
+                    if (!lines.TryTake(out var line, 200))
+                    {
+                        if (lines.IsCompleted) break;
+                        continue;
+                    }
+                    if (line.Trim() == "quit") break;
                     Input(line);
                 }
                 return _ended == null || _ended == "no activity left" ? 0 : 1;
