@@ -168,7 +168,6 @@ namespace Android.App
             OnDestroy();
             State = LifecycleState.Destroyed;
             Window.DecorView.SetAttached(false);
-            Dispose();
         }
 
         internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);

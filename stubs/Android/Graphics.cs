@@ -189,6 +189,8 @@ namespace Android.Graphics.Drawables
 {
     public class Drawable : Java.Lang.Object
     {
+        /// <summary>The resource it was made from (the screen shows it); none for an image read from a file.</summary>
+        internal string Name;
         public int IntrinsicWidth { get; internal set; } = -1;
         public int IntrinsicHeight { get; internal set; } = -1;
 

@@ -33,6 +33,8 @@ namespace Android.App
         public const string BatterySetting = "PRITAREN_BATTERY";
         /// <summary>0 when no removable card is in (default: one is).</summary>
         public const string SdCardSetting = "PRITAREN_SDCARD";
+        /// <summary>1: the phone has just booted, so the app starts by the boot-completed broadcast, not by its launcher.</summary>
+        public const string BootSetting = "PRITAREN_BOOT";
 
         /// <summary>Settings given by code (tests); each falls back to the environment variable of its name.</summary>
         public static readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
@@ -82,7 +84,8 @@ namespace Android.App
         /// <summary>Why the app's run ended (it was killed, crashed or has no activity left); null while it runs.</summary>
         public static string Ended => _ended;
 
-        /// <summary>Starts the app: its [Application] class, then its launcher activity, on the host's UI thread.</summary>
+        /// <summary>Starts the app: its [Application] class, then its launcher activity (or, after a boot, the
+        /// boot-completed broadcast to its receivers), on the host's UI thread.</summary>
         public static void Start(Assembly app)
         {
             if (MainLooper != null) Stop();
@@ -104,6 +107,11 @@ namespace Android.App
                 App = type == null ? new Application(IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
                     : (Application)Activator.CreateInstance(type, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
                 App.OnCreate();
+                if (Setting(BootSetting, "0") == "1")
+                {
+                    Broadcasts.Send(new Intent(Intent.ActionBootCompleted));
+                    return;
+                }
                 var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
                 Launch(new Intent(App, launcher) { Action = Intent.ActionMain }, null, -1, null);
             });
@@ -185,7 +193,7 @@ namespace Android.App
         }
 
         /// <summary>The front window as text: the top activity, then its showing dialogs; a line per view,
-        /// indented by depth: type, #id, "text", [x] for checked, values, (gone)/(invisible)/(disabled).</summary>
+        /// indented by depth: type, #id, "text", @image, [x] for checked, values, (gone)/(invisible)/(disabled).</summary>
         public static string Screen() => OnUiThread(() =>
         {
             var text = new StringBuilder();
@@ -224,6 +232,7 @@ namespace Android.App
             if (name != null) text.Append(" #").Append(name);
             if (view is TextView tv && tv.Text.Length > 0) text.Append(" \"").Append(tv.Text.Replace("\n", "\\n")).Append('"');
             else if (view is TextView hinted && hinted.Hint != null) text.Append(" hint=\"").Append(hinted.Hint).Append('"');
+            if (view is ImageView image && image.Drawable?.Name != null) text.Append(" @").Append(image.Drawable.Name);
             if (view is CompoundButton cb) text.Append(cb.Checked ? " [x]" : " [ ]");
             if (view is ProgressBar pb) text.Append(' ').Append(pb.Progress).Append('/').Append(pb.Max);
             if (view is Spinner sp) text.Append(" selected=").Append(sp.SelectedItemPosition).Append(" \"").Append(sp.SelectedText).Append('"');
@@ -570,9 +579,9 @@ namespace Android.App
                 while (true)
                 {
                     WaitIdle();
+                    if (_ended != null) break;
                     var screen = Screen();
                     if (screen != shown) output.Write(shown = screen);
-                    if (_ended != null) break;
                     output.Flush();
                     if (!lines.TryTake(out var line, 200))
                     {

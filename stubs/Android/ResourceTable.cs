@@ -97,6 +97,7 @@ namespace Android.Content.Res
                 : xml?.Root.Name.LocalName == "clip" ? new Android.Graphics.Drawables.ClipDrawable()
                 : xml?.Root.Name.LocalName == "color" ? new Android.Graphics.Drawables.ColorDrawable(new Android.Graphics.Color(Int((string)xml.Root.Attributes().First(a => a.Name.LocalName == "color"))))
                 : new Android.Graphics.Drawables.Drawable();
+            drawable.Name = name;
             return Android.Graphics.Drawables.Drawable.FromFile(drawable, xml, image.ToArray());
         }
 

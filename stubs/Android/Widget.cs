@@ -327,7 +327,7 @@ namespace Android.Widget
         public ImageView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             var src = attrs?.GetAttributeValue(XmlAttributes.Android, "src");
-            if (src != null && src.StartsWith("@")) Drawable = new Drawable();
+            if (src != null && src.StartsWith("@")) Drawable = new Drawable { Name = src.Substring(src.IndexOf('/') + 1) };
         }
 
         public Drawable Drawable { get; private set; }

@@ -10,6 +10,9 @@
  *   SG3_SERIAL_NUMBER     serial number (default STANDIN00001)
  *   SG3_PRODUCT_CODE      product code 0-255 (default 1)
  *   SG3_FACTORY_MODE      1: the CP is in factory mode (default 0)
+ *   SG3_PRESENT           0: no CP answers on the link, initLibSG3 fails with NO_RESPONSE (default 1)
+ *   SG3_PROTOCOL_VERSION  the CP's SG3 protocol version (default 1, the library's own; another one is a mismatch)
+ *   SG3_REFUSE_MODEL      1: the CP refuses every model dump, pushModelDump fails (default 0)
  *
  * Input file: one command a line, words apart by blanks, numbers decimal or 0x-hex, '#' starts a comment.
  *   stick steering|throttle|knob <value>  analog input, also its raw calibration reading (centre 1500, or the
@@ -44,7 +47,7 @@
 #include <unistd.h>
 
 enum { SG3ERR_SUCCESS = 0, SG3ERR_INVALID_PARAMETERS = -1, SG3ERR_UNKNOWN_FIELD = -7, SG3ERR_OPERATION_FAILED = -9,
-       SG3ERR_NOT_SAX_FILE = -11, SG3ERR_CORRUPTED_SAX_FILE = -12 };
+       SG3ERR_NOT_SAX_FILE = -11, SG3ERR_CORRUPTED_SAX_FILE = -12, SG3ERR_NO_RESPONSE = -22 };
 enum { EV_TRIM = 1, EV_DRIVE_MODE = 4, EV_BUTTON = 5, EV_CENTER = 6 };                        /* EEventId */
 enum { RFSTATE_BOOT, RFSTATE_BINDING, RFSTATE_BOUND };                                        /* EBindState */
 enum { FW_MODE_BOOTLOADER = 1, FW_MODE_APP = 2 };                                             /* FWMode */
@@ -61,7 +64,7 @@ typedef struct { uint32_t version; uint64_t switches; int16_t channels[12]; } gl
 static struct
 {
     char serial[33];
-    uint8_t product, fw[3], fw_mode, factory, model_match, dump_open;
+    uint8_t product, fw[3], fw_mode, factory, protocol, refuse_model, model_match, dump_open;
     uint8_t bind_state, bind_type, asked_bind_type, frame_rate, rf_on;
     int64_t bind_started;
     int16_t analog[3];                                      /* steering, throttle, knob */
@@ -126,6 +129,8 @@ static void power_up(void)
     if (flashed[0] | flashed[1] | flashed[2] && !strcmp(flashed_over, s ? s : ""))
         memcpy(st.fw, flashed, 3);
     st.factory = (s = getenv("SG3_FACTORY_MODE")) && atoi(s);
+    st.protocol = (s = getenv("SG3_PROTOCOL_VERSION")) ? atoi(s) : 1;
+    st.refuse_model = (s = getenv("SG3_REFUSE_MODEL")) && atoi(s);
     st.fw_mode = FW_MODE_APP;
     st.rf_on = 1;
     st.frame_rate = FRAMERATE_11_MS;
@@ -295,8 +300,9 @@ void termLibSG3(void)
 
 int initLibSG3(const char *portName, int baudrate, sg3_callback eventCallback, sg3_callback telemetryCallback)
 {
-    const char *path = getenv("SG3_INPUT_FILE");
+    const char *path = getenv("SG3_INPUT_FILE"), *present = getenv("SG3_PRESENT");
     termLibSG3();
+    if (present && !atoi(present)) return SG3ERR_NO_RESPONSE;
     power_up();
     event_cb = eventCallback;
     telemetry_cb = telemetryCallback;
@@ -310,7 +316,7 @@ int initLibSG3(const char *portName, int baudrate, sg3_callback eventCallback, s
 }
 
 int getSG3SurfaceLibraryVersion(uint8_t *maj, uint8_t *min, uint8_t *bld) DO(*maj = 1, *min = 0, *bld = 0)
-int getSG3ProtocolVersion(uint8_t *version, uint8_t local) DO(*version = 1)
+int getSG3ProtocolVersion(uint8_t *version, uint8_t local) DO(*version = local ? 1 : st.protocol)
 int getFieldIDProtocolVersion(uint8_t *version, uint8_t local) DO(*version = 1)
 
 /* ---- Device information ---- */
@@ -579,5 +585,5 @@ int pushModelDump(void)
     int open = st.dump_open;
     st.dump_open = 0;
     pthread_mutex_unlock(&mx);
-    return open ? SG3ERR_SUCCESS : SG3ERR_OPERATION_FAILED;
+    return open && !st.refuse_model ? SG3ERR_SUCCESS : SG3ERR_OPERATION_FAILED;
 }

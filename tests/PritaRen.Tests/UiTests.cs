@@ -96,6 +96,20 @@ namespace PritaRen.Tests
         }
 
         [Fact]
+        public void J9ChoosingADashboardPageMovesTheNavDotsAndHomeGoesBackToTheFirstPage()
+        {
+            Input("choose dashViewPager 3");
+            var screen = AndroidHost.Screen();
+            Assert.Contains("ViewPager #dashViewPager page=3", screen);
+            Assert.Contains("ImageView #dotNavImg4 @nav_dot_selected", screen);
+            Assert.Contains("ImageView #dotNavImg1 @nav_dot_unselected", screen);
+            // The header's Home asks the shown dashboard for its first page (DashboardViewModel.ShowPage).
+            Input("tap \"Home\"");
+            Until(() => AndroidHost.Screen().Contains("ImageView #dotNavImg1 @nav_dot_selected"));
+            Assert.Contains("ViewPager #dashViewPager page=0", AndroidHost.Screen());
+        }
+
+        [Fact]
         public void ConfirmingTheResetOnTheTimersScreenResetsTheModelDriveTime()
         {
             var modelTime = Mvx.Resolve<TimerService>().GetTimer(TimerManager.MODEL_ID);
@@ -109,13 +123,13 @@ namespace PritaRen.Tests
             Input("back");
         }
 
-        private static void Input(string line)
+        internal static void Input(string line)
         {
             Assert.Null(AndroidHost.Input(line));
             AndroidHost.WaitIdle();
         }
 
-        private static void Until(Func<bool> condition)
+        internal static void Until(Func<bool> condition)
         {
             for (var deadline = DateTime.UtcNow.AddSeconds(20); !OnUi(condition); Thread.Sleep(50))
                 Assert.True(DateTime.UtcNow < deadline, "timed out on:\n" + AndroidHost.Screen());
@@ -141,7 +155,7 @@ namespace PritaRen.Tests
         /// <summary>
         /// Runs on the app's UI thread, as the views must be used.
         /// </summary>
-        private static T OnUi<T>(Func<T> action)
+        internal static T OnUi<T>(Func<T> action)
         {
             T result = default;
             ExceptionDispatchInfo error = null;

@@ -41,8 +41,6 @@ namespace PritaRen.Core.Models
         Timer3Announce,
         MixInput,
         MixActivation,
-        // The names the mix screen uses; the next member still follows MixActivation.
-        SetupMixButtonSource = MixInput, SetupMixButtonActivationSource = MixActivation,
         TelemetryEscCurrent,
         TelemetryFileLogging
     }
