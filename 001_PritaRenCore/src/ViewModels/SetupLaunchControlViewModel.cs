@@ -1,3 +1,4 @@
+using MvvmCross.Core.ViewModels;
 using PritaRen.Core.Models;
 using System.Runtime.CompilerServices;
 
@@ -16,7 +17,7 @@ namespace PritaRen.Core.ViewModels
         private int _selectedPowerMin;
         private int _selectedPowerMax;
 
-        public override void InitFromBundle(string jsosnParams)
+        protected override void InitFromBundle(IMvxBundle jsosnParams)
         {
             base.InitFromBundle(jsosnParams);
         }

@@ -1,3 +1,4 @@
+using MvvmCross.Core.ViewModels;
 using PritaRen.Core.Models;
 
 namespace PritaRen.Core.ViewModels
@@ -6,7 +7,7 @@ namespace PritaRen.Core.ViewModels
     {
         public SystemSettings Settings { get { return PritaRenViewModel.Settings; } }
         public Model CurrentModel { get { return Settings.CurrentModel; } }
-        public override void InitFromBundle(string jsosnParams)
+        protected override void InitFromBundle(IMvxBundle jsosnParams)
         {
             base.InitFromBundle(jsosnParams);
         }
