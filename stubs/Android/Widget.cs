@@ -510,6 +510,7 @@ namespace Android.Widget
         }
 
         public int SelectedItemPosition { get; private set; } = -1;
+        private int _reported = -1;
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
@@ -522,6 +523,7 @@ namespace Android.Widget
             _adapter = adapter;
             if (adapter is BaseAdapter added) added.Changed += Refresh;
             SelectedItemPosition = adapter != null && adapter.Count > 0 ? 0 : -1;
+            _reported = -1;
             Refresh();
         }
 
@@ -538,8 +540,18 @@ namespace Android.Widget
         {
             if (position == SelectedItemPosition || _adapter == null || position < 0 || position >= _adapter.Count) return;
             SelectedItemPosition = position;
-            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, GetChildAt(position), position, _adapter.GetItemId(position)));
+            ReportSelectionLater();
         }
+
+        /// <summary>As on Android, a selection is reported on the next layout pass (after the current
+        /// message), once for each change, the first selection of a spinner included.</summary>
+        internal void ReportSelectionLater() => Android.OS.Looper.MainLooper.Post(() =>
+        {
+            var position = SelectedItemPosition;
+            if (position < 0 || position == _reported || _adapter == null) return;
+            _reported = position;
+            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, GetChildAt(position), position, _adapter.GetItemId(position)));
+        });
 
         /// <summary>A tap on an item.</summary>
         internal void PerformItemClick(int position)
@@ -576,7 +588,7 @@ namespace Android.Widget
         public ISpinnerAdapter Adapter
         {
             get => (ISpinnerAdapter)RawAdapter;
-            set => SetAdapter(value);
+            set { SetAdapter(value); ReportSelectionLater(); }
         }
 
         internal override void Refresh() { }

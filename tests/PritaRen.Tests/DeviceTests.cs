@@ -132,6 +132,15 @@ namespace PritaRen.Tests
         }
 
         [Fact]
+        public void AControlOtherThanATrimGoesToTheCpByTheIdItsEventsCarry()
+        {
+            var monitor = Mvx.Resolve<MonitorStatus>();
+            File.AppendAllText(_device.Inputs, "trim J up\n");
+            // The step is read back from the CP for the control the event named (knob J).
+            WaitFor(() => monitor.TrimPercent(Trimmer.JKnob) == 1);
+        }
+
+        [Fact]
         public async Task AFirmwareUpdateReportsProgressAndEndsWithTheNewVersion()
         {
             var firmware = Mvx.Resolve<IFirmwareManager>();

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using MvvmCross.Platform;
+using Newtonsoft.Json;
 using PritaRen.Core;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
@@ -144,6 +145,24 @@ namespace PritaRen.Tests
             var played = Assert.Single(((Recorder)(object)notifier).Calls);
             Assert.Equal(nameof(INotificationService.PlayTone), played.Name);
             Assert.Equal(AlertSound.Alarm, played.Args[0]);
+        }
+
+        [Fact]
+        public void J34TheRossGroupOfADriveModeReachesTheCp()
+        {
+            // A drive mode saved before it had a ROSS group gets one when loaded.
+            Assert.NotNull(JsonConvert.DeserializeObject<DriveMode>("{\"Ross\":null}").Ross);
+            var model = _settings.CurrentModel;
+            model.RossActive = true;
+            Assert.True(Mvx.Resolve<SplashScreenViewModel>().StartSettingsObserver());
+            _cp.Calls.Clear();
+
+            // What the ROSS screen binds: the group of the current drive mode.
+            var ross = model.CurrentDriveMode.Ross;
+            ross.SpeedOtfButton = Trimmer.HButton;
+            ross.ServoSpeed = 40;
+            Assert.Contains(_cp.Calls, c => c.Name == nameof(ICPService.SetRossOtfButton) && (Trimmer)c.Args[0] == Trimmer.HButton);
+            Assert.Contains(_cp.Calls, c => c.Name == nameof(ICPService.SetServoSpeed) && (int)c.Args[1] == model.RossAuxChannel + 1 && (int)c.Args[2] == 40);
         }
 
         [Fact]

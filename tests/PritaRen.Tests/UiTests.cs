@@ -11,6 +11,7 @@ using Android.Widget;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Core.Views;
 using MvvmCross.Platform;
+using PritaRen.Core;
 using PritaRen.Core.Models;
 using PritaRen.Core.Services;
 using PritaRen.Core.ViewModels;
@@ -82,6 +83,38 @@ namespace PritaRen.Tests
             var rate = throttleBrake.ThrottleRate - 10;
             OnUi(() => Descendants(screen).OfType<Slider>().Single(s => s.Label == "Throttle rate").CurrentValue = rate);
             Assert.Equal(rate, throttleBrake.ThrottleRate);
+            Input("back");
+        }
+
+        [Fact]
+        public void J30TheCurveChosenInTheListIsTheGroupsCurveAndShowsItsPanel()
+        {
+            Input("tap row1_btn2");
+            Input("choose curveType 2");
+            Assert.Equal(ECurveType.Expo, Settings.CurrentModel.CurrentDriveMode.ThrottleBrake.CurveType);
+            var screen = ShownInFrame();
+            Assert.Equal(ViewStates.Visible, OnUi(() => screen.FindViewById(Resource.Id.expoCurveInput).Visibility));
+            Assert.Equal(ViewStates.Gone, OnUi(() => screen.FindViewById(Resource.Id.linearCurveInput).Visibility));
+            Input("back");
+        }
+
+        [Fact]
+        public void J31TheAwsModeChosenIsTheSteeringsMode()
+        {
+            OnUi(() => Settings.CurrentModel.ElecAws = true);
+            Input("tap \"Steering\"");
+            Input("choose steering_spinner_mode 3");
+            Assert.Equal(EAWSMode.MODE_REAR, Settings.CurrentModel.CurrentDriveMode.Steering.AwsMode);
+            Input("back");
+            OnUi(() => Settings.CurrentModel.ElecAws = false);
+        }
+
+        [Fact]
+        public void J41ThePoleCountChosenIsTheModels()
+        {
+            Input("tap row3_btn_telem");
+            Input("choose spinner_pole_count 3");
+            Assert.Equal(PoleCount.D_6, Settings.CurrentModel.PoleCount);
             Input("back");
         }
 

@@ -49,7 +49,7 @@ namespace PritaRen.Core.Models
     /// <summary>
     /// Curve, expo and trim settings shared by steering, throttle and other channel groups.
     /// </summary>
-    public abstract class ChannelGroup : ChannelGroupBase
+    public class ChannelGroup : ChannelGroupBase
     {
         private ECurveType _curveType;
         private int _servo0Expo;

@@ -23,19 +23,21 @@ namespace PritaRen.Core.Models
         private ThrottleBrakeSettings _throttleBrake = new ThrottleBrakeSettings();
         private AvcSettings _avc = new AvcSettings();
         /// <summary>
-        /// Has no default instance and may stay null. It is not initialised by Init.
+        /// A model saved without it gets a new one when loaded.
         /// </summary>
-        private ChannelGroup _ross;
+        private ChannelGroup _ross = new ChannelGroup();
         private ObservableCollection<AuxSettings> _auxFeatures = new ObservableCollection<AuxSettings>();
 
         /// <summary>
-        /// Runs after deserialization to add curve anchor points and fill in a missing flag colour.
-        /// Only Steering and ThrottleBrake are validated. If either property were null after
-        /// loading, this would throw.
+        /// Runs after deserialization to add curve anchor points and fill in a missing flag colour
+        /// and ROSS group. Only Ross, Steering and ThrottleBrake are validated. If Steering or
+        /// ThrottleBrake were null after loading, this would throw.
         /// </summary>
         [OnDeserialized]
         private void ValidateOnDeserialized(StreamingContext context = default(StreamingContext))
         {
+            if (Ross == null) Ross = new ChannelGroup();
+            Ross.Init();
             Steering.Init();
             ThrottleBrake.Init();
             if (FlagColorHex == null) FlagColorHex = ThemeColorHelper.GetDefaultDriveModeModelColorHex();

@@ -182,7 +182,7 @@ namespace PritaRen.Core.Services
         /// <summary>
         /// The switch, the table and each drive mode's settings. The on-the-fly buttons and aux
         /// inputs are the same in every drive mode, so the current one gives them. Aux servos that
-        /// no aux feature drives go back to their defaults.
+        /// no aux feature drives go back to their defaults; then the ROSS servo gets its speeds.
         /// </summary>
         private void PushDriveModes(Model model)
         {
@@ -209,6 +209,7 @@ namespace PritaRen.Core.Services
             _cp.SetIdleUpValue(throttle.IdleUpPosition);
             _cp.SetMoaOtfButton(throttle.AwdOtfButton);
             _cp.SetAvcOtfButtons(avc.SteeringGainOtfButton, avc.ThrottleGainOtfButton, avc.SteeringPriorityOtfButton);
+            _cp.SetRossOtfButton(current.Ross.SpeedOtfButton);
 
             for (var servo = Model.THROTTLE_CHANNEL + 1; servo < Model.CHANNEL_COUNT; servo++)
             {
@@ -219,6 +220,10 @@ namespace PritaRen.Core.Services
                 var servo = aux.AuxChannelNumber + 1;
                 _cp.ConfigureAuxInput(aux.InputOtfButton, aux.TrimmerType, aux.TrimmerMomentaryOption, servo, aux.AuxChannelNumber - 1);
                 _cp.SetServoSpeedOtfButton(servo, aux.SpeedOtfButton);
+            }
+            if (model.RossActive)
+            {
+                foreach (var mode in model.DriveModes) _cp.SetServoSpeed((EDriveMode)mode.Id, model.RossAuxChannel + 1, mode.Ross.ServoSpeed);
             }
         }
 

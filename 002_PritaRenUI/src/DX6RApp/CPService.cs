@@ -1443,6 +1443,25 @@ namespace PritaRen.UI.DX6RApp
                 case Trimmer.InputB:
                     return ECPSIDS.ModelName;
 
+                // The buttons, switch and knob go by the ids their events carry.
+                case Trimmer.EButton:
+                    return ECPSIDS.TRIM_E;
+
+                case Trimmer.HButton:
+                    return ECPSIDS.TRIM_H;
+
+                case Trimmer.ISwitchNorm:
+                    return ECPSIDS.TRIM_I;
+
+                case Trimmer.JKnob:
+                    return ECPSIDS.TRIM_J;
+
+                case Trimmer.LeftButton:
+                    return ECPSIDS.ID_SWITCH_LEFT;
+
+                case Trimmer.RightButton:
+                    return ECPSIDS.ID_SWITCH_RIGHT;
+
                 default:
                     break;
             }

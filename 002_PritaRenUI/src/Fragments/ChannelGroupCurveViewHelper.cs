@@ -62,6 +62,7 @@ namespace PritaRen.UI.Fragments
 
         private void HandleSpinnerItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
+            ViewModel.Values.CurveType = (ECurveType)e.Position;
             SetCurveInputsVisibility(View.View);
         }
 

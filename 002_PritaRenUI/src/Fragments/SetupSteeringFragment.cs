@@ -123,6 +123,7 @@ namespace PritaRen.UI.Fragments
             // The spinner position is the integer value of AwsMode, so the order of
             // steering_aws_modes must match the enum.
             spinner.SetSelection((int) this.ViewModel.Values.AwsMode);
+            spinner.ItemSelected += (s, e) => ViewModel.Values.AwsMode = (EAWSMode)e.Position;
         }
 
         private void WireUpDriveModeChanged()

@@ -98,9 +98,13 @@ namespace PritaRen.UI.Fragments
                 UpdateCalculation();
                 UpdatePoleCountVisibility();
             };
-            // Selecting a pole count only re-runs UpdateCalculation, which resets PoleCount when
-            // magnet is not checked. It does not store the selected item.
-            _poleCountSpinner.ItemSelected += (s, e) => UpdateCalculation();
+            // The selected pole count is stored; UpdateCalculation then resets it when magnet is not
+            // checked.
+            _poleCountSpinner.ItemSelected += (s, e) =>
+            {
+                ViewModel.CurrentModel.PoleCount = (PoleCount)e.Position;
+                UpdateCalculation();
+            };
             // The stored PoleCount enum value is used directly as the spinner position, so the
             // enum order must match the pole_count array.
             SetSpinnerAdapter(_poleCountSpinner, Resource.Array.pole_count, (int)ViewModel.CurrentModel.PoleCount);
