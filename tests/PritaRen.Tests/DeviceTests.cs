@@ -26,10 +26,10 @@ namespace PritaRen.Tests
         {
 
             [DllImport("libc")]
-            private static extern int setenv(string name, string value, int overwrite);
+            internal static extern int setenv(string name, string value, int overwrite);
 
             [DllImport("libc")]
-            private static extern int unsetenv(string name);
+            internal static extern int unsetenv(string name);
 
             public readonly string Inputs = Path.GetTempFileName();
             public readonly ICPService Cp;

@@ -5,7 +5,7 @@ namespace PritaRen.Core.ViewModels
 {
     /// <summary>
     /// View model for the telemetry dashboard page, showing the latest, minimum and maximum speed,
-    /// temperature, flight pack voltage and motor current, each paired with a validity flag.
+    /// temperature, receiver and flight pack voltage and motor current, each paired with a validity flag.
     /// </summary>
     public class DashboardTelemetryViewModel
         : PritaRenViewModel
@@ -251,6 +251,78 @@ namespace PritaRen.Core.ViewModels
                 }
                 _displayedMaxFlightPackVoltage = value;
                 RaisePropertyChanged(() => DisplayedMaxFlightPackVoltage);
+            }
+        }
+
+        private bool _displayedRxVoltageIsValid;
+        public bool DisplayedRxVoltageIsValid
+        {
+            get
+            {
+                return _displayedRxVoltageIsValid;
+            }
+            set
+            {
+                if (Equals(_displayedRxVoltageIsValid, value))
+                {
+                    return;
+                }
+                _displayedRxVoltageIsValid = value;
+                RaisePropertyChanged(() => DisplayedRxVoltageIsValid);
+            }
+        }
+
+        private float _displayedRxVoltage;
+        public float DisplayedRxVoltage
+        {
+            get
+            {
+                return _displayedRxVoltage;
+            }
+            set
+            {
+                if (Equals(_displayedRxVoltage, value))
+                {
+                    return;
+                }
+                _displayedRxVoltage = value;
+                RaisePropertyChanged(() => DisplayedRxVoltage);
+            }
+        }
+
+        private float _displayedMinRxVoltage;
+        public float DisplayedMinRxVoltage
+        {
+            get
+            {
+                return _displayedMinRxVoltage;
+            }
+            set
+            {
+                if (Equals(_displayedMinRxVoltage, value))
+                {
+                    return;
+                }
+                _displayedMinRxVoltage = value;
+                RaisePropertyChanged(() => DisplayedMinRxVoltage);
+            }
+        }
+
+        private float _displayedMaxRxVoltage;
+        public float DisplayedMaxRxVoltage
+        {
+            get
+            {
+                return _displayedMaxRxVoltage;
+            }
+            set
+            {
+                if (Equals(_displayedMaxRxVoltage, value))
+                {
+                    return;
+                }
+                _displayedMaxRxVoltage = value;
+                RaisePropertyChanged(() => DisplayedMaxRxVoltage);
             }
         }
 

@@ -3,6 +3,8 @@ using Android.App;
 using Android.Bluetooth;
 using Android.Net.Wifi;
 using Java.IO;
+using MvvmCross.Platform;
+using PritaRen.Core.Services;
 
 namespace PritaRen.UI.Common
 {
@@ -11,9 +13,24 @@ namespace PritaRen.UI.Common
     /// </summary>
     public class Utils
     {
+        /// <summary>
+        /// The radio's state as the app last set it; the CP starts with it on.
+        /// </summary>
+        private static bool _rfEnabled = true;
+
         public static bool IsRFEnabled()
         {
-            return false;
+            return _rfEnabled;
+        }
+
+        public static void SetRFEnable(bool enabled)
+        {
+            var cp = Mvx.Resolve<ICPService>();
+            if (enabled)
+                cp.EnableRadio();
+            else
+                cp.DisableRadio();
+            _rfEnabled = enabled;
         }
 
         public static bool IsWifiEnabled()

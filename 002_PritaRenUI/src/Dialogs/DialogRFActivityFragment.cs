@@ -36,9 +36,13 @@ namespace PritaRen.UI.Dialogs
         {
             view.FindViewById<Button>(Resource.Id.btn_oK).LongClick += (object sender, View.LongClickEventArgs e) =>
             {
-                // Results are raised with new args, so the switch flags stay false. Callers get
-                // only the result code.
-                DismissAndRaiseEvent(DialogResult.Ok, new DialogRFActivityEventArgs());
+                DismissAndRaiseEvent(DialogResult.Ok, new DialogRFActivityEventArgs
+                {
+                    RfEnabled = RFStateSwitch.Checked,
+                    ScreenEnabled = ScreenStateSwitch.Checked,
+                    WifiEnabled = WiFiStateSwitch.Checked,
+                    BluetoothEnabled = BluetoothStateSwitch.Checked
+                });
             };
 
             view.FindViewById<Button>(Resource.Id.btn_cancel).Click += (object sender, EventArgs e) =>

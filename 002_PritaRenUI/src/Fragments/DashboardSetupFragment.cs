@@ -290,6 +290,11 @@ namespace PritaRen.UI.Fragments
             {
                 switch (args.Result)
                 {
+                    case DialogResult.Ok:
+                        Utils.SetRFEnable(args.RfEnabled);
+                        Utils.SetWiFiEnable(args.WifiEnabled);
+                        Utils.SetBluetoothEnable(args.BluetoothEnabled);
+                        break;
                 }
             };
             dialogFragment.Show(FragmentManager, "RFActivityDialog");

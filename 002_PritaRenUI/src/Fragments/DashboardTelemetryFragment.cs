@@ -474,6 +474,7 @@ namespace PritaRen.UI.Fragments
         {
             //wire up the toggle buttons..speed all visible or battery all visible
             _voltToggle.Click     += (s, e) => { _voltGroup.ToggleVisibility(ViewModel); };
+            _speedToggle.Click    += (s, e) => { ViewModel.CurrentModel.ShowRpmAsSpeed = !ViewModel.ShowRpmAsSpeed; _rpmGroup.ToggleSpeedVisibility(); };
         }
 
         public override void OnDestroyView()
@@ -643,6 +644,11 @@ namespace PritaRen.UI.Fragments
                         dispFlightPackVoltageMax = ViewModel.MonitorStatus.MaxFlightPackVoltage;
                         dispFlightPackVoltageValid = ViewModel.MonitorStatus.FlightPackVoltageIsValid;
 
+                    float dispRxVoltage      = ViewModel.MonitorStatus.RxVoltage;
+                    float dispRxVoltageMin   = ViewModel.MonitorStatus.MinRxVoltage;
+                    float dispRxVoltageMax   = ViewModel.MonitorStatus.MaxRxVoltage;
+                    bool dispRxVoltageValid  = ViewModel.MonitorStatus.RxVoltageIsValid;
+
                     float dispMotorCurrent = 0;
                     float dispMotorCurrentMin = 0;
                     float dispMotorCurrentMax = 0;
@@ -698,6 +704,15 @@ namespace PritaRen.UI.Fragments
                             ViewModel.DisplayedMaxFlightPackVoltage = dispFlightPackVoltageMax;
                         if (ViewModel.DisplayedFlightPackVoltageIsValid != dispFlightPackVoltageValid)
                             ViewModel.DisplayedFlightPackVoltageIsValid = dispFlightPackVoltageValid;
+
+                        if (ViewModel.DisplayedRxVoltage != dispRxVoltage)
+                            ViewModel.DisplayedRxVoltage = dispRxVoltage;
+                        if (ViewModel.DisplayedMinRxVoltage != dispRxVoltageMin)
+                            ViewModel.DisplayedMinRxVoltage = dispRxVoltageMin;
+                        if (ViewModel.DisplayedMaxRxVoltage != dispRxVoltageMax)
+                            ViewModel.DisplayedMaxRxVoltage = dispRxVoltageMax;
+                        if (ViewModel.DisplayedRxVoltageIsValid != dispRxVoltageValid)
+                            ViewModel.DisplayedRxVoltageIsValid = dispRxVoltageValid;
 
                         if (ViewModel.DisplayedMotorCurrent != dispMotorCurrent)
                             ViewModel.DisplayedMotorCurrent = dispMotorCurrent;
@@ -978,8 +993,8 @@ namespace PritaRen.UI.Fragments
                 // pack and receiver gauges alternate on each call, based on whether the flight
                 // pack gauge was visible before. When only one is enabled, it is always shown.
                 var batteryVisible = _fpGroup.IsVisible;
-                _rxGroup.SetVisibility(vm.RxVoltageSettings.ShowOnDashboard && (!batteryVisible || !vm.FlightPackVoltageSettings.ShowOnDashboard));
-                _fpGroup.SetVisibility(vm.FlightPackVoltageSettings.ShowOnDashboard && (batteryVisible || !vm.RxVoltageSettings.ShowOnDashboard));
+                _rxGroup.SetVisibility(vm.RxVoltageSettings.ShowOnDashboard && (batteryVisible || !vm.FlightPackVoltageSettings.ShowOnDashboard));
+                _fpGroup.SetVisibility(vm.FlightPackVoltageSettings.ShowOnDashboard && (!batteryVisible || !vm.RxVoltageSettings.ShowOnDashboard));
 
                 // The shared background stays visible as long as either voltage reading is
                 // enabled.
