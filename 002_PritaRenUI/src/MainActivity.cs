@@ -145,6 +145,9 @@ namespace PritaRen.UI
             // matching OnStop.
             _dmManager.DriveModeUiUpdate -= HandleDriveModeModified;
             _dmManager.DriveModeUiUpdate += HandleDriveModeModified;
+            // Null-conditional for the same reason as in OnStop; the first start is made by
+            // InitializeAlertResources.
+            _tonePlayer?.OnStart();
 
             _cpService.WakeUp();
         }

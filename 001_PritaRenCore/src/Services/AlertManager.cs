@@ -232,7 +232,8 @@ namespace PritaRen.Core.Services
         }
 
         /// <summary>
-        /// Plays the setting's notification; a voice notification says what the alert is about.
+        /// Plays the setting's notification; a voice notification says the alert's speech text, or
+        /// without one what the alert is about.
         /// </summary>
         private int Play(IAlertSettings settings, Func<IAlertSettings, int> speak)
         {
@@ -240,7 +241,7 @@ namespace PritaRen.Core.Services
             {
                 case AlertNotificationType.Vibrate: return _notifier.Vibrate(_REPEATS);
                 case AlertNotificationType.ToneVibrate: return _notifier.PlayToneAndVibrate(settings.Sound, _REPEATS);
-                case AlertNotificationType.Voice: return speak(settings);
+                case AlertNotificationType.Voice: return string.IsNullOrEmpty(settings.AlertSpeech) ? speak(settings) : _notifier.SpeakText(settings.AlertSpeech);
                 default: return _notifier.PlayTone(settings.Sound, _REPEATS);
             }
         }

@@ -15,5 +15,6 @@ namespace PritaRen.Core.Services
         int SpeakTime(TimeSpan timeSpan, TimerType timerType, bool isCompleted);
         int SpeakAlert(VoiceAlertType alertType, TimerAlertType timerType, int repeats);
         int SpeakValue(VoiceAlertType alertType, float value);
+        int SpeakText(string text);
     }
 }

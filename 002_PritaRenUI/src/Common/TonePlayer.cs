@@ -71,6 +71,11 @@ namespace PritaRen.UI.Common
 			return Play("say " + alertType + " " + value, 1);
 		}
 
+		public int SpeakText(string text)
+		{
+			return Play("say \"" + text + "\"", 1);
+		}
+
 		/// <summary>
 		/// Nothing plays while the activity is stopped; 0 is no id.
 		/// </summary>

@@ -104,7 +104,7 @@ namespace PritaRen.UI.Fragments
             SetEditTextFilters(MainView);
             GetValuesAndLabels(MainView);
             // Runs after the spinners and trimmer buttons are set up, so the screen starts with
-            // every speech-text and trimmer row hidden.
+            // the speech-text and trimmer rows of the voice alerts shown.
             UpdateSpeechTextVisibility();
 
             // In English units the telemetry-speed heading is replaced with the mph string. Other
@@ -232,27 +232,30 @@ namespace PritaRen.UI.Fragments
         /// </summary>
         protected void UpdateSpeechTextVisibility()
         {
-            // Every speech-text and trimmer row is forced to Gone no matter what the spinners or
-            // trimmer buttons select. So the visibility does not depend on the chosen notification
-            // type.
-            _idleUpSpeechLayout.Visibility = ViewStates.Gone;
-            _telemRpmSpeechLayout.Visibility = ViewStates.Gone;
-            _telemTempSpeechLayout.Visibility = ViewStates.Gone;
-            _telemRxBattSpeechLayout.Visibility = ViewStates.Gone;
-            _telemMainBattSpeechLayout.Visibility = ViewStates.Gone;
-            _txBattSpeechLayout.Visibility = ViewStates.Gone;
-            _timer1SpeechLayout.Visibility = ViewStates.Gone;
-            _timer2SpeechLayout.Visibility = ViewStates.Gone;
-            _timer3SpeechLayout.Visibility = ViewStates.Gone;
-            _telemEscCurrSpeechLayout.Visibility = ViewStates.Gone;
-            _telemEscCurrTrimmerLayout.Visibility = ViewStates.Gone;
-            _telemRpmTrimmerLayout.Visibility = ViewStates.Gone;
-            _telemTempTrimmerLayout.Visibility = ViewStates.Gone;
-            _telemRxBattTrimmerLayout.Visibility = ViewStates.Gone;
-            _telemMainBattTrimmerLayout.Visibility = ViewStates.Gone;
-            _timer1TrimmerLayout.Visibility = ViewStates.Gone;
-            _timer2TrimmerLayout.Visibility = ViewStates.Gone;
-            _timer3TrimmerLayout.Visibility = ViewStates.Gone;
+            // A row's speech text and announce button show only while its alert speaks (Voice).
+            _idleUpSpeechLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.IdleUp.Notification);
+            _telemRpmSpeechLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.Rpm.Notification);
+            _telemTempSpeechLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.Temperature.Notification);
+            _telemRxBattSpeechLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.RxVoltage.Notification);
+            _telemMainBattSpeechLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.FlightPackVoltage.Notification);
+            _txBattSpeechLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.TxVoltage.Notification);
+            _timer1SpeechLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.Timer1.Notification);
+            _timer2SpeechLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.Timer2.Notification);
+            _timer3SpeechLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.Timer3.Notification);
+            _telemEscCurrSpeechLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.EscCurrent.Notification);
+            _telemEscCurrTrimmerLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.EscCurrent.Notification);
+            _telemRpmTrimmerLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.Rpm.Notification);
+            _telemTempTrimmerLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.Temperature.Notification);
+            _telemRxBattTrimmerLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.RxVoltage.Notification);
+            _telemMainBattTrimmerLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.FlightPackVoltage.Notification);
+            _timer1TrimmerLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.Timer1.Notification);
+            _timer2TrimmerLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.Timer2.Notification);
+            _timer3TrimmerLayout.Visibility = VoiceOnly(ViewModel.AlertSettings.Timer3.Notification);
+        }
+
+        private static ViewStates VoiceOnly(AlertNotificationType notification)
+        {
+            return notification == AlertNotificationType.Voice ? ViewStates.Visible : ViewStates.Gone;
         }
 
         private void SetTrimmerButtons(View view)
@@ -274,16 +277,16 @@ namespace PritaRen.UI.Fragments
             // The initial selection is the Notification enum value cast to int. The order of
             // entries in alert_settings_notifications must therefore match the enum's numeric
             // values, or the wrong option is shown.
-            SetSpinnerAdapter(_idleUpSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.IdleUp.Notification, (s, e) => {  UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_telemRpmSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Rpm.Notification, (s, e) => { UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_telemTempSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Temperature.Notification, (s, e) => { UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_telemRxBattSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.RxVoltage.Notification, (s, e) => { UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_telemMainBattSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.FlightPackVoltage.Notification, (s, e) => { UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_txBattSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.TxVoltage.Notification, (s, e) => { UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_timer1Spinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Timer1.Notification, (s, e) => { UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_timer2Spinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Timer2.Notification, (s, e) => { UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_timer3Spinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Timer3.Notification, (s, e) => { UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_telemEscCurrSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.EscCurrent.Notification, (s, e) => { UpdateSpeechTextVisibility(); });
+            SetSpinnerAdapter(_idleUpSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.IdleUp.Notification, (s, e) => { ViewModel.AlertSettings.IdleUp.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
+            SetSpinnerAdapter(_telemRpmSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Rpm.Notification, (s, e) => { ViewModel.AlertSettings.Rpm.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
+            SetSpinnerAdapter(_telemTempSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Temperature.Notification, (s, e) => { ViewModel.AlertSettings.Temperature.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
+            SetSpinnerAdapter(_telemRxBattSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.RxVoltage.Notification, (s, e) => { ViewModel.AlertSettings.RxVoltage.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
+            SetSpinnerAdapter(_telemMainBattSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.FlightPackVoltage.Notification, (s, e) => { ViewModel.AlertSettings.FlightPackVoltage.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
+            SetSpinnerAdapter(_txBattSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.TxVoltage.Notification, (s, e) => { ViewModel.AlertSettings.TxVoltage.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
+            SetSpinnerAdapter(_timer1Spinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Timer1.Notification, (s, e) => { ViewModel.AlertSettings.Timer1.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
+            SetSpinnerAdapter(_timer2Spinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Timer2.Notification, (s, e) => { ViewModel.AlertSettings.Timer2.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
+            SetSpinnerAdapter(_timer3Spinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Timer3.Notification, (s, e) => { ViewModel.AlertSettings.Timer3.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
+            SetSpinnerAdapter(_telemEscCurrSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.EscCurrent.Notification, (s, e) => { ViewModel.AlertSettings.EscCurrent.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
         }
 
         /// <summary>

@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Linq;
+using Android.App;
+using MvvmCross.Platform;
+using PritaRen.Core.Models;
+using PritaRen.UI;
+using PritaRen.UI.Common;
+using Xunit;
+using static PritaRen.Tests.UiTests;
+
+namespace PritaRen.Tests
+{
+    /// <summary>
+    /// The Alerts screen (J43) and the alerts it sets (J58, J50) on the app as UiTests starts it; each
+    /// test starts on that screen. The temperature comes as the CP's background monitor hands it on,
+    /// and what the tone player plays is read from its output.
+    /// </summary>
+    public class AlertTests : IClassFixture<RunningApp>, IDisposable
+    {
+        private readonly StringWriter _played = new StringWriter();
+        private readonly TextWriter _console = Console.Out;
+
+        public AlertTests(RunningApp app)
+        {
+            Console.SetOut(TextWriter.Synchronized(_played));
+            Feed(20);
+            Input("choose dashViewPager 3");
+            Input("tap \"Alerts\"");
+        }
+
+        public void Dispose()
+        {
+            for (var i = 0; i < 3 && ShownInFrame() != null; i++) Input("back");
+            Temperature.Enabled = false;
+            Temperature.Notification = AlertNotificationType.Tone;
+            Temperature.AlertSpeech = "";
+            Console.SetOut(_console);
+        }
+
+        private static ThresholdAlertSettings Temperature => Mvx.Resolve<SystemSettings>().CurrentModel.AlertSettings.Temperature;
+
+        private static void Feed(short temperature) => Mvx.Resolve<MonitorStatus>().HandleTelemetryRpmEvent(new TelemetryRpmData(740, 6000, temperature), 0);
+
+        private int Played(string what) => _played.ToString().Split('\n').Count(l => l.StartsWith("TonePlayer: " + what));
+
+        [Fact]
+        public void J43TheSwitchTurnsAnAlertOnAndOff()
+        {
+            Input("check switch_alert_telemtemp");
+            Assert.True(Temperature.Enabled);
+            Feed(120);
+            Until(() => Played("tone") == 1);
+
+            Input("check switch_alert_telemtemp");
+            Assert.False(Temperature.Enabled);
+            Feed(20);
+            Feed(120);
+            Assert.Equal(1, Played("tone"));
+        }
+
+        [Fact]
+        public void J43TheChosenNotificationIsTheAlertsAndPlays()
+        {
+            Input("check switch_alert_telemtemp");
+            Input("choose spinner_telemtemp 1");
+            Assert.Equal(AlertNotificationType.Vibrate, Temperature.Notification);
+            Feed(120);
+            Until(() => Played("vibrate") == 1);
+            Assert.Equal(0, Played("tone"));
+        }
+
+        [Fact]
+        public void J50AVoiceAlertShowsItsSpeechTextTypedOnTheMacroKeyboardAndSaysIt()
+        {
+            Assert.Contains("LinearLayout #layout_telemtemp_speechtext (gone)", AndroidHost.Screen());
+            Input("check switch_alert_telemtemp");
+            Input("choose spinner_telemtemp 3");
+            Assert.DoesNotContain("#layout_telemtemp_speechtext (gone)", AndroidHost.Screen());
+
+            Input("tap edit_telemtemp_speechtext");
+            Until(() => AndroidHost.Screen().StartsWith("== CustomKeyboardActivity"));
+            Input("type edtText Hot motor");
+            Until(() => AndroidHost.Screen().StartsWith("== MainActivity"));
+            Assert.Equal("Hot motor", Temperature.AlertSpeech);
+            Feed(120);
+            Until(() => Played("say \"Hot motor\"") == 1);
+        }
+
+        [Fact]
+        public void J55TheBatteryIndicatorsTextsHoldTheReading()
+        {
+            // As BatteryIndicator.DrawTextValue formats its percent (int) and voltage (decimal).
+            var resources = Application.Context.Resources;
+            Assert.Equal("87%", string.Format(resources.GetString(Resource.String.init_battery_glyph_percent), 87));
+            Assert.Equal("4.2V", string.Format(resources.GetString(Resource.String.init_battery_glyph_voltage), 4.2m));
+        }
+    }
+}
