@@ -354,6 +354,9 @@ namespace Android.App
 
         public Fragment FindFragmentByTag(string tag) => _added.LastOrDefault(f => f.Tag == tag);
 
+        /// <summary>Raised after an entry is added to or popped from the back stack.</summary>
+        public event EventHandler BackStackChanged;
+
         internal IEnumerable<Fragment> Added => _added;
 
         /// <summary>Pops the last back stack entry when the UI thread next runs.</summary>
@@ -369,6 +372,7 @@ namespace Android.App
                 if (op == FragmentTransaction.Op.Add) Remove(fragment, false);
                 else Add(fragment, container);
             }
+            BackStackChanged?.Invoke(this, EventArgs.Empty);
             return true;
         }
 
@@ -395,7 +399,9 @@ namespace Android.App
                 Add(fragment, container);
                 transaction.Done.Add((FragmentTransaction.Op.Add, fragment, container));
             }
-            if (transaction.OnBackStack) _backStack.Add(transaction);
+            if (!transaction.OnBackStack) return;
+            _backStack.Add(transaction);
+            BackStackChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private void Add(Fragment fragment, int container)

@@ -49,6 +49,8 @@ namespace Java.Lang
 
         public int Length() => _text.Length;
         public byte[] GetBytes() => Encoding.UTF8.GetBytes(_text);
+        /// <summary>Java's equals: the same text.</summary>
+        public bool Equals(Object obj) => obj != null && _text == obj.ToString();
         public override string ToString() => _text;
     }
 

@@ -141,7 +141,7 @@ namespace PritaRen.Tests
         public void J4AfterTheBootTheReceiverStartsTheAppOnce()
         {
             Saved("{\"OobeCompleted\":true}");
-            var run = RunStart(new Dictionary<string, string> { [AndroidHost.BootSetting] = "1" }, ("== MainActivity", "boot"), ("Already Started", "quit"));
+            var run = RunStart(_data, new Dictionary<string, string> { [AndroidHost.BootSetting] = "1" }, ("== MainActivity", "boot"), ("Already Started", "quit"));
 
             Assert.Equal(0, run.Code);
             Assert.Contains("toast: Starting PritaRen", run.Output);
@@ -151,7 +151,7 @@ namespace PritaRen.Tests
         [Fact]
         public void J5AFailedModelPushIsReportedAfterItsDialogAndEndsTheApp()
         {
-            var run = RunStart(new Dictionary<string, string> { ["SG3_REFUSE_MODEL"] = "1" }, ("The model could not be sent to the radio.", "tap btn_dialog_single"));
+            var run = RunStart(_data, new Dictionary<string, string> { ["SG3_REFUSE_MODEL"] = "1" }, ("The model could not be sent to the radio.", "tap btn_dialog_single"));
 
             Assert.Equal(10, run.Code);
             Assert.Contains("AppCenter error: PritaRen.Core.Services.SettingsToCPObserverException: Splash Screen: Model Push Failed.", run.Output);
@@ -190,13 +190,13 @@ namespace PritaRen.Tests
         /// Runs the start project in a process of its own with this data folder and these
         /// settings; each step waits for its text in the output, then types its input line.
         /// </summary>
-        private (int Code, string Output) RunStart(Dictionary<string, string> settings, params (string Await, string Input)[] steps)
+        internal static (int Code, string Output) RunStart(string data, Dictionary<string, string> settings, params (string Await, string Input)[] steps)
         {
             var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", Path.Combine(AppContext.BaseDirectory, "Start.dll"))
             {
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
             };
-            info.Environment[AndroidHost.DataDirSetting] = _data;
+            info.Environment[AndroidHost.DataDirSetting] = data;
             foreach (var setting in settings) info.Environment[setting.Key] = setting.Value;
             var output = new StringBuilder();
             using (var process = Process.Start(info))

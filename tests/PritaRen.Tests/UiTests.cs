@@ -138,7 +138,7 @@ namespace PritaRen.Tests
         /// <summary>
         /// The view of the screen shown in MainActivity's frame over the dashboard, or null.
         /// </summary>
-        private static View ShownInFrame() => OnUi(() =>
+        internal static View ShownInFrame() => OnUi(() =>
         {
             var frame = Main.FindViewById<FrameLayout>(Resource.Id.content_frame);
             var top = frame.GetChildAt(frame.ChildCount - 1);

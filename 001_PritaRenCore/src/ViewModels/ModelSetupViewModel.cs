@@ -154,6 +154,11 @@ namespace PritaRen.Core.ViewModels
             {
                 return;
             }
+            if (page == SUMMARY_PAGE)
+            {
+                // The summary lists the outputs of the receiver chosen.
+                Model.ReceiverNumChannels = ReceiverChannels;
+            }
             CurrentPage = page;
             CurrentPageChanged?.Invoke(this, new SetupPageChangedEventArgs { MovingForward = forward });
         }

@@ -189,18 +189,18 @@ namespace PritaRen.UI.Common
             return WriteTextFile(fileName, jsonBackup, MODEL_EXPORT_DIR);
         }
 
-        internal Uri WriteSystemBackupTextFile(string fileName, string jsonBackup)
+        internal Uri WriteSystemBackupTextFile(string fileName, string jsonBackup, Uri tree)
         {
-            return WriteTextFile(fileName, jsonBackup, SYSTEM_BACKUP_DIR);
+            return WriteTextFile(fileName, jsonBackup, SYSTEM_BACKUP_DIR, tree);
         }
 
         /// <summary>
-        /// Only the first persisted tree is used, even when several were granted. Returns null when
-        /// there is none, so callers must handle a null Uri.
+        /// Writes into the given tree, or else the first persisted one, even when several were
+        /// granted. Returns null when there is none, so callers must handle a null Uri.
         /// </summary>
-        private Android.Net.Uri WriteTextFile(string fileName, string jsonBackup, string backupDir)
+        private Android.Net.Uri WriteTextFile(string fileName, string jsonBackup, string backupDir, Uri tree = null)
         {
-            var sdCardUri = GetPersistedUris().FirstOrDefault();
+            var sdCardUri = tree ?? GetPersistedUris().FirstOrDefault();
             if (sdCardUri == null)
                 return null;
 

@@ -38,8 +38,16 @@ namespace PritaRen.UI.Fragments
 
 			WireViewModelEvents();
 			ShowModels(MainView);
+			// The properties page opens over the list; back on the list, it shows the models as
+			// they are now.
+			FragmentManager.BackStackChanged += HandleBackStackChanged;
 
 			return MainView;
+		}
+
+		void HandleBackStackChanged(object sender, EventArgs e)
+		{
+			ShowModels(MainView);
 		}
 
 		void WireViewModelEvents()
@@ -57,6 +65,7 @@ namespace PritaRen.UI.Fragments
 		{
 			base.OnDestroyView();
 			ClearViewModelEvents();
+			FragmentManager.BackStackChanged -= HandleBackStackChanged;
 		}
 
 		void ClearViewModelEvents()
@@ -72,7 +81,10 @@ namespace PritaRen.UI.Fragments
 			// while this one is being handled.
 			ClearViewModelEvents();
 			if (!ViewModel.CreateNewModel())
+			{
+				WireViewModelEvents();
 				ShowConfirmDialog(Resource.String.Management_NoDriveModes, Resource.String.Shared_Ok, false, () => { });
+			}
 		}
 
 		void ShowConfirmDialog(int stringId, int buttonId, bool confirmRequired, System.Action onConfirm)
@@ -97,6 +109,12 @@ namespace PritaRen.UI.Fragments
 
 		void HandleImportFromSDClicked(object sender, EventArgs e)
 		{
+			if (!_storage.HasSdPermissions())
+			{
+				_storage.LaunchSdPermissionsDialog(FragmentManager, StartActivityForResult, () => HandleImportFromSDClicked(sender, e));
+				return;
+			}
+
 			var list = _storage.ListAllModelBackups();
 			var dialog = new DialogFileImportFragment(
 				Resource.String.Management_CreateNewFromSDFile,

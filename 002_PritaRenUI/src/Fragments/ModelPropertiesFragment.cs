@@ -117,6 +117,14 @@ namespace PritaRen.UI.Fragments
 
         private void HandleExport()
         {
+            // Without a granted card folder the user is asked for one first; the export goes on
+            // once it is picked.
+            if (!_storage.HasSdPermissions())
+            {
+                _storage.LaunchSdPermissionsDialog(FragmentManager, StartActivityForResult, HandleExport);
+                return;
+            }
+
             // Name with non-alphanumerics stripped plus a local timestamp, e.g. "My Car!" gives
             // "MyCar20240101_013000" plus the suffix. hh is a 12-hour clock, so morning and
             // evening times can give the same name.

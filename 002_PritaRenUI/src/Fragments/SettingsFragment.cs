@@ -181,6 +181,12 @@ namespace PritaRen.UI.Fragments
 
         private void HandleRestoreClicked(object sender, EventArgs e)
         {
+            if (!_storage.HasSdPermissions())
+            {
+                _storage.LaunchSdPermissionsDialog(FragmentManager, StartActivityForResult, () => HandleRestoreClicked(sender, e));
+                return;
+            }
+
             var systemFiles = _storage.ListAllSystemBackups();
             var dlg = new DialogFileImportFragment(Resource.String.restore_settings, Resource.String.select_file, Resource.String.CANCEL,false,systemFiles);
             dlg.Dismissed += RestoreSelectedFile;
@@ -240,7 +246,9 @@ namespace PritaRen.UI.Fragments
             string now = DateTime.Now.ToString("yyyy-MM-dd-hh-mm-ss") + Storage.SYSTEM_BACKUP_SUFFIX;
             string json = ViewModel.GetBackupAsJson();
 
-            _storage.WriteSystemBackupTextFile(now,json);
+            // The picked folder's grant is kept, so the restore lists the backup afterwards.
+            _storage.SavePermissions(data);
+            _storage.WriteSystemBackupTextFile(now,json,data);
             InformUserDialog(Resource.String.BACKUP_GLOBAL_OK);
         }
 
