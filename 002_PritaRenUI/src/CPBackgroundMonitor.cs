@@ -293,7 +293,7 @@ namespace PritaRen.UI
                     TrimEvent evt2;
                     while (_trimEventQ.TryPeek(out evt2) && evt2.SwitchID == evt.SwitchID)
                         _trimEventQ.TryDequeue(out evt);
-                    var trimmer = GetNormTrimmerFromDevID(evt.SwitchID);
+                    var trimmer = GetNormTrimmerFromDevID(evt.SwitchID, evt.Direction);
                     _monitor.HandleTrimEvent(trimmer, evt.UpdatedValue);
                 }
             }
@@ -313,12 +313,19 @@ namespace PritaRen.UI
         }
 
         /// <summary>
-        /// Unmapped switch IDs give Trimmer.Error rather than throwing.
+        /// Unmapped switch IDs give Trimmer.Error rather than throwing. The roller is told by the
+        /// direction of its trim.
         /// </summary>
-        private Trimmer GetNormTrimmerFromDevID(ECPSIDS switchID)
+        private Trimmer GetNormTrimmerFromDevID(ECPSIDS switchID, sbyte direction = 0)
         {
             switch (switchID)
             {
+                case ECPSIDS.ID_WHEEL_STICK:
+                    return Trimmer.Steering;
+                case ECPSIDS.ID_THROTTLE_STICK:
+                    return Trimmer.Throttle;
+                case ECPSIDS.ID_TRIM_ROLLER:
+                    return direction > 0 ? Trimmer.ScrollWheelScrollUp : Trimmer.ScrollWheelScrollDown;
                 case ECPSIDS.TRIM_A:
                     return Trimmer.Aux1;
                 case ECPSIDS.TRIM_B:

@@ -87,8 +87,8 @@ namespace Android.App
             if (!FragmentManager.PopBackStackImmediate()) Finish();
         }
 
-        /// <summary>Touches go to the view the host touches.</summary>
-        public virtual bool DispatchTouchEvent(MotionEvent ev) => ev.Target.DispatchTouchEvent(ev);
+        /// <summary>Touches go to the view the host touches (or the parent that takes them).</summary>
+        public virtual bool DispatchTouchEvent(MotionEvent ev) => ev.Deliver();
 
         public virtual void SetTheme(int resid) => _theme.StyleId = resid;
 

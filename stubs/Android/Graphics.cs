@@ -1,5 +1,5 @@
-// Stand-in for Android.Graphics (+ .Drawables): colours compute, canvases and paints draw nothing, bitmaps
-// and drawables keep the sizes their image files give.
+// Stand-in for Android.Graphics (+ .Drawables): colours compute, canvases and paints draw nothing (the host's
+// canvas keeps the texts and clip levels drawn on it), bitmaps and drawables keep the sizes their image files give.
 using System;
 using System.IO;
 using System.Linq;
@@ -112,16 +112,18 @@ namespace Android.Graphics
         public float Y { get; set; }
     }
 
-    /// <summary>Draws nothing: the host shows its screen as text.</summary>
+    /// <summary>Draws nothing: the host shows its screen as text, with the texts (and clip levels) a view draws.</summary>
     public class Canvas : Java.Lang.Object
     {
+        internal System.Collections.Generic.List<string> Drawn;
+
         public void DrawArc(RectF oval, float startAngle, float sweepAngle, bool useCenter, Paint paint) { }
         public void DrawCircle(float cx, float cy, float radius, Paint paint) { }
         public void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint) { }
         public void DrawOval(RectF oval, Paint paint) { }
         public void DrawPath(Path path, Paint paint) { }
         public void DrawRect(float left, float top, float right, float bottom, Paint paint) { }
-        public void DrawText(string text, float x, float y, Paint paint) { }
+        public void DrawText(string text, float x, float y, Paint paint) => Drawn?.Add("\"" + text + "\"");
         public int Save() => 1;
         public void Restore() { }
         public void Rotate(float degrees, float px, float py) { }
@@ -194,7 +196,7 @@ namespace Android.Graphics.Drawables
         public int IntrinsicWidth { get; internal set; } = -1;
         public int IntrinsicHeight { get; internal set; } = -1;
 
-        public void Draw(Canvas canvas) { }
+        public virtual void Draw(Canvas canvas) { }
         public void SetBounds(int left, int top, int right, int bottom) { }
         public void SetAlpha(int alpha) { }
         public void SetTint(int tintColor) { }
@@ -222,9 +224,18 @@ namespace Android.Graphics.Drawables
     {
     }
 
+    /// <summary>Shows its drawable up to its level (0-10000); drawn, it tells the canvas its level.</summary>
     public class ClipDrawable : Drawable
     {
-        public bool SetLevel(int level) => true;
+        private int _level;
+
+        public bool SetLevel(int level)
+        {
+            _level = level;
+            return true;
+        }
+
+        public override void Draw(Canvas canvas) => canvas.Drawn?.Add("level=" + _level);
     }
 
     public class ColorDrawable : Drawable

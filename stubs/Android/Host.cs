@@ -193,7 +193,8 @@ namespace Android.App
         }
 
         /// <summary>The front window as text: the top activity, then its showing dialogs; a line per view,
-        /// indented by depth: type, #id, "text", @image, [x] for checked, values, (gone)/(invisible)/(disabled).</summary>
+        /// indented by depth: type, #id or "text" (or Type#n for neither), @image, [x] for checked, values, what the
+        /// app's own views draw, (gone)/(invisible)/(disabled).</summary>
         public static string Screen() => OnUiThread(() =>
         {
             var text = new StringBuilder();
@@ -203,12 +204,12 @@ namespace Android.App
             {
                 text.Append("== ").Append(top.GetType().Name).Append('\n');
                 Layout(top.Window, top);
-                Dump(top.Window.Content, 1, text);
+                Dump(top.Window.Content, 1, text, Names(top.Window));
                 foreach (var dialog in top.Dialogs.Where(d => d.IsShowing))
                 {
                     text.Append("== dialog ").Append(dialog.GetType().Name).Append('\n');
                     Layout(dialog.Window, top);
-                    Dump(dialog.Window.Content, 1, text);
+                    Dump(dialog.Window.Content, 1, text, Names(dialog.Window));
                 }
             }
             if (_picker != null) text.Append("== picker ").Append(_picker.Value.Intent.Action).Append(' ').Append(_picker.Value.Intent.Type).Append('\n');
@@ -220,16 +221,17 @@ namespace Android.App
             return text.ToString();
         });
 
-        private static void Dump(ViewGroup group, int depth, StringBuilder text)
+        private static void Dump(ViewGroup group, int depth, StringBuilder text, Dictionary<View, string> names)
         {
-            for (var i = 0; i < group.ChildCount; i++) Dump(group.GetChildAt(i), depth, text);
+            for (var i = 0; i < group.ChildCount; i++) Dump(group.GetChildAt(i), depth, text, names);
         }
 
-        private static void Dump(View view, int depth, StringBuilder text)
+        private static void Dump(View view, int depth, StringBuilder text, Dictionary<View, string> names)
         {
             text.Append(' ', depth * 2).Append(view.GetType().Name);
             var name = view.Id == 0 ? null : Resources.Table.Name(view.Id);
             if (name != null) text.Append(" #").Append(name);
+            else if (!(view is TextView { Text.Length: > 0 }) && names.TryGetValue(view, out var shownName)) text.Append(' ').Append(shownName);
             if (view is TextView tv && tv.Text.Length > 0) text.Append(" \"").Append(tv.Text.Replace("\n", "\\n")).Append('"');
             else if (view is TextView hinted && hinted.Hint != null) text.Append(" hint=\"").Append(hinted.Hint).Append('"');
             if (view is ImageView image && image.Drawable?.Name != null) text.Append(" @").Append(image.Drawable.Name);
@@ -237,10 +239,19 @@ namespace Android.App
             if (view is ProgressBar pb) text.Append(' ').Append(pb.Progress).Append('/').Append(pb.Max);
             if (view is Spinner sp) text.Append(" selected=").Append(sp.SelectedItemPosition).Append(" \"").Append(sp.SelectedText).Append('"');
             if (view is ViewPager pager) text.Append(" page=").Append(pager.CurrentItem);
-            foreach (var property in new[] { "CurrentValue", "SelectedIndex" })
+            if (view is ScrollView scroll) text.Append(" scroll=").Append(scroll.ScrollY);
+            foreach (var property in new[] { "CurrentValue", "CurrentPercent", "SelectedIndex" })
             {
                 var info = view.GetType().GetProperties().FirstOrDefault(p => p.Name == property);
                 if (info != null && info.DeclaringType.Assembly != typeof(View).Assembly) text.Append(' ').Append(property).Append('=').Append(info.GetValue(view));
+            }
+            // A view of the app that draws itself shows what it draws: texts, and the level of a clip drawable.
+            var draws = view.GetType().GetMethod("OnDraw", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(Android.Graphics.Canvas) }, null);
+            if (view.Visibility == ViewStates.Visible && draws.DeclaringType.Assembly != typeof(View).Assembly)
+            {
+                var canvas = new Android.Graphics.Canvas { Drawn = new List<string>() };
+                view.PerformDraw(canvas);
+                if (canvas.Drawn.Count > 0) text.Append(" drawn ").Append(string.Join(" ", canvas.Drawn));
             }
             if (view.Visibility != ViewStates.Visible) text.Append(" (").Append(view.Visibility.ToString().ToLowerInvariant()).Append(')');
             if (!view.Enabled) text.Append(" (disabled)");
@@ -248,10 +259,15 @@ namespace Android.App
             if (view.Visibility != ViewStates.Visible) return;
             if (view is ViewPager shown)
             {
-                if (shown.CurrentPage != null) Dump(shown.CurrentPage, depth + 1, text);
+                if (shown.CurrentPage != null) Dump(shown.CurrentPage, depth + 1, text, names);
             }
-            else if (view is ViewGroup group) Dump(group, depth + 1, text);
+            else if (view is ViewGroup group) Dump(group, depth + 1, text, names);
         }
+
+        /// <summary>Each shown view's name by its type and place among the shown views of that type (Slider#2),
+        /// which the screen shows for a view with neither id nor text.</summary>
+        private static Dictionary<View, string> Names(Window window) => Shown(window.Content).Skip(1).GroupBy(v => v.GetType().Name)
+            .SelectMany(type => type.Select((v, i) => (View: v, Name: type.Key + "#" + (i + 1)))).ToDictionary(v => v.View, v => v.Name);
 
         /// <summary>Gives the views sizes: fixed sizes as written, others their parent's (wrap_content height 48).</summary>
         private static void Layout(Window window, Activity activity)
@@ -278,8 +294,8 @@ namespace Android.App
         {
             var words = (line ?? "").Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) return null;
-            // A view without an id is named by its text in quotes, as the screen shows it: tap "Start".
-            var quoted = System.Text.RegularExpressions.Regex.Match(line.Trim(), "^(\\S+) (\"[^\"]*)\" ?(.*)$");
+            // A view without an id is named by its text in quotes, as the screen shows it: tap "Start" (or "Start"#2).
+            var quoted = System.Text.RegularExpressions.Regex.Match(line.Trim(), "^(\\S+) (\"[^\"]*\"(?:#\\d+)?) ?(.*)$");
             if (quoted.Success) words = new[] { quoted.Groups[1].Value, quoted.Groups[2].Value, quoted.Groups[3].Value }.Where(x => x != "").ToArray();
             if (words[0] == "quit")
             {
@@ -314,8 +330,8 @@ namespace Android.App
                     return _picker == null ? "error: no picker is open" : AnswerPicker(string.Join(" ", w.Skip(1)));
             }
             if (w.Length < 2) return "error: " + w[0] + " needs a view id";
-            var view = Find(top, w[1]);
-            if (view == null) return "error: no view " + w[1] + " on the screen";
+            var view = Find(top, w[1], true);
+            if (view == null) return "error: " + (Find(top, w[1], false) == null ? "no view " + w[1] + " on the screen" : w[1] + " is not shown");
             var arg = w.Length > 2 ? w[2] : null;
             switch (w[0])
             {
@@ -350,11 +366,14 @@ namespace Android.App
         private static void Touch(Activity top, View view, float x, float y)
         {
             var inDialog = top.Dialogs.Any(d => d.IsShowing && d.Window.DecorView == view.RootView);
+            // The rest of a touch goes to the view that took its down; none took it: it ends.
             foreach (var action in new[] { MotionEventActions.Down, MotionEventActions.Up })
             {
+                if (view == null) return;
                 var e = new MotionEvent(action, x, y, view);
-                if (inDialog) view.DispatchTouchEvent(e);
+                if (inDialog) e.Deliver();
                 else top.DispatchTouchEvent(e);
+                view = e.Target;
             }
         }
 
@@ -374,6 +393,7 @@ namespace Android.App
                 case RadioGroup group:
                     var buttons = Enumerable.Range(0, group.ChildCount).Select(group.GetChildAt).OfType<RadioButton>().ToList();
                     if (index < 0 || index >= buttons.Count) return "error: no item " + index;
+                    if (buttons[index].Visibility != ViewStates.Visible) return "error: item " + index + " is not shown";
                     Touch(top, buttons[index], 0, 0);
                     return null;
             }
@@ -393,22 +413,28 @@ namespace Android.App
             return null;
         }
 
-        /// <summary>The view of that id name in the front window, a shown one first.</summary>
-        private static View Find(Activity top, string name)
+        /// <summary>The view of that name in the front window: an id, a type or a "text", with #n the n-th of them
+        /// (else the first), among the views shown (or, not shown, among all).</summary>
+        private static View Find(Activity top, string name, bool shown)
         {
             if (top == null) return null;
-            var id = Resources.Table.Id("id", name);
-            var dialog = top.Dialogs.LastOrDefault(d => d.IsShowing);
-            var root = (dialog?.Window ?? top.Window).DecorView;
-            var found = All(root).Where(v => name.StartsWith("\"") ? (v as TextView)?.Text == name.Substring(1) : v.Id == id && id != 0).ToList();
-            return found.FirstOrDefault(Shown) ?? found.FirstOrDefault();
+            var parts = System.Text.RegularExpressions.Regex.Match(name, "^(\"[^\"]*\"|[^#]*)(?:#(\\d+))?$");
+            var key = parts.Groups[1].Value;
+            var id = Resources.Table.Id("id", key);
+            var content = (top.Dialogs.LastOrDefault(d => d.IsShowing)?.Window ?? top.Window).Content;
+            return (shown ? Shown(content) : All(content)).Skip(1).Where(v => key.StartsWith("\"") ? (v as TextView)?.Text == key.Trim('"')
+                : v.Id == id && id != 0 || v.GetType().Name == key).Skip(parts.Groups[2].Success ? int.Parse(parts.Groups[2].Value) - 1 : 0).FirstOrDefault();
         }
 
-        private static bool Shown(View view)
+        /// <summary>The views a finger can reach, in the order of the tree: visible under visible parents, of a pager its page shown.</summary>
+        private static IEnumerable<View> Shown(View view)
         {
-            for (var v = view; v != null; v = v.Parent as View)
-                if (v.Visibility != ViewStates.Visible || (v.Parent is ViewPager pager && pager.CurrentPage != v)) return false;
-            return true;
+            if (view.Visibility != ViewStates.Visible) yield break;
+            yield return view;
+            var group = view as ViewGroup;
+            var children = view is ViewPager pager ? new[] { pager.CurrentPage } : Enumerable.Range(0, group?.ChildCount ?? 0).Select(i => group.GetChildAt(i));
+            foreach (var child in children.Where(c => c != null))
+                foreach (var below in Shown(child)) yield return below;
         }
 
         private static IEnumerable<View> All(View view)

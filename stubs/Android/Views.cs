@@ -109,7 +109,8 @@ namespace Android.Views
         public event EventHandler<LongClickEventArgs> LongClick;
         public event EventHandler<FocusChangeEventArgs> FocusChange;
 
-        internal bool HasClick => Click != null;
+        /// <summary>Clickable: it has a click or long-click listener, or is a button (clickable by default, as on Android).</summary>
+        internal bool HasClick => Click != null || LongClick != null || this is Android.Widget.Button || this is Android.Widget.ImageButton;
 
         public virtual View FindViewById(int id) => Id == id && id != 0 ? this : null;
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
@@ -147,6 +148,7 @@ namespace Android.Views
         protected virtual void OnFocusChanged(bool gainFocus, [GeneratedEnum] FocusSearchDirection direction, Rect previouslyFocusedRect) { }
 
         internal void FinishInflate() => OnFinishInflate();
+        internal void PerformDraw(Canvas canvas) => OnDraw(canvas);
 
         internal void SetSize(int width, int height)
         {
@@ -163,8 +165,14 @@ namespace Android.Views
             Attached = attached;
         }
 
-        /// <summary>Nothing is drawn, so a scroll moves nothing anyone sees.</summary>
-        public void ScrollBy(int x, int y) { }
+        /// <summary>How far the content is scrolled (the screen shows a scroll view's).</summary>
+        internal int ScrollX, ScrollY;
+
+        public void ScrollBy(int x, int y)
+        {
+            ScrollX += x;
+            ScrollY += y;
+        }
 
         public void Invalidate() { }
         public void PostInvalidate() { }
@@ -379,8 +387,16 @@ namespace Android.Views
             Target = target;
         }
 
-        /// <summary>The view the host touches (the host does no hit testing by position).</summary>
-        internal View Target { get; }
+        /// <summary>The view the host touches (the host does no hit testing by position); after a down, the one that took it.</summary>
+        internal View Target { get; private set; }
+
+        /// <summary>Gives the event to its view; a down that view does not take goes on to its parents, as on Android.</summary>
+        internal bool Deliver()
+        {
+            for (; Target != null; Target = Action == MotionEventActions.Down ? Target.Parent as View : null)
+                if (Target.DispatchTouchEvent(this)) return true;
+            return false;
+        }
 
         public MotionEventActions Action { get; }
         public float GetX() => _x;

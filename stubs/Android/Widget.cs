@@ -312,7 +312,8 @@ namespace Android.Widget
     {
         public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public void SmoothScrollBy(int dx, int dy) => ScrollBy(dx, dy);
+        /// <summary>Scrolls no higher than the top of the content (the host measures no content for the bottom).</summary>
+        public void SmoothScrollBy(int dx, int dy) => ScrollBy(Math.Max(dx, -ScrollX), Math.Max(dy, -ScrollY));
     }
 
     public class Space : View

@@ -32,7 +32,8 @@
  *   telemetry <byte> <byte>...            any packet of up to 16 bytes, the first being the sensor type
  *   A telemetry packet (16 bytes, the named forms laid out as TelemetryQos/Rpm/EscEvent) goes to the telemetry
  *   callback with its sensor type as id, while RF is enabled.
- *   <control> is A..K, DR or B0 (ECPSIDS.TRIM_A..TRIM_K, TRIM_DR, ST_B0) or a number (any ECPSIDS).
+ *   <control> is A..K, DR or B0 (ECPSIDS.TRIM_A..TRIM_K, TRIM_DR, ST_B0), ROLLER (ID_TRIM_ROLLER), steering or
+ *   throttle (ID_WHEEL_STICK, ID_THROTTLE_STICK: a click of the wheel or the trigger) or a number (any ECPSIDS).
  *
  * Firmware file (.sax) for updateUsingSaxFile: "SAX <major>.<minor>.<build>" on its first line, the image after
  * it. The CP takes it in bootloader mode (executeBootloader) and then runs the new version, also after a later
@@ -52,9 +53,9 @@ enum { EV_TRIM = 1, EV_DRIVE_MODE = 4, EV_BUTTON = 5, EV_CENTER = 6 };          
 enum { RFSTATE_BOOT, RFSTATE_BINDING, RFSTATE_BOUND };                                        /* EBindState */
 enum { FW_MODE_BOOTLOADER = 1, FW_MODE_APP = 2 };                                             /* FWMode */
 enum { FRAMERATE_11_MS = 4, FRAMERATE_22_MS = 8, BIND_DSMR_22MS = 9 };                        /* EFrameRate, BindType */
-enum { ID_WHEEL_STICK = 0x40, TX_BATT_VOLTAGE = 0x43, RX_BATT_VOLTAGE, ID_SWITCH_E = 0x52, ID_SWITCH_H,
-       ID_SWITCH_I, ID_TRIM_A = 108, ID_TRIM_B, ID_TRIM_C, ID_TRIM_D, ID_TRIM_F, ID_TRIM_G, TRIM_J = 0x7B, TRIM_K,
-       TRIM_DR, ST_B0 };                                                                      /* ECPSIDS */
+enum { ID_WHEEL_STICK = 0x40, ID_THROTTLE_STICK, TX_BATT_VOLTAGE = 0x43, RX_BATT_VOLTAGE, ID_SWITCH_E = 0x52,
+       ID_SWITCH_H, ID_SWITCH_I, ID_TRIM_A = 108, ID_TRIM_B, ID_TRIM_C, ID_TRIM_D, ID_TRIM_F, ID_TRIM_G,
+       ID_TRIM_ROLLER = 0x7A, TRIM_J, TRIM_K, TRIM_DR, ST_B0 };                                        /* ECPSIDS */
 enum { NDM = 5, NSERVO = 16, CENTER = 1500, BIND_MS = 1000 };
 
 typedef void (*sg3_callback)(int id, void *payload);
@@ -154,7 +155,8 @@ static int control(const char *name)
     static const struct { const char *name; uint8_t id; } names[] = {
         { "A", ID_TRIM_A }, { "B", ID_TRIM_B }, { "C", ID_TRIM_C }, { "D", ID_TRIM_D }, { "E", ID_SWITCH_E },
         { "F", ID_TRIM_F }, { "G", ID_TRIM_G }, { "H", ID_SWITCH_H }, { "I", ID_SWITCH_I }, { "J", TRIM_J },
-        { "K", TRIM_K }, { "DR", TRIM_DR }, { "B0", ST_B0 } };
+        { "K", TRIM_K }, { "DR", TRIM_DR }, { "B0", ST_B0 }, { "ROLLER", ID_TRIM_ROLLER }, { "steering", ID_WHEEL_STICK },
+        { "throttle", ID_THROTTLE_STICK } };
     for (size_t i = 0; i < sizeof names / sizeof names[0]; i++)
         if (!strcmp(name, names[i].name)) return names[i].id;
     return num(name) & 0xFF;

@@ -25,10 +25,10 @@ namespace PritaRen.Tests
     public class StartTests : IDisposable
     {
         [DllImport("libc")]
-        private static extern int setenv(string name, string value, int overwrite);
+        internal static extern int setenv(string name, string value, int overwrite);
 
         [DllImport("libc")]
-        private static extern int unsetenv(string name);
+        internal static extern int unsetenv(string name);
 
         private readonly string _data = Path.Combine(Path.GetTempPath(), "pritaren-start-" + Guid.NewGuid().ToString("N"));
         private readonly Dictionary<string, string> _settings = new Dictionary<string, string>();
@@ -81,7 +81,7 @@ namespace PritaRen.Tests
             AndroidHost.Start(typeof(SplashScreenActivity).Assembly);
         }
 
-        private static void UntilShown(string text) => Until(() => AndroidHost.Screen().Contains(text));
+        internal static void UntilShown(string text) => Until(() => AndroidHost.Screen().Contains(text));
 
         private static void TapToEnd(string id)
         {
@@ -168,7 +168,8 @@ namespace PritaRen.Tests
             Until(() => PritaRenActivityManager.CurrentActivity is ModelSetupActivity);
             var model = Mvx.Resolve<SystemSettings>().CurrentModel;
             OnUi(() => model.ModelColorHex = "#41C8F5");
-            Input("tap model_setup_done_btn_top");
+            Input("tap \"Start\"");
+            FinishTheWizard();
             Until(() => PritaRenActivityManager.CurrentActivity is MainActivity);
             Assert.Equal(Android.Graphics.Color.ParseColor("#41C8F5"), OnUi(() => PritaRenActivityManager.CurrentActivity.GetPrimaryAccentColor()));
             Assert.Contains("ImageView #idIvCarImage @awd", AndroidHost.Screen());

@@ -34,11 +34,13 @@ namespace PritaRen.Tests
             public RunningApp()
             {
                 AndroidHost.Settings[AndroidHost.DataDirSetting] = _data;
-                AndroidHost.Start(typeof(SplashScreenActivity).Assembly);
-                Until(() => PritaRenActivityManager.CurrentActivity is ModelSetupActivity);
+                StartOnTheWizardsReceiverPage();
+                Input("tap \"Older receivers\"");
                 Input("tap old_receiver_12");
-                Input("tap model_setup_done_btn_top");
+                FinishTheWizard();
                 Until(() => PritaRenActivityManager.CurrentActivity is MainActivity);
+                // Only a shown pager takes input: the dashboard shows the one for its receiver once made.
+                Until(() => AndroidHost.Screen().Contains("ViewPager #dashViewPager page=0\n"));
             }
 
             public void Dispose()
@@ -64,7 +66,7 @@ namespace PritaRen.Tests
         [Fact]
         public void SetupButtonShowsItsScreenInTheMainFrameAndBackReturnsToTheDashboard()
         {
-            Input("tap row1_btn2");
+            TapOnPage("dashViewPager 3", "row1_btn2");
             var screen = ShownInFrame();
             Assert.NotNull(screen);
             Assert.NotNull(OnUi(() => screen.FindViewById(Resource.Id.channelPropsExpo)));
@@ -76,7 +78,7 @@ namespace PritaRen.Tests
         [Fact]
         public void SliderMovedOnASetupScreenChangesTheModelThroughItsBinding()
         {
-            Input("tap row1_btn2");
+            TapOnPage("dashViewPager 3", "row1_btn2");
             var screen = ShownInFrame();
             var throttleBrake = Settings.CurrentModel.CurrentDriveMode.ThrottleBrake;
             var rate = throttleBrake.ThrottleRate - 10;
@@ -121,6 +123,37 @@ namespace PritaRen.Tests
             Assert.True(modelTime.Value < TimeSpan.FromSeconds(2));
             Assert.True(Settings.CurrentModel.DriveTime < TimeSpan.FromSeconds(2));
             Input("back");
+        }
+
+        /// <summary>
+        /// Starts the app, on a first run, and goes on in the wizard to its second page, the receiver's.
+        /// </summary>
+        internal static void StartOnTheWizardsReceiverPage()
+        {
+            AndroidHost.Start(typeof(SplashScreenActivity).Assembly);
+            Until(() => PritaRenActivityManager.CurrentActivity is ModelSetupActivity);
+            Input("tap \"Start\"");
+            Input("tap pf_forward_btn");
+        }
+
+        /// <summary>
+        /// Goes on through the wizard's pages, as a user does, to its summary and taps Done there.
+        /// </summary>
+        internal static void FinishTheWizard()
+        {
+            while (!AndroidHost.Screen().Contains("Button #model_setup_done_btn_top")) Input("tap pf_forward_btn");
+            Input("tap model_setup_done_btn_top");
+        }
+
+        /// <summary>
+        /// Turns the dashboard's pager to a page and taps a view there in one turn of the UI thread:
+        /// once made, the dashboard turns to its first page from a pool task, which may come late
+        /// (DashboardFragment.SetPagerPage).
+        /// </summary>
+        internal static void TapOnPage(string pagerAndPage, string view)
+        {
+            Until(() => AndroidHost.Input("choose " + pagerAndPage) == null && AndroidHost.Input("tap " + view) == null);
+            AndroidHost.WaitIdle();
         }
 
         internal static void Input(string line)

@@ -14,7 +14,7 @@ namespace PritaRen.Core.Models
         Trim,
         Center,
         Click = 4,
-        ShortClick = 5,
+        ShortClick = Click,
         LongClick = 6,
     }
 }
