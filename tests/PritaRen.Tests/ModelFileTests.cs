@@ -186,6 +186,8 @@ namespace PritaRen.Tests
             ShowModels();
             Input("tap \"New model\"");
             Until(() => PritaRenActivityManager.CurrentActivity is ModelSetupActivity);
+            Input("tap pf_forward_btn");
+            Input("tap \"Older receivers\"");
             Input("tap old_receiver_02");
             for (var i = 0; i < 30 && Screen.Contains("#model_setup_page27 (gone)"); i++) Input("tap pf_forward_btn");
             var rows = OnUi(() => PritaRenActivityManager.CurrentActivity.FindViewById<MappingsView>(Resource.Id.mappings_view).ChildCount);
@@ -208,10 +210,12 @@ namespace PritaRen.Tests
             {
                 ShowModels();
                 Input("tap \"Receive by Bluetooth\"");
+                // The sender walks its first-run wizard, as a user does, then sends its model.
+                var wizard = new[] { "tap \"Start\"" }.Concat(Enumerable.Repeat("tap pf_forward_btn", 13)).Append("tap model_setup_done_btn_top").Select(i => ("== ModelSetupActivity", i));
                 var sent = Task.Run(() => StartTests.RunStart(sender, new Dictionary<string, string> { [AndroidHost.BluetoothPeersSetting] = "PritaRen Rx=" + port },
-                    ("== ModelSetupActivity", "tap model_setup_done_btn_top"), ("== MainActivity", "choose dashViewPagerNoTel 2"),
+                    wizard.Concat(new[] { ("== MainActivity", "choose dashViewPagerNoTel 2"),
                     ("dashViewPagerNoTel page=2", "tap \"Models\""), ("#editButton", "tap editButton"), ("#btnBluetooth", "tap btnBluetooth"),
-                    ("#select_device", "tap select_device"), ("Tap Send", "tap BluetoothDialogMainButton"), ("\"Transfer complete\"", "quit")));
+                    ("#select_device", "tap select_device"), ("Tap Send", "tap BluetoothDialogMainButton"), ("\"Transfer complete\"", "quit") }).ToArray()));
                 Until(() => Screen.Contains("\"Incoming model\""));
                 Input("tap BluetoothDialogMainButton");
                 Assert.Contains("#BluetoothDialogHeaderTextView \"Transfer complete\"", Screen);
