@@ -8,6 +8,7 @@ using PritaRen.Core.Models;
 using PritaRen.UI;
 using PritaRen.UI.Common;
 using Xunit;
+using static PritaRen.Tests.StartTests;
 using static PritaRen.Tests.UiTests;
 
 namespace PritaRen.Tests
@@ -49,8 +50,6 @@ namespace PritaRen.Tests
         private static View Find(int id) => OnUi(() => PritaRenActivityManager.CurrentActivity.FindViewById(id));
 
         private static bool Shown(View view) => OnUi(() => view.Visibility == ViewStates.Visible);
-
-        private static void UntilShown(string text) => Until(() => AndroidHost.Screen().Contains(text));
 
         [Fact]
         public void J11TheVoltageToggleAlternatesTheReceiverAndPackGauges()

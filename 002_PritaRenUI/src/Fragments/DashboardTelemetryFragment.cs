@@ -474,7 +474,7 @@ namespace PritaRen.UI.Fragments
         {
             //wire up the toggle buttons..speed all visible or battery all visible
             _voltToggle.Click     += (s, e) => { _voltGroup.ToggleVisibility(ViewModel); };
-            _speedToggle.Click    += (s, e) => { ViewModel.CurrentModel.ShowRpmAsSpeed = !ViewModel.ShowRpmAsSpeed; _rpmGroup.ToggleSpeedVisibility(); };
+            _speedToggle.Click    += (s, e) => { ViewModel.CurrentModel.ShowRpmAsSpeed = !ViewModel.CurrentModel.ShowRpmAsSpeed; _rpmGroup.ToggleSpeedVisibility(); };
         }
 
         public override void OnDestroyView()

@@ -277,22 +277,32 @@ namespace PritaRen.UI.Fragments
             // The initial selection is the Notification enum value cast to int. The order of
             // entries in alert_settings_notifications must therefore match the enum's numeric
             // values, or the wrong option is shown.
-            SetSpinnerAdapter(_idleUpSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.IdleUp.Notification, (s, e) => { ViewModel.AlertSettings.IdleUp.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_telemRpmSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Rpm.Notification, (s, e) => { ViewModel.AlertSettings.Rpm.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_telemTempSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Temperature.Notification, (s, e) => { ViewModel.AlertSettings.Temperature.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_telemRxBattSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.RxVoltage.Notification, (s, e) => { ViewModel.AlertSettings.RxVoltage.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_telemMainBattSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.FlightPackVoltage.Notification, (s, e) => { ViewModel.AlertSettings.FlightPackVoltage.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_txBattSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.TxVoltage.Notification, (s, e) => { ViewModel.AlertSettings.TxVoltage.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_timer1Spinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Timer1.Notification, (s, e) => { ViewModel.AlertSettings.Timer1.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_timer2Spinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Timer2.Notification, (s, e) => { ViewModel.AlertSettings.Timer2.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_timer3Spinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Timer3.Notification, (s, e) => { ViewModel.AlertSettings.Timer3.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
-            SetSpinnerAdapter(_telemEscCurrSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.EscCurrent.Notification, (s, e) => { ViewModel.AlertSettings.EscCurrent.Notification = (AlertNotificationType) e.Position; UpdateSpeechTextVisibility(); });
+            SetSpinnerAdapter(_idleUpSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.IdleUp.Notification, StoreNotification(n => ViewModel.AlertSettings.IdleUp.Notification = n));
+            SetSpinnerAdapter(_telemRpmSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Rpm.Notification, StoreNotification(n => ViewModel.AlertSettings.Rpm.Notification = n));
+            SetSpinnerAdapter(_telemTempSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Temperature.Notification, StoreNotification(n => ViewModel.AlertSettings.Temperature.Notification = n));
+            SetSpinnerAdapter(_telemRxBattSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.RxVoltage.Notification, StoreNotification(n => ViewModel.AlertSettings.RxVoltage.Notification = n));
+            SetSpinnerAdapter(_telemMainBattSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.FlightPackVoltage.Notification, StoreNotification(n => ViewModel.AlertSettings.FlightPackVoltage.Notification = n));
+            SetSpinnerAdapter(_txBattSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.TxVoltage.Notification, StoreNotification(n => ViewModel.AlertSettings.TxVoltage.Notification = n));
+            SetSpinnerAdapter(_timer1Spinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Timer1.Notification, StoreNotification(n => ViewModel.AlertSettings.Timer1.Notification = n));
+            SetSpinnerAdapter(_timer2Spinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Timer2.Notification, StoreNotification(n => ViewModel.AlertSettings.Timer2.Notification = n));
+            SetSpinnerAdapter(_timer3Spinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.Timer3.Notification, StoreNotification(n => ViewModel.AlertSettings.Timer3.Notification = n));
+            SetSpinnerAdapter(_telemEscCurrSpinner, Resource.Array.alert_settings_notifications, (int) ViewModel.AlertSettings.EscCurrent.Notification, StoreNotification(n => ViewModel.AlertSettings.EscCurrent.Notification = n));
         }
 
         /// <summary>
+        /// The handler of an alert's list: the chosen notification is the alert's, and the speech
+        /// rows follow it.
+        /// </summary>
+        private EventHandler<AdapterView.ItemSelectedEventArgs> StoreNotification(Action<AlertNotificationType> store) => (s, e) =>
+        {
+            store((AlertNotificationType) e.Position);
+            UpdateSpeechTextVisibility();
+        };
+
+        /// <summary>
         /// Builds an adapter from a string-array resource, selects initItemIndex, then attaches
-        /// onItemSelect. The handler is added after SetSelection, so that call does not itself
-        /// invoke it.
+        /// onItemSelect. The selection is reported once the spinner is laid out, so the handler
+        /// also gets the initial item.
         /// </summary>
         private void SetSpinnerAdapter(Spinner spinner, int arrayId, int initItemIndex, EventHandler<AdapterView.ItemSelectedEventArgs> onItemSelect)
         {
