@@ -208,11 +208,12 @@ namespace PritaRen.Tests
                 process.BeginErrorReadLine();
                 foreach (var step in steps)
                 {
+                    // The output grows on the reader threads, so it is read under its lock.
                     for (var deadline = DateTime.UtcNow.AddSeconds(30); !Shown(output, step.Await); Thread.Sleep(50))
-                        Assert.True(DateTime.UtcNow < deadline, "timed out on " + step.Await + ":\n" + output);
+                        if (DateTime.UtcNow >= deadline) lock (output) Assert.Fail("timed out on " + step.Await + ":\n" + output);
                     process.StandardInput.WriteLine(step.Input);
                 }
-                Assert.True(process.WaitForExit(30000), "the app did not end:\n" + output);
+                if (!process.WaitForExit(30000)) lock (output) Assert.Fail("the app did not end:\n" + output);
                 process.WaitForExit();
                 lock (output) return (process.ExitCode, output.ToString());
             }

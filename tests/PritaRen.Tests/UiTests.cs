@@ -42,6 +42,10 @@ namespace PritaRen.Tests
                 Until(() => PritaRenActivityManager.CurrentActivity is MainActivity);
                 // Only a shown pager takes input: the dashboard shows the one for its receiver once made.
                 Until(() => AndroidHost.Screen().Contains("ViewPager #dashViewPager page=0\n"));
+                // Once made, the dashboard also turns to its first page from a pool task
+                // (DashboardFragment.SetPagerPage): the tests' own page choices come after it.
+                Thread.Sleep(500);
+                AndroidHost.WaitIdle();
             }
 
             public void Dispose()
