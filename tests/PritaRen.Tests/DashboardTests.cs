@@ -143,9 +143,7 @@ namespace PritaRen.Tests
             }
             finally
             {
-                OnUi(() => { PritaRenActivityManager.CurrentActivity.FinishAffinity(); return 0; });
-                AndroidHost.WaitIdle();
-                AndroidHost.Stop();
+                StopApp();
                 AndroidHost.Settings.Remove(AndroidHost.DataDirSetting);
                 Directory.Delete(data, true);
             }

@@ -31,9 +31,7 @@ namespace PritaRen.Tests
 
         public void Dispose()
         {
-            if (AndroidHost.Ended == null) OnUi(() => { PritaRenActivityManager.CurrentActivity.FinishAffinity(); return 0; });
-            AndroidHost.WaitIdle();
-            AndroidHost.Stop();
+            StopApp();
             AndroidHost.Settings.Remove(AndroidHost.DataDirSetting);
             unsetenv("SG3_INPUT_FILE");
             Directory.Delete(_data, true);

@@ -42,12 +42,7 @@ namespace PritaRen.Tests
 
         public void Dispose()
         {
-            if (_started)
-            {
-                if (AndroidHost.Ended == null) OnUi(() => { PritaRenActivityManager.CurrentActivity.FinishAffinity(); return 0; });
-                AndroidHost.WaitIdle();
-                AndroidHost.Stop();
-            }
+            if (_started) StopApp();
             foreach (var name in _settings.Keys)
             {
                 AndroidHost.Settings.Remove(name);

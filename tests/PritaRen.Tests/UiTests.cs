@@ -50,9 +50,7 @@ namespace PritaRen.Tests
 
             public void Dispose()
             {
-                OnUi(() => { Main.FinishAffinity(); return 0; });
-                AndroidHost.WaitIdle();
-                AndroidHost.Stop();
+                StopApp();
                 AndroidHost.Settings.Remove(AndroidHost.DataDirSetting);
                 Directory.Delete(_data, true);
             }
@@ -197,6 +195,19 @@ namespace PritaRen.Tests
         {
             Assert.Null(AndroidHost.Input(line));
             AndroidHost.WaitIdle();
+        }
+
+        /// <summary>
+        /// Ends the app's run. MainActivity.OnCreate sets up its tone player on a pool task, which
+        /// registers it in whatever container is current: ended before that, the next run's
+        /// MainActivity would find it there and leave its alert manager without a player.
+        /// </summary>
+        internal static void StopApp()
+        {
+            SpinWait.SpinUntil(() => !Mvx.CanResolve<IBackService>() || Mvx.CanResolve<TonePlayer>(), 20000);
+            if (AndroidHost.Ended == null) OnUi(() => { PritaRenActivityManager.CurrentActivity.FinishAffinity(); return 0; });
+            AndroidHost.WaitIdle();
+            AndroidHost.Stop();
         }
 
         internal static void Until(Func<bool> condition)
