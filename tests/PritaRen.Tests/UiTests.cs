@@ -114,10 +114,15 @@ namespace PritaRen.Tests
         }
 
         [Fact]
-        public void J41ThePoleCountChosenIsTheModels()
+        public void J41ThePoleCountChosenIsTheModelsWhileTheMagnetIsChosen()
         {
             TapOnPage("dashViewPager 3", "row3_btn_telem");
             Input("choose spinner_pole_count 3");
+            Assert.Equal(PoleCount.D_6, Settings.CurrentModel.PoleCount);
+            Input("tap \"ESC\"");
+            Assert.Equal(PoleCount.A_None, Settings.CurrentModel.PoleCount);
+            // The list still shows "6", and choosing the magnet again stores it.
+            Input("tap \"Magnet\"");
             Assert.Equal(PoleCount.D_6, Settings.CurrentModel.PoleCount);
             Input("back");
         }

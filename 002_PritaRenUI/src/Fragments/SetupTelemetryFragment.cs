@@ -98,13 +98,9 @@ namespace PritaRen.UI.Fragments
                 UpdateCalculation();
                 UpdatePoleCountVisibility();
             };
-            // The selected pole count is stored; UpdateCalculation then resets it when magnet is not
-            // checked.
-            _poleCountSpinner.ItemSelected += (s, e) =>
-            {
-                ViewModel.CurrentModel.PoleCount = (PoleCount)e.Position;
-                UpdateCalculation();
-            };
+            // Selecting a pole count re-runs UpdateCalculation, which stores the selected item when
+            // magnet is checked and resets PoleCount when it is not.
+            _poleCountSpinner.ItemSelected += (s, e) => UpdateCalculation();
             // The stored PoleCount enum value is used directly as the spinner position, so the
             // enum order must match the pole_count array.
             SetSpinnerAdapter(_poleCountSpinner, Resource.Array.pole_count, (int)ViewModel.CurrentModel.PoleCount);
@@ -165,10 +161,15 @@ namespace PritaRen.UI.Fragments
 
         private void UpdateCalculation()
         {
-            // Any sensor type other than magnet has no poles, so PoleCount is forced to None.
+            // Any sensor type other than magnet has no poles, so PoleCount is forced to None. With
+            // magnet, the model holds the pole count that the list shows.
             if (!_sensorTypeRadio.Checked)
             {
                 ViewModel.CurrentModel.PoleCount = PoleCount.A_None;
+            }
+            else
+            {
+                ViewModel.CurrentModel.PoleCount = (PoleCount)_poleCountSpinner.SelectedItemPosition;
             }
         }
 
