@@ -96,6 +96,31 @@ namespace PritaRen.Tests
         }
 
         [Fact]
+        public void AModelRepeatsAChangeOnceAndOnlyFromTheDriveModesItHolds()
+        {
+            var model = new Model().Init();
+            var first = model.CurrentDriveMode;
+            var second = model.CreateDriveMode();
+            model.DriveModes.Add(second);
+            var names = new List<string>();
+            model.PropertyChanged += (s, e) => names.Add(e.PropertyName);
+
+            // Drive mode changes, as the drive-mode switch makes them, rewire the current one.
+            model.CurrentDriveMode = second;
+            model.CurrentDriveMode = first;
+            model.CurrentDriveMode = second;
+            names.Clear();
+            first.Name = "Old";
+            second.Name = "New";
+            Assert.Equal(new[] { "DriveModes.Name", "DriveModes.Name", "CurrentDriveMode.Name" }, names);
+
+            names.Clear();
+            model.DriveModes.Remove(first);
+            first.Name = "Gone";
+            Assert.Equal(new[] { "DriveModes[]" }, names);
+        }
+
+        [Fact]
         public void TelemetryKeepsTheRangeOfValidReadingsUntilReset()
         {
             var monitor = new MonitorStatus();

@@ -42,8 +42,7 @@ namespace PritaRen.Core.Audio
         }
 
         /// <summary>
-        /// The copy keeps type and data but not Volume or the dictionary contents, so a copied
-        /// entry goes back to volume -1 and empty slots.
+        /// The copy keeps type, data, Volume and the dictionary contents.
         /// </summary>
         public IContent Copy()
         {
@@ -51,6 +50,8 @@ namespace PritaRen.Core.Audio
             {
                 type = this.type,
                 data = new string(data.ToCharArray()),
+                Volume = Volume,
+                dictValueStorage = new Dictionary<int, string>(dictValueStorage),
             };
 
             return result;
@@ -345,8 +346,7 @@ namespace PritaRen.Core.Audio
             result.Enable = Enable;
             result.EventId = EventId;
 
-            // Entries are copied one by one through IContent.Copy, so the copies lose their Volume
-            // setting.
+            // Entries are copied one by one through IContent.Copy.
             foreach (var tag in Entries)
             {
                 result.Entries.Add(tag.Copy());

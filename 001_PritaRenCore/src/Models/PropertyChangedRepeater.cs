@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Reflection;
@@ -62,25 +63,56 @@ namespace PritaRen.Core.Models
                 
         }
 
+        // One handler of each kind per property, kept so that it can be removed again, and the value
+        // that each property was last wired to.
+        private readonly Dictionary<string, PropertyChangedEventHandler> _propHandlers = new Dictionary<string, PropertyChangedEventHandler>();
+        private readonly Dictionary<string, NotifyCollectionChangedEventHandler> _collHandlers = new Dictionary<string, NotifyCollectionChangedEventHandler>();
+        private readonly Dictionary<string, object> _wiredValues = new Dictionary<string, object>();
+
         /// <summary>
         /// Child notices carry the property's own name so they can be prefixed. A collection is
-        /// wired for both membership changes and changes inside its current items.
+        /// wired for both membership changes and changes inside its current items. A value that
+        /// the property no longer holds is unwired.
         /// </summary>
         private void WireUpINotifyPropertyChild(PropertyInfo prop)
         {
             var propertyValue = prop.GetValue(this);
-            var propHandler = new PropertyChangedEventHandler((s, e) =>
+            PropertyChangedEventHandler propHandler;
+            if (!_propHandlers.TryGetValue(prop.Name, out propHandler))
             {
-                HandleChildPropertyChanged(s, e, prop.Name);
-            });
+                propHandler = new PropertyChangedEventHandler((s, e) =>
+                {
+                    HandleChildPropertyChanged(s, e, prop.Name);
+                });
+                _propHandlers[prop.Name] = propHandler;
+            }
+
+            object oldValue;
+            if (_wiredValues.TryGetValue(prop.Name, out oldValue) && !ReferenceEquals(oldValue, propertyValue))
+            {
+                var oldCollection = oldValue as INotifyCollectionChanged;
+                if (oldCollection != null)
+                {
+                    oldCollection.CollectionChanged -= _collHandlers[prop.Name];
+                    UnwirePropChangedInCollection(propHandler, (ICollection)oldValue);
+                }
+                else if (oldValue is INotifyPropertyChanged)
+                    ((INotifyPropertyChanged)oldValue).PropertyChanged -= propHandler;
+            }
+            _wiredValues[prop.Name] = propertyValue;
 
             var collectionValue = propertyValue as INotifyCollectionChanged;
             if (collectionValue != null)
             {
-                var collHandler = new NotifyCollectionChangedEventHandler((s, e) =>
+                NotifyCollectionChangedEventHandler collHandler;
+                if (!_collHandlers.TryGetValue(prop.Name, out collHandler))
                 {
-                    HandleCollectionChanged(s, e, prop.Name);
-                });
+                    collHandler = new NotifyCollectionChangedEventHandler((s, e) =>
+                    {
+                        HandleCollectionChanged(s, e, prop.Name);
+                    });
+                    _collHandlers[prop.Name] = collHandler;
+                }
 
                 collectionValue.CollectionChanged -= collHandler;
                 collectionValue.CollectionChanged += collHandler;
@@ -116,6 +148,16 @@ namespace PritaRen.Core.Models
             }
         }
 
+        private static void UnwirePropChangedInCollection(PropertyChangedEventHandler propHandler, ICollection propCollection)
+        {
+            foreach (var item in propCollection)
+            {
+                var propItem = item as INotifyPropertyChanged;
+                if (propItem != null)
+                    propItem.PropertyChanged -= propHandler;
+            }
+        }
+
         protected virtual void HandleChildPropertyChanged(object s, PropertyChangedEventArgs e, string childPropertyName)
         {
             // A child's flag change is not repeated upward.
@@ -127,13 +169,15 @@ namespace PritaRen.Core.Models
 
         protected virtual void HandleCollectionChanged(object s, NotifyCollectionChangedEventArgs e, string childPropertyName)
         {
-            // Only added or replacing items are hooked. Removed items keep their handlers.
+            // Added or replacing items are hooked, removed or replaced ones unhooked.
+            var propHandler = _propHandlers[childPropertyName];
+            if ((e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace) && e.OldItems != null)
+            {
+                UnwirePropChangedInCollection(propHandler, e.OldItems);
+            }
             if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace)
             {
-                WireUpPropChangedInCollection((evS, evE) =>
-                {
-                    HandleChildPropertyChanged(evS, evE, childPropertyName); 
-                }, e.NewItems);
+                WireUpPropChangedInCollection(propHandler, e.NewItems);
             }
 
             // "[]" marks a change in membership rather than in one item's property.

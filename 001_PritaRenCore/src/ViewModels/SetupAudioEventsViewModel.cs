@@ -1,3 +1,4 @@
+using MvvmCross.Core.ViewModels;
 using PritaRen.Core.Audio;
 using PritaRen.Core.Models;
 using System;
@@ -16,7 +17,7 @@ namespace PritaRen.Core.ViewModels
         private SwitchReport _editingReport;
         private TelemetryWarning _editingWarning;
 
-        public override void InitFromBundle(string parameters)
+        protected override void InitFromBundle(IMvxBundle parameters)
         {
             base.InitFromBundle(parameters);
         }

@@ -116,7 +116,7 @@ namespace PritaRen.Core.ViewModels
                 {
                     _bindingCompleteCallback = callback;
                     _cp.StartBinding(PreferredFrameRate);
-                    _currentBindingTask = Task.Run(() => PollBindingStatus());
+                    _currentBindingTask = Task.Run(() => PollBindingStatus(callback));
                 }
             }
         }
@@ -131,13 +131,13 @@ namespace PritaRen.Core.ViewModels
             lock (_cp)
             {
                 // Clearing the callback is the abort signal; the poll loop stops and returns
-                // without calling back.
+                // without calling back, also when a new bind has set its own callback since.
                 _currentBindingTask = null;
                 _bindingCompleteCallback = null;
             }
         }
      
-        private void PollBindingStatus()
+        private void PollBindingStatus(Action<EBindState, BindType> callback)
         {
             // NOTE: Consider a more responsive implementation from the underlying adapter
             // this is kinda lame, but should be okay for 'now'.
@@ -153,7 +153,7 @@ namespace PritaRen.Core.ViewModels
                     // NOTE: OutputReceived event not yet dependable, sometimes works only after disconnect/reconnect
                     bindState = _cp.GetBindStatus(out type);
                     // The loop stops early on a successful bind or on an abort.
-                    if (bindState == EBindState.RFSTATE_BOUND || _bindingCompleteCallback == null) break;
+                    if (bindState == EBindState.RFSTATE_BOUND || !ReferenceEquals(_bindingCompleteCallback, callback)) break;
                 }
             }
             // Any result that is not bound after the timeout is reported as Failed with the BOOT
@@ -164,9 +164,12 @@ namespace PritaRen.Core.ViewModels
                 type = BindType.Failed;
             }
 
-            if (_bindingCompleteCallback == null) { return; }
-            var callback = _bindingCompleteCallback; // create temp since clear task will clear callback
-            ClearBindingTasks();
+            lock (_cp)
+            {
+                // After an abort, or a new bind that followed one, this poll reports nothing.
+                if (!ReferenceEquals(_bindingCompleteCallback, callback)) { return; }
+                ClearBindingTasks();
+            }
             // Binding settings are saved only for a real bind type. Failed and Nack are passed to
             // the callback without saving anything.
             if (type != BindType.Failed && type != BindType.Nack)

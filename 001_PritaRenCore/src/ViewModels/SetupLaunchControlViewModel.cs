@@ -77,7 +77,8 @@ namespace PritaRen.Core.ViewModels
             set
             {
                 if (_inputMonitor == value) return;
-                _inputMonitor = value;               
+                _inputMonitor = value;
+                RaisePropertyChanged(() => InputMonitor);
             }
         }
 
