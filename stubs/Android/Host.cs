@@ -247,7 +247,7 @@ namespace Android.App
             }
             // A view of the app that draws itself shows what it draws: texts, and the level of a clip drawable.
             var draws = view.GetType().GetMethod("OnDraw", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(Android.Graphics.Canvas) }, null);
-            if (view.Visibility == ViewStates.Visible && draws.DeclaringType.Assembly != typeof(View).Assembly)
+            if (view.Visibility == ViewStates.Visible && !view.WillNotDraw && draws.DeclaringType.Assembly != typeof(View).Assembly)
             {
                 var canvas = new Android.Graphics.Canvas { Drawn = new List<string>() };
                 view.PerformDraw(canvas);
@@ -344,8 +344,10 @@ namespace Android.App
                     return view.PerformLongClick() ? null : "error: " + w[1] + " takes no long tap";
                 case "touch":
                     var xy = (arg ?? "").Split(' ');
-                    if (xy.Length != 2 || !float.TryParse(xy[0], out var x) || !float.TryParse(xy[1], out var y)) return "error: touch <id> <x> <y>";
-                    Touch(top, view, x, y);
+                    var part = MotionEventActions.Down;
+                    if (xy.Length < 2 || xy.Length > 3 || !float.TryParse(xy[0], out var x) || !float.TryParse(xy[1], out var y)
+                        || xy.Length == 3 && !(new[] { "down", "move", "up" }.Contains(xy[2]) && Enum.TryParse(xy[2], true, out part))) return "error: touch <id> <x> <y> [down|move|up]";
+                    Touch(top, view, x, y, xy.Length == 3 ? new[] { part } : null);
                     return null;
                 case "type":
                     if (!(view is TextView text)) return "error: " + w[1] + " takes no text";
@@ -363,11 +365,12 @@ namespace Android.App
             }
         }
 
-        private static void Touch(Activity top, View view, float x, float y)
+        /// <summary>A tap (down and up), or one part of a touch: a drag is a down, moves and an up on the view.</summary>
+        private static void Touch(Activity top, View view, float x, float y, MotionEventActions[] actions = null)
         {
             var inDialog = top.Dialogs.Any(d => d.IsShowing && d.Window.DecorView == view.RootView);
             // The rest of a touch goes to the view that took its down; none took it: it ends.
-            foreach (var action in new[] { MotionEventActions.Down, MotionEventActions.Up })
+            foreach (var action in actions ?? new[] { MotionEventActions.Down, MotionEventActions.Up })
             {
                 if (view == null) return;
                 var e = new MotionEvent(action, x, y, view);

@@ -34,6 +34,8 @@ namespace Android.Support.V4.Content
 
         public void RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => AndroidHost.LocalBroadcasts.Register(receiver, filter);
 
+        public void UnregisterReceiver(BroadcastReceiver receiver) => AndroidHost.LocalBroadcasts.Unregister(receiver);
+
         public bool SendBroadcast(Intent intent)
         {
             AndroidHost.LocalBroadcasts.Send(intent);

@@ -54,7 +54,7 @@ namespace Android.Views
         private ViewStates _visibility;
         private int _width, _height;
         internal IAttributeSet Attributes;
-        internal bool Attached, Focused;
+        internal bool Attached, Focused, WillNotDraw;
         private IOnSystemUiVisibilityChangeListener _systemUiListener;
 
         public View(Context context) { Context = context; }
@@ -146,6 +146,9 @@ namespace Android.Views
         protected virtual void OnFinishInflate() { }
         protected virtual void OnDetachedFromWindow() { }
         protected virtual void OnFocusChanged(bool gainFocus, [GeneratedEnum] FocusSearchDirection direction, Rect previouslyFocusedRect) { }
+
+        /// <summary>A view that will not draw is not drawn: its OnDraw is not called.</summary>
+        public void SetWillNotDraw(bool willNotDraw) => WillNotDraw = willNotDraw;
 
         internal void FinishInflate() => OnFinishInflate();
         internal void PerformDraw(Canvas canvas) => OnDraw(canvas);
@@ -348,7 +351,8 @@ namespace Android.Views
 
     public class SurfaceView : View
     {
-        public SurfaceView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        /// <summary>As on Android, a surface view will not draw until SetWillNotDraw(false).</summary>
+        public SurfaceView(Context context, IAttributeSet attrs) : base(context, attrs) { SetWillNotDraw(true); }
     }
 
     /// <summary>Stands in the tree until inflated: then its layout takes its place (with the stub's id when it names an inflatedId).</summary>

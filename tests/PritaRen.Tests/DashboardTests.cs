@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Android.App;
 using Android.Views;
@@ -63,6 +64,14 @@ namespace PritaRen.Tests
             Assert.Equal((!rxFirst, rxFirst), (Shown(rx), Shown(pack)));
             Input("tap comp_voltage_toggle");
             Assert.Equal((rxFirst, !rxFirst), (Shown(rx), Shown(pack)));
+        }
+
+        [Fact]
+        public void J11TheGaugesDrawThemselves()
+        {
+            Input("choose dashViewPager 1");
+            File.AppendAllText(_inputs, "telemetry rpm 5000 740 30\n");
+            Until(() => Regex.IsMatch(AndroidHost.Screen(), "GaugeView #v_gauge_temp CurrentValue=\\S+ drawn \""));
         }
 
         [Fact]

@@ -91,6 +91,40 @@ namespace PritaRen.Tests
         }
 
         [Fact]
+        public void TheSliderHandleFollowsTheFingerAndStopsOnAStep()
+        {
+            TapOnPage("dashViewPager 3", "row1_btn2");
+            var screen = ShownInFrame();
+            var subtrim = OnUi(() => screen.FindViewById<Slider>(Resource.Id.subtrim));
+            // The handle of -100..100 at 0 sits mid-track, as shown; a finger 2.75 steps to its right.
+            Assert.Contains("Slider #subtrim CurrentValue=0 ", AndroidHost.Screen());
+            var width = OnUi(() => subtrim.Width) - 2 * 59;
+            int x = 59 + width / 2, to = x + (int)Math.Round(2.75 * width / 200);
+            Input($"touch subtrim {x} 30 down");
+            Input($"touch subtrim {to} 30 move");
+            Assert.NotEqual(0f, OnUi(() => subtrim.CurrentValue));
+            Input($"touch subtrim {to} 30 up");
+            Assert.Equal(3f, OnUi(() => subtrim.CurrentValue));
+            OnUi(() => subtrim.CurrentValue = 0);
+            Input("back");
+        }
+
+        [Fact]
+        public void AMaximumAboveItsMinimumIsTypedDigitByDigit()
+        {
+            TapOnPage("dashViewPager 3", "row3_btn_telem");
+            Input("type et_rx_volt_min 5");
+            // The first digit of 10, below the minimum for now.
+            Input("type et_rx_volt_max 1");
+            Assert.Contains("EditText #et_rx_volt_max \"1\"", AndroidHost.Screen());
+            Input("type et_rx_volt_max 10");
+            Assert.Contains("EditText #et_rx_volt_max \"10\"", AndroidHost.Screen());
+            Input("type et_rx_volt_min 0");
+            Input("type et_rx_volt_max 100");
+            Input("back");
+        }
+
+        [Fact]
         public void J30TheCurveChosenInTheListIsTheGroupsCurveAndShowsItsPanel()
         {
             TapOnPage("dashViewPager 3", "row1_btn2");

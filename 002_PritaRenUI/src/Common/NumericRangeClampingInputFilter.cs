@@ -44,9 +44,10 @@ namespace PritaRen.UI.Common
             {
                 float clamp = GetClampingControlValue();
                 // The comparison with the other field is strict: with lessThan set the value must
-                // be below it, otherwise above it.
+                // be below it, otherwise above it. A value not yet above it is kept while another
+                // digit could still take it there, so 10 can be typed above 5.
                 if (number < _minValue || number > _maxValue
-                    || (_lessThan && number >= clamp) || (!_lessThan && number <= clamp))
+                    || (_lessThan && number >= clamp) || (!_lessThan && number <= clamp && number * 10 > _maxValue))
                 {
                     // An empty string discards the typed input, while null keeps it unchanged.
                     return new String("");

@@ -154,7 +154,8 @@ namespace PritaRen.UI.Views
 			_raw1 = new short[FILTER_COUNT + 6];
 			_raw2 = new short[FILTER_COUNT + 6];
 			_raw3 = new short[FILTER_COUNT + 6];
-			_checkImages.ForEach(v => Post(() => { v.Visibility = ViewStates.Invisible; }));
+			// Only the nine check marks are hidden again, as in FindCheckImages.
+			_checkImages.Take(3 * 3).ToList().ForEach(v => Post(() => { v.Visibility = ViewStates.Invisible; }));
 			CheckEnableSaveButton();
 			// A fresh token is needed because the previous one was cancelled by StopCalibration.
 			_threadCancelToken = new CancellationTokenSource();
@@ -266,7 +267,7 @@ namespace PritaRen.UI.Views
 			if (cur < _mins[row] - MOVE_NOISE_BUFFER || (cur < minFilter && delta < 0))
 			{
 				// New min
-				_mins[row] = cur;
+				_mins[row] = Math.Min(_mins[row], cur);
 				_dirs[row] = Direction.Min;
 			}
 			else if (cur > _mins[row] + MOVE_NOISE_BUFFER && _dirs[row] == Direction.Min)

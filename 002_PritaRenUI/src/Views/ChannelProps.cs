@@ -89,8 +89,9 @@ namespace PritaRen.UI.Views
     /// </summary>
     protected override void OnDetachedFromWindow()
     {
-      // Unhooks every channel, not only the selected one; _vm is null if SetViewModel was never
-      // called.
+      // Unhooks every channel, not only the selected one; with no SetViewModel there is none.
+      if (_vm == null)
+        return;
       foreach (var channel in _vm.Channels)
         channel.PropertyChanged -= HandleChannelPropertyChanged;
     }
@@ -163,8 +164,11 @@ namespace PritaRen.UI.Views
       _monitor.ReverseLabels = _vm.Channels[_channelIndex].ReverseChannel;
 
       // When reversed, the low and high labels swap, and the subtrim ends follow them.
-      _lSlider.Label = _vm.Channels[_channelIndex].ReverseChannel ? _rangeLabels[2] : _rangeLabels[0];
-      _hSlider.Label = _vm.Channels[_channelIndex].ReverseChannel ? _rangeLabels[0] : _rangeLabels[2];
+      if ( this._rangeLabels != null )
+      {
+        _lSlider.Label = _vm.Channels[_channelIndex].ReverseChannel ? _rangeLabels[2] : _rangeLabels[0];
+        _hSlider.Label = _vm.Channels[_channelIndex].ReverseChannel ? _rangeLabels[0] : _rangeLabels[2];
+      }
 
       _stSlider.LeftLabel = _lSlider.Label;
       _stSlider.RightLabel = _hSlider.Label;
@@ -286,9 +290,12 @@ namespace PritaRen.UI.Views
       // These calls have to go here instead else where.
       _monitor.ReverseLabels = _vm.Channels[_channelIndex].ReverseChannel;
 
-      // Unlike the block above, this runs even when _rangeLabels is null, and then it throws.
-      _lSlider.Label = _vm.Channels[_channelIndex].ReverseChannel ? _rangeLabels[2] : _rangeLabels[0];
-      _hSlider.Label = _vm.Channels[_channelIndex].ReverseChannel ? _rangeLabels[0] : _rangeLabels[2];
+      // As in the block above, the labels are set only when there are range labels.
+      if ( this._rangeLabels != null )
+      {
+        _lSlider.Label = _vm.Channels[_channelIndex].ReverseChannel ? _rangeLabels[2] : _rangeLabels[0];
+        _hSlider.Label = _vm.Channels[_channelIndex].ReverseChannel ? _rangeLabels[0] : _rangeLabels[2];
+      }
 
       _stSlider.LeftLabel = _lSlider.Label;
       _stSlider.RightLabel = _hSlider.Label;

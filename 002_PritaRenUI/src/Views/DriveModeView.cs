@@ -78,13 +78,6 @@ namespace PritaRen.UI.Views
 
 		private void PopulateViewFromModel(View view)
 		{
-			// With no colour, the row is left unpopulated: no name, no text listener and the sort
-			// label is never found, so SetSortOrder would then throw.
-			if (DriveMode.FlagColorHex == null)
-			{
-				return;
-			}
-
 			_text.Text = DriveMode.Name;
 			// Each edit writes the name into the model before TextChanged is raised.
 			_text.AfterTextChanged += (s, e) =>
@@ -96,7 +89,11 @@ namespace PritaRen.UI.Views
 			_sortOrderTextView = view.FindViewById<TextView>(Resource.Id.driveModeSortOrder);
 			_sortOrderTextView.Text = DriveMode.SortOrder.ToString();
 
-			SetFlagColorsInUI(view);
+			// With no colour, the row keeps the layout's colours until one is picked.
+			if (DriveMode.FlagColorHex != null)
+			{
+				SetFlagColorsInUI(view);
+			}
 		}
 
 		private void SetFlagColorsInUI(View view)

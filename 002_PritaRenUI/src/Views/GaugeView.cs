@@ -79,6 +79,8 @@ namespace PritaRen.UI.Views
         public GaugeView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             GetAttributeValues(context, attrs);
+            // A surface view does not draw by default; the gauge draws itself in OnDraw.
+            SetWillNotDraw(false);
 
             // Paints are built after the attributes are read, because their text sizes and warning
             // width come from those attributes.

@@ -39,7 +39,7 @@ namespace PritaRen.UI.Views
 
             // everything else adds in the middle scrollable layout
             _contentLayout = _contentLayout ?? FindViewById<LinearLayout>(Resource.Id.scrollable_vertical_content_layout);
-            _contentLayout.AddView(child, @params);
+            _contentLayout.AddView(child, index, @params);
         }
 
         public void ScrollBy(int dx, int dy)

@@ -64,9 +64,9 @@ namespace PritaRen.UI.Views
             TypedArray a = context.Theme.ObtainStyledAttributes(attrs, Resource.Styleable.Slider, 0, 0);
             _valueFormat = a.GetString(Resource.Styleable.Slider_valueFormat);
             
-            // Adds thousands grouping with no decimals to the first placeholder. This throws if
-            // the format attribute is missing, since GetString then returns null.
-            _valueFormat = _valueFormat.Replace("{0}", "{0:N0}");
+            // Adds thousands grouping with no decimals to the first placeholder. Without the
+            // format attribute the value alone is shown.
+            _valueFormat = (_valueFormat ?? "{0}").Replace("{0}", "{0:N0}");
 
             _label = a.GetString(Resource.Styleable.Slider_label);
 
@@ -503,11 +503,11 @@ namespace PritaRen.UI.Views
             float rawValueChange = difference * sliderPercentChange;
             //current value is the drag start value + rawValueChange
             //the rawChange is rounded based on the _increment, so that it's a multiple of the _increment (i.e r(1001.2) with 1.0 _increment is 1001.0
-            float dragToValue = _dragStartValue + ((int)Math.Round(rawValueChange, (int)(1f / _increment)));
+            float dragToValue = _dragStartValue + (float)(Math.Round(rawValueChange / _increment) * _increment);
 
-            // Rate-limited moves only apply when the value is effectively unchanged; the unlimited
-            // call on release always applies.
-            if (Math.Abs(dragToValue - CurrentValue) < 0.01
+            // Rate-limited moves only apply when the value has changed; the unlimited call on
+            // release always applies.
+            if (Math.Abs(dragToValue - CurrentValue) >= 0.01
                 || !rateLimit)
             {
                 if (_clampSlider == null

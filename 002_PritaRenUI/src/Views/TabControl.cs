@@ -201,11 +201,11 @@ namespace PritaRen.UI.Views
 
         private void OnSingleTap(object sender, GestureDetector.SingleTapConfirmedEventArgs e)
         {
-            // Hit testing splits the width evenly and ignores the drawn overlap. A TabsCount of 0
-            // divides by zero here.
+            // Hit testing splits the width evenly and ignores the drawn overlap; the pixels left
+            // over by the division belong to the last tab. A TabsCount of 0 divides by zero here.
             var m = (int)e.Event.GetX();
             var tw = Width / TabsCount;
-            SelectedIndex = m / tw;
+            SelectedIndex = Math.Min(m / tw, TabsCount - 1);
         }
         #endregion
     }

@@ -28,6 +28,7 @@ namespace PritaRen.UI.Views
         public static Context _context;
         private readonly string _itemChangedBroadcastId;
         private Intent intent;
+        private BroadcastReceiver _broadcastReceiver;
         public VoiceEditText(Context context) : base(context)
         {
             _context = context;
@@ -61,11 +62,20 @@ namespace PritaRen.UI.Views
         protected override void OnFinishInflate()
         {
             Click += (object sender, EventArgs args) => HandleTextclick();
-            // Registered once per inflation and never unregistered here; fields created in code
-            // skip this method and never get a click handler or receiver.
-            var broadcastReceiver = new VoiceEditTextItemChangedReceiver(SetSelectedItemAndClose);
+            // Registered once per inflation and unregistered when the view leaves its window;
+            // fields created in code skip this method and never get a click handler or receiver.
+            _broadcastReceiver = new VoiceEditTextItemChangedReceiver(SetSelectedItemAndClose);
             var intentFilter = new IntentFilter(_itemChangedBroadcastId);
-            LocalBroadcastManager.GetInstance(_context).RegisterReceiver(broadcastReceiver, intentFilter);
+            LocalBroadcastManager.GetInstance(_context).RegisterReceiver(_broadcastReceiver, intentFilter);
+        }
+
+        protected override void OnDetachedFromWindow()
+        {
+            base.OnDetachedFromWindow();
+            if (_broadcastReceiver != null)
+            {
+                LocalBroadcastManager.GetInstance(Context).UnregisterReceiver(_broadcastReceiver);
+            }
         }
 
         /// <summary>
