@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading;
 using Android.App;
 using Android.Views;
+using Android.Widget;
 using MvvmCross.Platform;
 using PritaRen.Core.Models;
 using PritaRen.UI;
@@ -93,6 +94,18 @@ namespace PritaRen.Tests
             Input("tap comp_speed_toggle");
             UntilShown("GaugeView #v_gauge_speedometer CurrentValue=12000");
             Assert.False(model.ShowRpmAsSpeed || (bool)OnUi(() => label.GetValue(gauge)));
+        }
+
+        [Fact]
+        public void J11ABatteryHeardFirstShowsItsDetailsUnderItsOwnOverview()
+        {
+            Input("choose dashViewPager 1");
+            var overview = (TextView)Find(Resource.Id.battery_1_val);
+            var current = (TextView)Find(Resource.Id.battery_1_current_val);
+            // A real-time frame of the battery with index 1: 80 %, 1.00 A, 7.40 V.
+            File.AppendAllText(_inputs, "telemetry 0x42 0 0x29 1 25 80 0x64 0 0xF4 1 0x74 0x0E 0xD8 0x0E 0xE4 0x02\n");
+            Until(() => overview.Text == "7.40 V (80%)");
+            Assert.Equal("1.00 A", OnUi(() => current.Text));
         }
 
         [Fact]

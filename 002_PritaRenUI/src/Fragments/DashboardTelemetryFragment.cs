@@ -114,9 +114,9 @@ namespace PritaRen.UI.Fragments
             {
                 // sender must be a SmartBattery with Index 0 or 1, or the indexing throws. Each
                 // sensor type updates only its own fields, so fields from other frame types keep
-                // their last value.
+                // their last value. The fields are those of the slot the overview gave the battery.
                 SmartBattery bat = sender as SmartBattery;
-                int idx = bat.Index;
+                int idx = _battIndexToIndicator[bat.Index];
                 if (bat.LatestType == SmartBatterySensorType.BatterySensor13)
                 {
                     string v = bat.Voltage.IsValid ? bat.Voltage.Value.ToString("0.00") : _invalid;
@@ -278,7 +278,7 @@ namespace PritaRen.UI.Fragments
             Application.SynchronizationContext.Post((_) =>
             {
                 SmartBattery bat = sender as SmartBattery;
-                int idx = bat.Index;
+                int idx = _battIndexToIndicator[bat.Index];
                 if (bat.LatestType == SmartBatterySensorType.BatterySensor13)
                 {
                     for (int i = 0; i < bat.CellVoltages.Length; ++i)
@@ -369,7 +369,7 @@ namespace PritaRen.UI.Fragments
             ViewModel.MonitorStatus.BatteryPropertyChanged += OnBatteryUpdate;
 
             //update the speed/rpm option once it is known
-            string label = ViewModel.CurrentModel.ReverseCapable ? Resources.GetString(Resource.String.dash_brake) : Resources.GetString(Resource.String.dash_reverse);
+            string label = ViewModel.CurrentModel.ReverseCapable ? Resources.GetString(Resource.String.dash_reverse) : Resources.GetString(Resource.String.dash_brake);
             _rpmGroup.SetBrakeLabel(label);
         }
 
@@ -482,6 +482,9 @@ namespace PritaRen.UI.Fragments
             // Cancelling stops the monitor loop. The posted UI callback checks the token again
             // because it may run after the view is gone.
             _cts.Cancel();
+            // The battery timers start again with the next battery update to a new view.
+            _batteryTimers[0].Stop();
+            _batteryTimers[1].Stop();
 
             base.OnDestroyView();
 
