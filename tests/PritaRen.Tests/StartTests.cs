@@ -182,6 +182,14 @@ namespace PritaRen.Tests
             UntilShown("#tvDriveMode \"  Drive Mode\"\n");
         }
 
+        [Fact]
+        public void J10TheDashboardsTotalTimeCountsWholeDaysInItsHours()
+        {
+            Saved("{\"OobeCompleted\":true,\"TotalDriveTime\":\"1.02:03:04\"}");
+            Start();
+            UntilShown("#totalTimeValue \"26:03:");
+        }
+
         /// <summary>
         /// Runs the start project in a process of its own with this data folder and these
         /// settings; each step waits for its text in the output, then types its input line.

@@ -103,6 +103,7 @@ namespace PritaRen.UI.Fragments
             _timersEnabledInUI = false; // prevent timer callbacks from updating UI as we are leaving
             // Ticks already queued may still run; the flag set above makes them return early.
             _timer.Change(DISABLED, INTERVAL); // Pause timer UI thread
+            _timer.Dispose(); // OnCreateView makes a new one
             _battery.DestroyView();
             // The timers come from a shared service and outlive this fragment, so the handlers
             // must be removed or they keep the fragment alive.
@@ -304,9 +305,10 @@ namespace PritaRen.UI.Fragments
             {
                 // Substring(1) drops the leading hour digit, e.g. "01:23:45" becomes "1:23:45".
                 // Hours above 9 lose their tens digit, and TimeSpan "hh" already wraps at 24.
+                // The total and model times count whole hours, days included.
                 _timerDisplay.SetText(_currentTimer.Value.ToString("hh':'mm':'ss").Substring(1), TextView.BufferType.Normal);
-                _totalTimeLabel.SetText(_totalTimer.Value.ToString("hh':'mm':'ss"), TextView.BufferType.Normal);
-                _modelTimeLabel.SetText(_modelTimer.Value.ToString("hh':'mm':'ss"), TextView.BufferType.Normal);
+                _totalTimeLabel.SetText(((int)_totalTimer.Value.TotalHours).ToString("00") + _totalTimer.Value.ToString("':'mm':'ss"), TextView.BufferType.Normal);
+                _modelTimeLabel.SetText(((int)_modelTimer.Value.TotalHours).ToString("00") + _modelTimer.Value.ToString("':'mm':'ss"), TextView.BufferType.Normal);
                 _progressBar.Progress = _currentTimer.Progress;
                 ToggleTimerTargetAndPlaybackButtons();
             });
