@@ -418,7 +418,12 @@ namespace Android.App
         {
             _added.Remove(fragment);
             Move(fragment, keep ? LifecycleState.Created : LifecycleState.Initial);
-            if (!keep) fragment.Manager = null;
+            if (!keep)
+            {
+                // Detached, as on Android: the fragment no longer has its activity.
+                fragment.Manager = null;
+                fragment.Activity = null;
+            }
         }
 
         internal void MoveTo(LifecycleState state)

@@ -123,6 +123,35 @@ namespace PritaRen.Tests
         }
 
         [Fact]
+        public void J45TheSerialNumberTappedTwiceIsShownAgain()
+        {
+            var serial = Settings.SerialNumber;
+            OnUi(() => { Mvx.Resolve<DashboardSetupViewModel>().ShowSettingsCommand.Execute(); return 0; });
+            AndroidHost.WaitIdle();
+            Input("tap fragment_settings_text_serial_number_value");
+            Input("tap fragment_settings_text_serial_number_value");
+            // Each tap's notice shows for three seconds.
+            Thread.Sleep(3500);
+            Until(() => Screen.Contains("#fragment_settings_text_serial_number_value \"" + serial + "\""));
+            Assert.Equal(serial, Settings.SerialNumber);
+        }
+
+        [Fact]
+        public void J45TheSettingsLeftWhileTheCopyNoticeShowsKeepTheSerialNumber()
+        {
+            var serial = Settings.SerialNumber;
+            OnUi(() => { Mvx.Resolve<DashboardSetupViewModel>().ShowSettingsCommand.Execute(); return 0; });
+            AndroidHost.WaitIdle();
+            Input("tap fragment_settings_text_serial_number_value");
+            Input("back");
+            // The notice shows for three seconds.
+            Thread.Sleep(3500);
+            AndroidHost.WaitIdle();
+            Assert.Null(AndroidHost.Ended);
+            Assert.Equal(serial, Settings.SerialNumber);
+        }
+
+        [Fact]
         public void J23J24BackOnTheListItShowsTheDuplicateAndNoLongerTheDeletedCurrentModel()
         {
             var current = Settings.CurrentModel;

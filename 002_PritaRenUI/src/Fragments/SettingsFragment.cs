@@ -67,7 +67,9 @@ namespace PritaRen.UI.Fragments
             };
             _serialNoView.Click += (s, e) =>
             {                
-                CopyToClipboard(_serialNoView.Text);
+                // While the notice shows, the serial number is already on the clipboard.
+                if (_serialNoView.Text != Resources.GetString(Resource.String.copied_to_clipboard))
+                    CopyToClipboard(_serialNoView.Text);
             };
         }
         
@@ -85,10 +87,15 @@ namespace PritaRen.UI.Fragments
 
             new OneShot().Execute(() =>
             {
-                Activity.RunOnUiThread(() =>
-                {
-                    _serialNoView.SetText(serialNo, TextView.BufferType.Normal);
-                });
+                // The screen may have been left in the meantime: then the serial number goes back
+                // into the settings the view was bound to.
+                if (Activity == null)
+                    ViewModel.Settings.SerialNumber = serialNo;
+                else
+                    Activity.RunOnUiThread(() =>
+                    {
+                        _serialNoView.SetText(serialNo, TextView.BufferType.Normal);
+                    });
             },3000);
         }
 
