@@ -6,6 +6,7 @@ using MvvmCross.Platform;
 using PritaRen.Core.Models;
 using PritaRen.UI;
 using PritaRen.UI.Common;
+using PritaRen.UI.Views;
 using Xunit;
 using static PritaRen.Tests.UiTests;
 
@@ -85,6 +86,37 @@ namespace PritaRen.Tests
             Assert.Equal("Hot motor", Temperature.AlertSpeech);
             Feed(120);
             Until(() => Played("say \"Hot motor\"") == 1);
+        }
+
+        [Fact]
+        public void J43AThresholdEditedOnTheScreenIsAppliedWhenTheScreenIsLeft()
+        {
+            Input("check switch_alert_telemtemp");
+            Feed(120);
+            Until(() => Played("tone") == 1);
+            // Applied anew, the alert sounds again for the new threshold.
+            Input("type edit_alert_telemtemp_threshold 110");
+            Input("back");
+            Feed(120);
+            Until(() => Played("tone") == 2);
+            Temperature.Threshold = 100;
+        }
+
+        [Fact]
+        public void J49AButtonsOnlyPickerTakesNoTrimmerMovedOnTheTransmitter()
+        {
+            Input("check switch_alert_telemtemp");
+            Input("choose spinner_telemtemp 3");
+            Input("tap telemtemp_trimmerbutton");
+            var monitor = Mvx.Resolve<MonitorStatus>();
+            monitor.HandleCPButtonEvent(Trimmer.ATrimmerNorm, 0);
+            monitor.HandleCPButtonEvent(Trimmer.ATrimmerNorm, 1);
+            AndroidHost.WaitIdle();
+            // Trimmer A trims the throttle: taken, it would be offered for reassignment.
+            Assert.DoesNotContain("Reassign", AndroidHost.Screen());
+            Input("tap btn_dialog_ok");
+            var button = OnUi(() => PritaRenActivityManager.CurrentActivity.FindViewById<TrimmerButton>(Resource.Id.telemtemp_trimmerbutton));
+            Assert.Equal(Trimmer.None, OnUi(() => button.SelectedTrimmer));
         }
 
         [Fact]

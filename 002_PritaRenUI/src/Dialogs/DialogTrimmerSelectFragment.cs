@@ -263,6 +263,10 @@ namespace PritaRen.UI.Dialogs
 			{
 				return;
 			}
+			if (e.Trimmer.IsTrimmer() && !_trimmerTypes.HasFlag(TrimmerTypes.Trimmers) && _trimmerTypes != TrimmerTypes.All)
+			{
+				return;
+			}
 			if (!e.Trimmer.IsTrimmer() &&
 				!_trimmerTypes.HasFlag(TrimmerTypes.Buttons) &&
 				!_trimmerTypes.HasFlag(TrimmerTypes.Switch))

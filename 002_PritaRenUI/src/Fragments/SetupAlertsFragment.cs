@@ -207,8 +207,9 @@ namespace PritaRen.UI.Fragments
         /// </summary>
         public override void OnDestroyView()
         {
-            // Pushes the alert settings held by the ViewModel to wherever ApplyAlertSettings sends
-            // them when the view is torn down.
+            // The edited thresholds are copied first, so they are applied with the rest. Then the
+            // ViewModel's ApplyAlertSettings stops applying later changes.
+            SetValues();
             ViewModel.ApplyAlertSettings();
             base.OnDestroyView();
         }
