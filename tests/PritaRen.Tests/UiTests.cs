@@ -128,6 +128,33 @@ namespace PritaRen.Tests
         }
 
         [Fact]
+        public void J41TheRpmLabelsSayRpmUntilTheSwitchShowsSpeed()
+        {
+            TapOnPage("dashViewPager 3", "row3_btn_telem");
+            Assert.Contains("#label_rpm_min \"RPM\"", AndroidHost.Screen());
+            Input("check switch_rpm");
+            Assert.DoesNotContain("#label_rpm_min \"RPM\"", AndroidHost.Screen());
+            Input("check switch_rpm");
+            Input("back");
+        }
+
+        [Fact]
+        public void J30TheDeleteButtonDeletesTheCustomCurvesSelectedPoint()
+        {
+            TapOnPage("dashViewPager 3", "row1_btn2");
+            Input("choose curveType 1");
+            var points = Settings.CurrentModel.CurrentDriveMode.ThrottleBrake.CustomCurvePoints;
+            var count = points.Count;
+            // A tap between two points adds one there and selects it.
+            Input("touch servoCustomGraph 900 24");
+            Assert.Equal(count + 1, points.Count);
+            Input("tap deleteCustomBtn");
+            Assert.Equal(count, points.Count);
+            Input("choose curveType 0");
+            Input("back");
+        }
+
+        [Fact]
         public void TheWizardsReceiverChoiceGivesTheDashboardItsTelemetryPageAsSecondPage()
         {
             Assert.Equal(Receiver.SR4000T_Telemetry, Settings.CurrentModel.Receiver);

@@ -118,9 +118,9 @@ namespace PritaRen.UI.Fragments
                 return;
             }
             _deleteCustomBtn = View.View.FindViewById<Button>(Resource.Id.deleteCustomBtn);
-            // The defaultCustomBtn button is wired to delete the selected point. The
-            // deleteCustomBtn button is kept only to update its label and background.
-            View.View.FindViewById<Button>(Resource.Id.defaultCustomBtn).Click += HandleCustomCurveDeleteBtnClick;
+            // The deleteCustomBtn button deletes the selected point; its label and background
+            // follow the selection.
+            _deleteCustomBtn.Click += HandleCustomCurveDeleteBtnClick;
             _customGraph = View.View.FindViewById<ServoCustomCurveGraph>(Resource.Id.servoCustomGraph);
             _customGraph.SelectedPointNumChanged += HandleCustomSelectedPointNumChanged;
             // Selecting point 0 runs HandleCustomSelectedPointNumChanged, which sets the initial

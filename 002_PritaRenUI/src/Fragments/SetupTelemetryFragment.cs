@@ -122,7 +122,8 @@ namespace PritaRen.UI.Fragments
 
         private void ToggleRpmAndMphLabels()
         {
-            int resourceId = UnitsStringService.GetSpeedAbbreviationLowercase();
+            // The switch on shows speed, off shows RPM.
+            int resourceId = _rpmSwitch.Checked ? UnitsStringService.GetSpeedAbbreviationLowercase() : Resource.String.SensorType_RPM;
 
             _rpmMaxLabel.SetText(resourceId);
             _rpmMinLabel.SetText(resourceId);
