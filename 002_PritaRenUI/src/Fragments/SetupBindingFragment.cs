@@ -135,16 +135,17 @@ namespace PritaRen.UI.Fragments
                 if (_timer == null)
                 {
                     // Clears the previous result before the new attempt starts.
+                    _isBinding = true;
                     SetBindingStatus(BindType.Unknown);
                     SpinBindingButton();
                     ViewModel.StartBinding(HandleBindingStatus);
-                    _isBinding = true;
                 }
                 else
                 {
                     ViewModel.AbortBinding();
                     StopBindingButton();
                     _isBinding = false;
+                    SetBindingStatus(BindType.Unknown);
                 }
             }
         }
@@ -204,8 +205,8 @@ namespace PritaRen.UI.Fragments
             Activity.RunOnUiThread(() =>
             {
                 StopBindingButton();
-                SetBindingStatus(type);
                 _isBinding = false;
+                SetBindingStatus(type);
             });
         }
 
@@ -215,8 +216,7 @@ namespace PritaRen.UI.Fragments
                 return;
 
             var statusFrame = View.FindViewById<TextView>(Resource.Id.bindChoiceDetectedLbl);
-            // The "detecting" label shows only while a bind is running with no type known yet. The
-            // start click calls this before _isBinding is set true, so that call hides it.
+            // The "detecting" label shows only while a bind is running with no type known yet.
             statusFrame.Visibility = type == BindType.Unknown && _isBinding ? ViewStates.Visible : ViewStates.Gone;
 
             var protocolResultText = View.FindViewById<TextView>(Resource.Id.bindChoiceProtocolData);
@@ -225,7 +225,7 @@ namespace PritaRen.UI.Fragments
             var frameRateText = View.FindViewById<TextView>(Resource.Id.bindChoiceResultData);
             frameRateText.Text = GetFrameRateTextFromBindType(type);
 
-            bool foundProtocol = false;
+            bool foundProtocol = protocolResultText.Text != "?";
 
             View.FindViewById<TextView>(Resource.Id.bindChoiceResultLbl).Visibility = foundProtocol ? ViewStates.Visible : ViewStates.Invisible;
             View.FindViewById<ImageView>(Resource.Id.bindChoiceArrowView).Visibility = foundProtocol ? ViewStates.Visible : ViewStates.Invisible;

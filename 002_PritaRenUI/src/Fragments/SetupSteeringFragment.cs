@@ -30,6 +30,7 @@ namespace PritaRen.UI.Fragments
         private Slider _frontRate;
         private Slider _rearRate;
         private DriveModeManager _dmManager;
+        private SteeringSettings _awsSteering;
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Android.OS.Bundle savedInstanceState)
         {
             base.OnCreateView(inflater, container, savedInstanceState);
@@ -52,9 +53,10 @@ namespace PritaRen.UI.Fragments
         public override void OnDestroyView()
         {
             base.OnDestroyView();
-            // Unhooks from the same Steering object that was hooked earlier. If the current drive
-            // mode has changed since then, the original handler stays attached.
-            ViewModel.CurrentModel.CurrentDriveMode.Steering.PropertyChanged -= HandleAwsModeChangedEvent;
+            // Unhooks from the same Steering object that was hooked earlier, even if the current
+            // drive mode has changed since then.
+            if (_awsSteering != null)
+                _awsSteering.PropertyChanged -= HandleAwsModeChangedEvent;
             ViewModel.MonitorStatus.InputValuesNeeded = false;
             _dmManager.DriveModeActivated -= HandleDriveModeActivated;
         }
@@ -68,7 +70,8 @@ namespace PritaRen.UI.Fragments
                 _frontRate.Label = this.Resources.GetString(Resource.String.setup_steering_front_rate);
                 _awsLayout.Visibility = ViewStates.Visible;
                 HandleAwsModeChanged(ViewModel.CurrentModel.CurrentDriveMode.Steering.AwsMode);
-                ViewModel.CurrentModel.CurrentDriveMode.Steering.PropertyChanged += HandleAwsModeChangedEvent;
+                _awsSteering = ViewModel.CurrentModel.CurrentDriveMode.Steering;
+                _awsSteering.PropertyChanged += HandleAwsModeChangedEvent;
             }
         }
 
