@@ -230,5 +230,37 @@ namespace PritaRen.Tests
             }
             Input("back");
         }
+
+        [Fact]
+        public void J29AfterThePeersLinkDropsTheReceiverTakesTheNextOne()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            AndroidHost.Settings[AndroidHost.BluetoothPortSetting] = port.ToString();
+            try
+            {
+                ShowModels();
+                Input("tap \"Receive by Bluetooth\"");
+                // A sender connects and goes away before sending, then another one connects.
+                for (var i = 0; i < 2; i++)
+                {
+                    Until(() => Screen.Contains("#BluetoothDialogHeaderTextView \"Searching\""));
+                    using (var peer = new TcpClient())
+                    {
+                        peer.Connect(IPAddress.Loopback, port);
+                        peer.GetStream().Write(System.Text.Encoding.ASCII.GetBytes("PritaRen Tx\n"));
+                        Until(() => Screen.Contains("#BluetoothDialogHeaderTextView \"Connected\""));
+                    }
+                }
+                Input("tap DialogOkCancelButtonCancel");
+            }
+            finally
+            {
+                AndroidHost.Settings.Remove(AndroidHost.BluetoothPortSetting);
+            }
+            Input("back");
+        }
     }
 }

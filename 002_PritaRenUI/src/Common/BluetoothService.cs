@@ -180,12 +180,14 @@ namespace PritaRen.UI.Common
         }
 
         /// <summary>
-        /// Indicate that the connection was lost and notify the UI Activity.
+        /// Indicate that the connection was lost and notify the UI Activity; Start then rebuilds
+        /// the listener that Connected cancelled, as ConnectThread does after ConnectionFailed.
         /// </summary>
         public void ConnectionLost()
         {
             this.SetState(BluetoothServiceStates.STATE_LISTEN);
             this._connectedDeviceName = null;
+            this.Start();
         }
 
         /// <summary>
@@ -396,8 +398,8 @@ namespace PritaRen.UI.Common
 
             public override void Run()
             {
-                // Loops until the read throws; Cancel closes the socket, which ends the loop and
-                // reports ConnectionLost.
+                // Loops until the read throws; Cancel closes the socket, which ends the loop
+                // without reporting ConnectionLost.
                 while (true)
                 {
                     try
@@ -413,8 +415,12 @@ namespace PritaRen.UI.Common
                     }
                     catch (System.Exception)
                     {
-                        // start listening for another connection
-                        this._service.ConnectionLost();
+                        // start listening for another connection, unless Stop or a newer link
+                        // cancelled this one
+                        lock (this._service)
+                        {
+                            if (this._service.connectedThread == this) this._service.ConnectionLost();
+                        }
                         break;
                     }
                 }
