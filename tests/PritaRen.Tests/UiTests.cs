@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Support.V4.View;
 using Android.Views;
@@ -65,6 +66,27 @@ namespace PritaRen.Tests
         private static MainActivity Main => (MainActivity)PritaRenActivityManager.CurrentActivity;
 
         private static SystemSettings Settings => Mvx.Resolve<SystemSettings>();
+
+        private class PersistedListener : IListener<SettingsPersistedMessage>
+        {
+            public void MessageReceived(SettingsPersistedMessage theEvent) { }
+        }
+
+        [Fact]
+        public async Task ListenersAddedOnAnotherThreadWhileTheAppPublishesLeaveThePublishWhole()
+        {
+            var messages = Mvx.Resolve<IMessageService>();
+            var listeners = Enumerable.Range(0, 1000).Select(_ => new PersistedListener()).ToList();
+            listeners.ForEach(messages.AddListener);
+            var adding = Task.Run(() =>
+            {
+                foreach (var listener in Enumerable.Range(0, 1000).Select(_ => new PersistedListener()).ToList())
+                    messages.AddListener(listener);
+            });
+            while (!adding.IsCompleted) messages.Publish(new SettingsPersistedMessage());
+            await adding;
+            GC.KeepAlive(listeners);
+        }
 
         [Fact]
         public void SetupButtonShowsItsScreenInTheMainFrameAndBackReturnsToTheDashboard()

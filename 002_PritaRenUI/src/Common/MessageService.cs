@@ -55,34 +55,33 @@ namespace PritaRen.UI.Common
 
             var listenerGarbage = new List<WeakReference> ();
 
+            // The lock is held while the list is walked and pruned, so an AddListener on another
+            // thread waits until this publish is done.
             lock (eventListeners) {
                 listeners = GetListeners (listenerType);
-            }
-            // The list is iterated outside the lock, so an AddListener on another thread during
-            // this loop can throw.
-            foreach (var wRef in listeners) {
-                if(wRef.IsAlive){
-
+                foreach (var wRef in listeners) {
                     var listener = (IListener<TListener>)wRef.Target;
+                    if(listener != null){
 
-                    // Delivery is posted to the caller's context, such as the UI thread, and
-                    // without one a default context queues it on the thread pool.
-                    var syncContext = SynchronizationContext.Current ?? new SynchronizationContext();
-                    syncContext.Post (new SendOrPostCallback((s) => {
-                        // Target is read before posting, so the listener stays alive until this
-                        // callback runs.
-                        listener.MessageReceived (eventToPublish);
-                    }), null);
+                        // Delivery is posted to the caller's context, such as the UI thread, and
+                        // without one a default context queues it on the thread pool.
+                        var syncContext = SynchronizationContext.Current ?? new SynchronizationContext();
+                        syncContext.Post (new SendOrPostCallback((s) => {
+                            // Target is read before posting, so the listener stays alive until this
+                            // callback runs.
+                            listener.MessageReceived (eventToPublish);
+                        }), null);
 
-                } else {
-                    listenerGarbage.Add (wRef);
+                    } else {
+                        listenerGarbage.Add (wRef);
+                    }
                 }
-            }
 
-            // References to collected listeners are pruned so the lists do not grow without end.
-            if (listenerGarbage.Any ()) {
-                foreach (var wRef in listenerGarbage) {
-                    listeners.Remove (wRef);
+                // References to collected listeners are pruned so the lists do not grow without end.
+                if (listenerGarbage.Any ()) {
+                    foreach (var wRef in listenerGarbage) {
+                        listeners.Remove (wRef);
+                    }
                 }
             }
         }
