@@ -87,7 +87,7 @@ namespace PritaRen.Tests
 
             Assert.Equal(7, _cp.GetModelMatchId());
             Assert.Equal(80, _cp.GetThrottleRate());
-            Assert.Equal(-40, _cp.GetSteeringRearRate());
+            Assert.Equal(40, _cp.GetSteeringRearRate());
             _cp.GetAvcSettings(out var priority, out var steeringGain, out var throttleGain);
             Assert.Equal((50, 30, -20), (priority, steeringGain, throttleGain));
             Assert.Equal(12, _cp.GetTrimPercent(Trimmer.BTrimmerNorm));

@@ -639,8 +639,11 @@ namespace PritaRen.UI.DX6RApp
             // in the collection are ignored, and an empty collection gives no flags.
             var driveMode = GetMixActivationDriveModeFlags(driveModes);
 
-            if (CPApi.setPMixDriveModeActivation(targetDevId, (ushort)driveMode) == CPServiceError.TimeoutError)
-                ExWrap(CPApi.setPMixDriveModeActivation(targetDevId, (ushort)driveMode), _MAX_TIMEOUT_ALLOWED);
+            lock (lockObj)
+            {
+                if (CPApi.setPMixDriveModeActivation(targetDevId, (ushort)driveMode) == CPServiceError.TimeoutError)
+                    ExWrap(CPApi.setPMixDriveModeActivation(targetDevId, (ushort)driveMode), _MAX_TIMEOUT_ALLOWED);
+            }
         }
 
         private EDriveModeFlags GetMixActivationDriveModeFlags(System.Collections.Generic.ICollection<byte> driveModes)
@@ -1093,9 +1096,9 @@ namespace PritaRen.UI.DX6RApp
                     ExWrap(CPApi.getAWSSettings(_currentDriveMode, out awsMode, out matchAwsTrims, out rightRate, out leftRate),
                         _MAX_TIMEOUT_ALLOWED);
             }
-            // Only the left rear rate is returned. SetAwsSettings writes it as the negation of the
-            // requested rate, so a stored 40 reads back as -40.
-            return leftRate;
+            // Only the right rear rate is returned. SetAwsSettings writes it as the requested rate
+            // and the left one as its negation, so a stored 40 reads back as 40.
+            return rightRate;
         }
 
         public void SetSteeringRateOtfButton(Trimmer trimmer)
@@ -1479,8 +1482,8 @@ namespace PritaRen.UI.DX6RApp
         }
 
         /// <summary>
-        /// This takes no lock of its own. Every caller in this class calls it while holding
-        /// lockObj.
+        /// Every caller in this class calls it while holding lockObj; the lock taken here again
+        /// covers the callers outside it.
         /// </summary>
         public void SetDigitalToggle(Trimmer trimmer, bool isToggle)
         {
@@ -1488,8 +1491,11 @@ namespace PritaRen.UI.DX6RApp
 
             // The device ID is narrowed to a byte for this API, unlike the other calls that take
             // ECPSIDS.
-            if (CPApi.setSwitchIsToggle((byte)(int)devId, isToggle) == CPServiceError.TimeoutError)
-                ExWrap(CPApi.setSwitchIsToggle((byte)(int)devId, isToggle), _MAX_TIMEOUT_ALLOWED);
+            lock (lockObj)
+            {
+                if (CPApi.setSwitchIsToggle((byte)(int)devId, isToggle) == CPServiceError.TimeoutError)
+                    ExWrap(CPApi.setSwitchIsToggle((byte)(int)devId, isToggle), _MAX_TIMEOUT_ALLOWED);
+            }
         }
 
         private void SetTrimControl(ECPSIDS devID, int numPos, bool isMomentary,
