@@ -76,7 +76,8 @@ namespace PritaRen.UI
 
         /// <summary>
         /// Runs about every 50 ms. A syncing-down error skips the rest of that pass, including the
-        /// sleep, and retries at once; any other API error ends the task.
+        /// sleep, and retries at once; any other API error skips the rest of that pass and polls
+        /// on after the sleep.
         /// </summary>
         private void MonitorCPInputs()
         {
@@ -97,7 +98,7 @@ namespace PritaRen.UI
                     {
                         continue;
                     }
-                    throw;
+                    Thread.Sleep(50);
                 }
             }
         }
@@ -274,7 +275,7 @@ namespace PritaRen.UI
             {
                 // Any failure is logged and swallowed so that the native callback never sees a
                 // managed exception.
-                System.Console.WriteLine("Telem Exception({0:X2}): " + e.Data, (ushort)(int)eventID);
+                System.Console.WriteLine("Telem Exception({0:X2}): {1}", (ushort)(int)eventID, e.Message);
             }
         }
 

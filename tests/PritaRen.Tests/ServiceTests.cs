@@ -35,6 +35,22 @@ namespace PritaRen.Tests
             }
         }
 
+        /// <summary>
+        /// Its first read of the channels gets no answer from the radio; it counts the reads.
+        /// </summary>
+        public class UnansweredCp : DispatchProxy
+        {
+            public int Reads;
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                if (method.Name != nameof(ICPService.GetAllChannelData))
+                    return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+                if (Interlocked.Increment(ref Reads) == 1) throw new SG3CPApiException(CPServiceError.RadioNotConnected);
+                return new ushort[16];
+            }
+        }
+
         private readonly Recorder _cp;
         private readonly SystemSettings _settings;
 
@@ -188,6 +204,20 @@ namespace PritaRen.Tests
             manager.ActivateModel(copy);
             Assert.Contains(_cp.Calls, c => c.Name == nameof(ICPService.SetModelMatchId) && (byte)c.Args[0] == copy.ModelMatch);
             Assert.Contains(_cp.Calls, c => c.Name == nameof(ICPService.PushModelDump));
+        }
+
+        [Fact]
+        public void TheBackgroundMonitorPollsOnAfterAFailedRead()
+        {
+            var cp = DispatchProxy.Create<ICPService, UnansweredCp>();
+            Mvx.RegisterSingleton(cp);
+            var monitor = new PritaRen.UI.CPBackgroundMonitor();
+            monitor.Initialize();
+            monitor.StartMonitoring();
+
+            var reads = (UnansweredCp)(object)cp;
+            for (var i = 0; i < 100 && Volatile.Read(ref reads.Reads) < 3; i++) Thread.Sleep(20);
+            Assert.True(Volatile.Read(ref reads.Reads) >= 3);
         }
     }
 }
