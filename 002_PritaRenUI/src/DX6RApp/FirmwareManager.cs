@@ -205,10 +205,10 @@ namespace PritaRen.UI.DX6RApp
                 CPServiceError executeError = CPApi.executeBootloader();
                 if (CPVersionInfo != null)
                 {
-                    // The result of executeBootloader is checked only for known versions where
-                    // every part passes its threshold. For other or unknown versions, the update
-                    // continues even if the switch failed.
-                    if (CPVersionInfo.FirmwareMajor >= 1 && CPVersionInfo.FirmwareMinor >= 1 && CPVersionInfo.FirmwareBuild >= 11)
+                    // The result of executeBootloader is checked only for known versions from
+                    // 1.1.11 on. For older or unknown versions, the update continues even if the
+                    // switch failed.
+                    if (new Version(CPVersionInfo.FirmwareMajor, CPVersionInfo.FirmwareMinor, CPVersionInfo.FirmwareBuild) >= new Version(1, 1, 11))
                     {
                         if (executeError != CPServiceError.Succeed)
                         {
@@ -247,7 +247,9 @@ namespace PritaRen.UI.DX6RApp
             {
                 // The delegate must stay alive while native code may call it.
                 IntPtr ptr = Marshal.GetFunctionPointerForDelegate(callback);
-                return CPApi.updateUsingSaxFile(blobPtr, blobLen, ptr);
+                var res = CPApi.updateUsingSaxFile(blobPtr, blobLen, ptr);
+                GC.KeepAlive(callback);
+                return res;
             }
             catch
             {
