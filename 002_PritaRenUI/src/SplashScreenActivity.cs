@@ -240,8 +240,12 @@ namespace PritaRen.UI
           // Communications is ready, start a settings observer and model push then wait for it to complete.
           _modelPushStarted = true;
           // Not awaited; the handler keeps running and later polls _pushTask, which stays null
-          // unless the firmware is Good.
-          CheckFirmwareVersionAndUpdate();
+          // unless the firmware is Good. A fault is shown and then reported as a crash.
+          CheckFirmwareVersionAndUpdate().ContinueWith(t => RunOnUiThread(() =>
+          {
+            CrashUtils.GracefulClose(FragmentManager, Resource.String.firmware_update_unsuccessful, t.Exception.InnerException);
+            _waitHelper.Stop();
+          }), TaskContinuationOptions.OnlyOnFaulted);
         }
         else if (_pushTask != null && _pushTask.IsCompleted)
         {
@@ -378,6 +382,9 @@ namespace PritaRen.UI
 
     private async Task ShowWorkaroundUiAndWaitForSleep()
     {
+      // Only a sleep and wake after the dialog below counts, not a pause earlier in the start.
+      _deviceSlept = false;
+      _deviceSleptThenWoken = false;
       var tv = FindViewById<TextView>(Resource.Id.verbose_status);
 
       RunOnUiThread(() =>
