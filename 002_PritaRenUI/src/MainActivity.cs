@@ -197,15 +197,15 @@ namespace PritaRen.UI
             }
             _tonePlayer.OnStart();
 
-            // The battery receiver is registered once per process, on the given context, and never
-            // unregistered here.
+            // The battery receiver is registered once per process, on the application context, so
+            // it outlives this activity, and never unregistered here.
             if(!Mvx.CanResolve<BatteryService>())
             {
                 BatteryService battery = new BatteryService();
                 Mvx.RegisterSingleton(battery);
 
                 IntentFilter iFilter = new IntentFilter(Intent.ActionBatteryChanged);
-                context.RegisterReceiver(battery, iFilter);
+                context.ApplicationContext.RegisterReceiver(battery, iFilter);
             }
 
             MacroUtils.InitializeSensorDictionary();
