@@ -162,7 +162,8 @@ namespace PritaRen.UI.Common
             // duplicate keys.
             _dictionary.Clear();
             var currentLang = Locale.Default.Language;
-            _response = new StreamReader(Android.App.Application.Context.Assets.Open("macrojson.json")).ReadToEnd();
+            using (var reader = new StreamReader(Android.App.Application.Context.Assets.Open("macrojson.json")))
+                _response = reader.ReadToEnd();
             var obj = JsonConvert.DeserializeObject<Dictionary<string, object>>(_response);
             // Here the list is already filled, so this call does not recurse back into
             // InitJsonData.
