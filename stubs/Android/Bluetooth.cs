@@ -14,11 +14,15 @@ namespace Android.Bluetooth
 {
     public enum ScanMode { None = 20, Connectable = 21, ConnectableDiscoverable = 23 }
 
+    public enum State { Off = 10, TurningOn = 11, On = 12, TurningOff = 13 }
+
     public sealed class BluetoothAdapter : Java.Lang.Object
     {
         public const string ActionDiscoveryFinished = "android.bluetooth.adapter.action.DISCOVERY_FINISHED";
         public const string ActionRequestDiscoverable = "android.bluetooth.adapter.action.REQUEST_DISCOVERABLE";
         public const string ExtraDiscoverableDuration = "android.bluetooth.adapter.extra.DISCOVERABLE_DURATION";
+        public const string ActionStateChanged = "android.bluetooth.adapter.action.STATE_CHANGED";
+        public const string ExtraState = "android.bluetooth.adapter.extra.STATE";
 
         private static BluetoothAdapter _default;
 
@@ -31,7 +35,18 @@ namespace Android.Bluetooth
         public bool IsDiscovering { get; private set; }
         public ScanMode ScanMode { get; internal set; } = ScanMode.Connectable;
 
-        public bool Enable() => IsEnabled = true;
+        /// <summary>Turns the adapter on a moment later, as Android does, and then sends STATE_CHANGED (On).</summary>
+        public bool Enable()
+        {
+            if (IsEnabled) return true;
+            Task.Run(async () =>
+            {
+                await Task.Delay(200);
+                IsEnabled = true;
+                AndroidHost.Broadcasts.Send(new Intent(ActionStateChanged).PutExtra(ExtraState, (int)State.On));
+            });
+            return true;
+        }
 
         public bool Disable()
         {

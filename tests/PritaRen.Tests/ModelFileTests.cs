@@ -262,5 +262,28 @@ namespace PritaRen.Tests
             }
             Input("back");
         }
+
+        [Fact]
+        public void J28WithBluetoothTurnedOffTheSendDialogTurnsItOnAndListsTheReceiver()
+        {
+            AndroidHost.Settings[AndroidHost.BluetoothPeersSetting] = "PritaRen Rx=1";
+            try
+            {
+                // As the RF dialog turns it off.
+                Utils.SetBluetoothEnable(false);
+                ShowModels();
+                Edit(Settings.CurrentModel);
+                Input("tap btnBluetooth");
+                Until(() => Screen.Contains("#select_device"));
+                Input("tap DialogOkCancelButtonCancel");
+            }
+            finally
+            {
+                AndroidHost.Settings.Remove(AndroidHost.BluetoothPeersSetting);
+                Utils.SetBluetoothEnable(true);
+            }
+            Input("back");
+            Input("back");
+        }
     }
 }

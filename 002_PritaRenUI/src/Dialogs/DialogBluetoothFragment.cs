@@ -120,8 +120,8 @@ namespace PritaRen.UI.Dialogs
         }
 
         /// <summary>
-        /// Registers the same receiver for found-device and discovery-finished broadcasts;
-        /// OnReceive only acts on found devices.
+        /// Registers the same receiver for found-device, discovery-finished and adapter-state
+        /// broadcasts; OnReceive acts on found devices and on the adapter turning on.
         /// </summary>
         private void InitializeBluetoothObjects()
         {
@@ -137,6 +137,8 @@ namespace PritaRen.UI.Dialogs
             IntentFilter filter = new IntentFilter(BluetoothDevice.ActionFound);
             Activity.RegisterReceiver(_receiver, filter);
             filter = new IntentFilter(BluetoothAdapter.ActionDiscoveryFinished);
+            Activity.RegisterReceiver(_receiver, filter);
+            filter = new IntentFilter(BluetoothAdapter.ActionStateChanged);
             Activity.RegisterReceiver(_receiver, filter);
             // Service events come back through MyHandler, which drives SetStateAndUi and
             // receiveModelInformation.
@@ -204,6 +206,8 @@ namespace PritaRen.UI.Dialogs
             {
                 _bluetoothService.Stop();
             }
+            // A later change of the adapter's state must not start this closed dialog again.
+            Activity.UnregisterReceiver(_receiver);
         }
 
         private void ReceiverInitializeText()
@@ -287,7 +291,9 @@ namespace PritaRen.UI.Dialogs
 
             if (!_adapter.IsEnabled)
             {
+                // Enabling is asynchronous: pairing starts once the adapter reports it is on.
                 _adapter.Enable();
+                return;
             }
 
             if (_adapter.ScanMode != ScanMode.ConnectableDiscoverable)
@@ -310,7 +316,9 @@ namespace PritaRen.UI.Dialogs
 
             if (!_adapter.IsEnabled)
             {
+                // Enabling is asynchronous: pairing starts once the adapter reports it is on.
                 _adapter.Enable();
+                return;
             }
             RestartBluetoothDiscovery();
         }
@@ -603,6 +611,10 @@ namespace PritaRen.UI.Dialogs
                         //found a device with a name matching this application
                         _dialogBluetoothFragment.AddBluetoothDevice(device);
                     }
+                }
+                else if (action == BluetoothAdapter.ActionStateChanged && intent.GetIntExtra(BluetoothAdapter.ExtraState, 0) == (int)State.On)
+                {
+                    _dialogBluetoothFragment.StartBluetoothCommunication();
                 }
             }
         }
