@@ -13,6 +13,7 @@ using PritaRen.Core.Models;
 using PritaRen.Core.Services;
 using PritaRen.Core.ViewModels;
 using PritaRen.UI;
+using PritaRen.UI.Activities;
 using PritaRen.UI.Common;
 using PritaRen.UI.Views;
 using Xunit;
@@ -93,6 +94,45 @@ namespace PritaRen.Tests
             Input("tap btn_dialog_ok");
             Assert.Equal(count + 2, OnUi(Rows).Count);
             Input("back");
+        }
+
+        /// <summary>
+        /// Taps the file picker's row of that name.
+        /// </summary>
+        private static void ChooseFile(string name) => Input("choose file_picker_list " +
+            Screen.Split('\n').Where(l => l.Contains("#file_picker_item_filename ")).ToList().FindIndex(l => l.EndsWith("\"" + name + "\"")));
+
+        [Fact]
+        public void TheUpdatersFilePickerDropsTheSelectionOfAFolderLeftByFolderUp()
+        {
+            var sub = Path.Combine(Data, "sdcard1", "firmware");
+            Directory.CreateDirectory(sub);
+            File.WriteAllText(Path.Combine(sub, "firmware.sax"), "SAX 2.4.0\n");
+            TapOnPage("dashViewPager 3", "\"Update\"");
+            Input("tap cp_updatebutton");
+            Until(() => Screen.StartsWith("== FilePickerActivity"));
+            ChooseFile("firmware");
+            ChooseFile("firmware.sax");
+            Assert.Contains("#file_picker_confirm \"OK\"\n", Screen);
+            Input("tap file_picker_folder_up");
+            Assert.Contains("#file_picker_confirm \"OK\" (disabled)", Screen);
+            Input("tap file_picker_cancel");
+            Until(() => Screen.StartsWith("== MainActivity"));
+            Input("back");
+        }
+
+        [Fact]
+        public void TheFolderPickerReturnsTheFolderOpened()
+        {
+            var start = Path.Combine(Data, "sdcard1", "folders");
+            Directory.CreateDirectory(Path.Combine(start, "sub"));
+            string[] picked = null;
+            OnUi(() => { FilePickerActivity.Show(PritaRenActivityManager.CurrentActivity, start, FilePickerActivity.Mode.DirectoriesOnly, paths => picked = paths); return 0; });
+            Until(() => Screen.StartsWith("== FilePickerActivity"));
+            ChooseFile("sub");
+            Input("tap file_picker_confirm");
+            Assert.Equal(new[] { Path.Combine(start, "sub") }, picked);
+            Until(() => Screen.StartsWith("== MainActivity"));
         }
 
         [Fact]

@@ -138,8 +138,12 @@ namespace PritaRen.UI.Activities
                         filesList.Add(_selectedFiles[selectedName]);
                     }
                 }
-                // The callback receives an empty array if nothing is selected; a cancel never
-                // calls it.
+                // In folder mode the current folder is returned; in file modes the callback
+                // receives an empty array if nothing is selected. A cancel never calls it.
+                if (_mode == Mode.DirectoriesOnly)
+                {
+                    filesList.Add(_searchPath);
+                }
                 _action?.Invoke(filesList.ToArray());
                 Finish();
             };
@@ -150,9 +154,6 @@ namespace PritaRen.UI.Activities
                 if (item == null) return;
                 if (item.IsDirectory)
                 {
-                    // Entering a folder drops every selection, so picks never span folders.
-                    _selectedFiles.Clear();
-                    _confirmButton.Enabled = false;
                     ShowDirectory(item.Path);
                     return;
                 }
@@ -176,8 +177,7 @@ namespace PritaRen.UI.Activities
                         _selectedFiles.Remove(_lastSelected.FileName);
                     }
                     _lastSelected = item;
-                    // Add throws if the same name is already present, for example after "all" and
-                    // then a tap.
+                    // Names are unique within a folder, and selections never span folders.
                     _selectedFiles.Add(item.FileName, item.Path);
                     _confirmButton.Enabled = true;
                 }
@@ -279,9 +279,21 @@ namespace PritaRen.UI.Activities
                 // The current path changes only after the listing succeeds, so folder-up keeps
                 // working from the last readable folder.
                 _searchPath = pathToSearch;
+
+                // Showing another folder drops every selection, so picks never span folders; in
+                // folder mode confirm stays live.
+                _selectedFiles.Clear();
+                _confirmButton.Enabled = _mode == Mode.DirectoriesOnly;
             }
-            catch (System.UnauthorizedAccessException)
+            catch (System.UnauthorizedAccessException e)
             {
+                // The last readable folder stays shown; with none shown yet there is nothing to
+                // pick from.
+                Toast.MakeText(this, e.Message, ToastLength.Long).Show();
+                if (_adapter == null)
+                {
+                    Finish();
+                }
             }
         }
     }
