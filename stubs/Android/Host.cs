@@ -98,6 +98,7 @@ namespace Android.App
             foreach (var folder in new[] { "files", "sdcard/Download" }) DataPath(folder);
             if (Setting(SdCardSetting, "1") != "0") DataPath("sdcard1");
             ScreenOn = true;
+            Android.Views.InputMethods.InputMethodManager.Shown = false;
             MainLooper = new Looper { Uncaught = Crash };
             UiContext = new LooperSynchronizationContext(MainLooper);
             MainLooper.Start("main");
@@ -212,6 +213,7 @@ namespace Android.App
                     Dump(dialog.Window.Content, 1, text, Names(dialog.Window));
                 }
             }
+            if (Android.Views.InputMethods.InputMethodManager.Shown) text.Append("== soft keyboard\n");
             if (_picker != null) text.Append("== picker ").Append(_picker.Value.Intent.Action).Append(' ').Append(_picker.Value.Intent.Type).Append('\n');
             lock (Toasts)
             {

@@ -652,10 +652,19 @@ namespace Android.Views.InputMethods
     [Flags]
     public enum ShowFlags { Implicit = 1 }
 
-    /// <summary>The soft keyboard: the host types text straight into views, so there is none to show.</summary>
+    /// <summary>The soft keyboard: the host types text straight into views, so it only keeps whether the keyboard is
+    /// up, which the screen shows.</summary>
     public class InputMethodManager : Java.Lang.Object
     {
-        public void ToggleSoftInput(ShowFlags showFlags, HideSoftInputFlags hideFlags) { }
+        internal static bool Shown;
+        public void ToggleSoftInput(ShowFlags showFlags, HideSoftInputFlags hideFlags) => Shown = !Shown;
+        /// <summary>Takes an input method's own token: a window's token hides nothing.</summary>
         public void HideSoftInputFromInputMethod(Java.Lang.Object token, HideSoftInputFlags flags) { }
+        public bool HideSoftInputFromWindow(Java.Lang.Object windowToken, HideSoftInputFlags flags)
+        {
+            var hidden = Shown;
+            Shown = false;
+            return hidden;
+        }
     }
 }

@@ -88,6 +88,24 @@ namespace PritaRen.Tests
         }
 
         [Fact]
+        public void J50TheSystemKeyboardAskedForOnTheMacroKeyboardGoesAwayWithTheBackButton()
+        {
+            Input("check switch_alert_telemtemp");
+            Input("choose spinner_telemtemp 3");
+            Input("tap edit_telemtemp_speechtext");
+            Until(() => AndroidHost.Screen().StartsWith("== CustomKeyboardActivity"));
+            Input("tap btnBack");
+            // Closing the macro keyboard asks for the system's.
+            Input("tap dialogClose");
+            Assert.Contains("== soft keyboard", AndroidHost.Screen());
+            Input("tap btnBack");
+            Assert.DoesNotContain("== soft keyboard", AndroidHost.Screen());
+            Input("tap dialogClose");
+            Input("back");
+            Until(() => AndroidHost.Screen().StartsWith("== MainActivity"));
+        }
+
+        [Fact]
         public void J55TheBatteryIndicatorsTextsHoldTheReading()
         {
             // As BatteryIndicator.DrawTextValue formats its percent (int) and voltage (decimal).

@@ -127,7 +127,7 @@ namespace PritaRen.UI.Activities
         {
             _targetEditText.ClearFocus();
             InputMethodManager imm = (InputMethodManager)this.GetSystemService(Context.InputMethodService);
-            imm.HideSoftInputFromInputMethod(_targetEditText.WindowToken, HideSoftInputFlags.ImplicitOnly);
+            imm.HideSoftInputFromWindow(_targetEditText.WindowToken, HideSoftInputFlags.ImplicitOnly);
 
             // Applies to the activity the manager reports as current, which may differ from this
             // one.
