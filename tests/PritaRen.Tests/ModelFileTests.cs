@@ -108,7 +108,8 @@ namespace PritaRen.Tests
             var sub = Path.Combine(Data, "sdcard1", "firmware");
             Directory.CreateDirectory(sub);
             File.WriteAllText(Path.Combine(sub, "firmware.sax"), "SAX 2.4.0\n");
-            TapOnPage("dashViewPager 3", "\"Update\"");
+            OnUi(() => { Mvx.Resolve<DashboardSetupViewModel>().SetupUpdaterCommand.Execute(); return 0; });
+            AndroidHost.WaitIdle();
             Input("tap cp_updatebutton");
             Until(() => Screen.StartsWith("== FilePickerActivity"));
             ChooseFile("firmware");
