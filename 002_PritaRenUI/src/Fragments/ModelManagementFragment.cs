@@ -175,7 +175,10 @@ namespace PritaRen.UI.Fragments
 		{
 			// Result's only "Ok" if a file was picked
 			if (resultCode != Result.Ok)
+			{
 				base.OnActivityResult(requestCode, resultCode, data);
+				return;
+			}
 
 			// Handle only importing files here
 			var handled = _storage.HandleActivityResult(requestCode, data);
