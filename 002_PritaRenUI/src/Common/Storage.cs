@@ -404,9 +404,12 @@ namespace PritaRen.UI.Common
                 else if (IsDownloadsDocument(uri))
                 {
                     string id = DocumentsContract.GetDocumentId(uri);
-                    // A downloads document id is parsed as a number; a non-numeric id throws
-                    // FormatException.
-                    var contentUri = ContentUris.WithAppendedId(Android.Net.Uri.Parse("content://downloads/public_downloads"), long.Parse(id));
+                    // A downloads document id is parsed as a number; a non-numeric id gives null.
+                    if (!long.TryParse(id, out long downloadId))
+                    {
+                        return null;
+                    }
+                    var contentUri = ContentUris.WithAppendedId(Android.Net.Uri.Parse("content://downloads/public_downloads"), downloadId);
 
                     return GetDataColumn(context, contentUri, null, null);
                 }
@@ -427,6 +430,10 @@ namespace PritaRen.UI.Common
                     else if (type == "audio")
                     {
                         contentUri = MediaStore.Audio.Media.ExternalContentUri;
+                    }
+                    else
+                    {
+                        return null;
                     }
 
                     // Looks up the media row whose _id is the part after ':' in the document id.
