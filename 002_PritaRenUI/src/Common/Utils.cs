@@ -61,13 +61,13 @@ namespace PritaRen.UI.Common
 
         /// <summary>
         /// True only when the app has more than one external files directory, taking any entry
-        /// after the first as removable storage.
+        /// after the first as removable storage; an unmounted volume gives a null entry.
         /// </summary>
         public static bool IsSDCardPresent()
         {
             File[] fileDirs = Application.Context.GetExternalFilesDirs(null);
 
-            if (((1 < fileDirs.Count()) && fileDirs.Any()))
+            if (((1 < fileDirs.Count()) && fileDirs.Skip(1).Any(d => d != null)))
             {
                 // Looking for a second storage device, because the firt one is the internal storage.
                 return true;

@@ -160,7 +160,7 @@ namespace PritaRen.UI.Dialogs
                 foreach (string _subOptions in items.Keys)
                 {
                     // The tag is rebuilt in the same "option:category" form as in the grid. Every
-                    // match is passed on, then the sub-dialog is hidden.
+                    // match is passed on, then the sub-dialog is dismissed.
                     if ((string)e.View.Tag == _subOptions + ":" + keys)
                     {
                         string selectedItemString = items.FirstOrDefault(x => x.Key == _subOptions).Value; // get selectedItemString
@@ -169,7 +169,7 @@ namespace PritaRen.UI.Dialogs
                 }
             }
 
-            _dialog.Hide();
+            _dialog.Dismiss();
         }
     }
 }

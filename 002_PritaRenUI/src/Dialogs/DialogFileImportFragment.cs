@@ -129,6 +129,7 @@ namespace PritaRen.UI.Dialogs
             var gradientBar = new ImageView(Activity);
             var tlp = new ViewGroup.MarginLayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             tlp.TopMargin = -8;
+            gradientBar.LayoutParameters = tlp;
             gradientBar.SetPadding(0, 8, 0, 0);
             gradientBar.SetImageDrawable(Resources.GetDrawable(Resource.Drawable.nav_checkered, null));
             gradientBar.Rotation = 180;

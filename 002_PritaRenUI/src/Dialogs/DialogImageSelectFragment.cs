@@ -116,9 +116,9 @@ namespace PritaRen.UI.Dialogs
 
 		private void AddCurrentView(List<Tuple<Android.Net.Uri, string>> resources, LinearLayout group)
 		{
-			// This uses reference equality, so the bundled name only replaces the passed-in model
-			// name when the very same Uri instance is in the list.
-			var currentGraphic = resources.FirstOrDefault(x => x.Item1 == _currentImage);
+			// Compared by string form, as the list below, so an equal Uri in another instance
+			// still gives the bundled name.
+			var currentGraphic = resources.FirstOrDefault(x => x.Item1.ToString() == _currentImage.ToString());
 			if (currentGraphic != null)
 			{
 				_currentModelName = currentGraphic.Item2;

@@ -35,7 +35,7 @@ namespace PritaRen.UI.Dialogs
 		{
 			// Stops the helper before the base dismissal so the animation does not keep running
 			// after the dialog is gone.
-			_waitHelper.Stop();
+			_waitHelper?.Stop();
 			base.Dismiss();
 		}
 

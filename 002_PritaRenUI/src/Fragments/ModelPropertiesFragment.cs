@@ -126,11 +126,10 @@ namespace PritaRen.UI.Fragments
             }
 
             // Name with non-alphanumerics stripped plus a local timestamp, e.g. "My Car!" gives
-            // "MyCar20240101_013000" plus the suffix. hh is a 12-hour clock, so morning and
-            // evening times can give the same name.
+            // "MyCar20240101_013000" plus the suffix, on a 24-hour clock.
             var fileName =
                 Regex.Replace(ViewModel.EditingModel.Name, "[^A-Za-z0-9]", "") +
-                DateTime.Now.ToString("yyyyMMdd_hhmmss") +
+                DateTime.Now.ToString("yyyyMMdd_HHmmss") +
                 Storage.MODEL_JSON_SUFFIX;
 
             // A null uri means nothing was written, and no notice is shown.
