@@ -47,6 +47,25 @@ namespace PritaRen.Tests
         }
 
         /// <summary>
+        /// Gives this copy's Bluetooth a free loopback port to listen on.
+        /// </summary>
+        private static int ListenOnAFreeBluetoothPort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            AndroidHost.Settings[AndroidHost.BluetoothPortSetting] = port.ToString();
+            return port;
+        }
+
+        private static void ShowSettings()
+        {
+            OnUi(() => { Mvx.Resolve<DashboardSetupViewModel>().ShowSettingsCommand.Execute(); return 0; });
+            AndroidHost.WaitIdle();
+        }
+
+        /// <summary>
         /// The list's rows, read on the UI thread.
         /// </summary>
         private static List<ModelView> Rows()
@@ -140,8 +159,7 @@ namespace PritaRen.Tests
         public void J46J47RestoreAsksForTheCardFirstAndTheBackupInThePickedFolderUndoesALaterChange()
         {
             var name = Settings.Username;
-            OnUi(() => { Mvx.Resolve<DashboardSetupViewModel>().ShowSettingsCommand.Execute(); return 0; });
-            AndroidHost.WaitIdle();
+            ShowSettings();
             Input("tap \"Restore settings\"");
             Input("tap btn_dialog_ok");
             Input("pick sdcard");
@@ -167,8 +185,7 @@ namespace PritaRen.Tests
         public void J45TheSerialNumberTappedTwiceIsShownAgain()
         {
             var serial = Settings.SerialNumber;
-            OnUi(() => { Mvx.Resolve<DashboardSetupViewModel>().ShowSettingsCommand.Execute(); return 0; });
-            AndroidHost.WaitIdle();
+            ShowSettings();
             Input("tap fragment_settings_text_serial_number_value");
             Input("tap fragment_settings_text_serial_number_value");
             // Each tap's notice shows for three seconds.
@@ -181,8 +198,7 @@ namespace PritaRen.Tests
         public void J45TheSettingsLeftWhileTheCopyNoticeShowsKeepTheSerialNumber()
         {
             var serial = Settings.SerialNumber;
-            OnUi(() => { Mvx.Resolve<DashboardSetupViewModel>().ShowSettingsCommand.Execute(); return 0; });
-            AndroidHost.WaitIdle();
+            ShowSettings();
             Input("tap fragment_settings_text_serial_number_value");
             Input("back");
             // The notice shows for three seconds.
@@ -269,11 +285,7 @@ namespace PritaRen.Tests
         [Fact]
         public async Task J28J29AModelSentByAnotherCopyOfTheAppArrivesAndBothDialogsEndComplete()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            AndroidHost.Settings[AndroidHost.BluetoothPortSetting] = port.ToString();
+            var port = ListenOnAFreeBluetoothPort();
             var sender = Path.Combine(Path.GetTempPath(), "pritaren-bt-" + Guid.NewGuid().ToString("N"));
             var count = Settings.Models.Count;
             try
@@ -304,11 +316,7 @@ namespace PritaRen.Tests
         [Fact]
         public void J29AfterThePeersLinkDropsTheReceiverTakesTheNextOne()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            AndroidHost.Settings[AndroidHost.BluetoothPortSetting] = port.ToString();
+            var port = ListenOnAFreeBluetoothPort();
             try
             {
                 ShowModels();
