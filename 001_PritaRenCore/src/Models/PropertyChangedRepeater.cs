@@ -171,7 +171,7 @@ namespace PritaRen.Core.Models
         {
             // Added or replacing items are hooked, removed or replaced ones unhooked.
             var propHandler = _propHandlers[childPropertyName];
-            if ((e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace) && e.OldItems != null)
+            if (e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace)
             {
                 UnwirePropChangedInCollection(propHandler, e.OldItems);
             }
