@@ -156,13 +156,13 @@ namespace PritaRen.Core.Models
         /// </summary>
         public System.Collections.ObjectModel.ObservableCollection<Point> CustomCurvePoints
         {
-            get { return _intCurveShape; }
+            get { return _customCurvePoints; }
             set
             {
                 // This is a reference comparison. Assigning an equal but separate collection still
                 // notifies.
-                if (_intCurveShape == value) return;
-                _intCurveShape = value;
+                if (_customCurvePoints == value) return;
+                _customCurvePoints = value;
                 OnPropertyChanged();
             }
         }
@@ -202,6 +202,6 @@ namespace PritaRen.Core.Models
         /// <summary>
         /// Starts empty. The anchor points exist only after Init or deserialization has run.
         /// </summary>
-        private System.Collections.ObjectModel.ObservableCollection<Point> _intCurveShape = new System.Collections.ObjectModel.ObservableCollection<Point>();
+        private System.Collections.ObjectModel.ObservableCollection<Point> _customCurvePoints = new System.Collections.ObjectModel.ObservableCollection<Point>();
     }
 }
