@@ -27,7 +27,7 @@ namespace PritaRen.Core.Models
         private const byte _BUTTON_PRESSED = 0;
 
         private readonly object _lock = new object();
-        private readonly int[] _servoPercents = new int[6];
+        private readonly int[] _servoPercents = new int[Model.CHANNEL_COUNT];
         private readonly HashSet<Trimmer> _trimsToCopy = new HashSet<Trimmer>();
         private readonly Dictionary<Trimmer, short> _trimPercents = new Dictionary<Trimmer, short>();
         private readonly Dictionary<Trimmer, DateTime> _pressedSince = new Dictionary<Trimmer, DateTime>();
