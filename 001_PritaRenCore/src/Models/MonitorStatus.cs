@@ -285,11 +285,11 @@ namespace PritaRen.Core.Models
             }
         }
 
-        public void HandleTelemetryQosEvent(TelemetryQosData d)
+        public void HandleTelemetryQosEvent(TelemetryQosData data)
         {
-            if (d.ReceiverVoltageValid)
+            if (data.ReceiverVoltageValid)
             {
-                _rxVoltage.Update(d.ReceiverVoltage);
+                _rxVoltage.Update(data.ReceiverVoltage);
                 OnPropertyChanged(nameof(RxVoltage));
             }
 
@@ -297,11 +297,11 @@ namespace PritaRen.Core.Models
             if (_lastQos != null)
             {
                 // The counts run on and wrap, so only their growth since the last packet counts.
-                var lostFrames = (ushort)(d.FrameLosses - _lastQos.FrameLosses);
-                var holds = (ushort)(d.Holds - _lastQos.Holds);
+                var lostFrames = (ushort)(data.FrameLosses - _lastQos.FrameLosses);
+                var holds = (ushort)(data.Holds - _lastQos.Holds);
                 bars = holds > 0 ? 1 : Math.Max(1, _MAX_SIGNAL_BARS - lostFrames);
             }
-            _lastQos = d;
+            _lastQos = data;
             SignalStrengthBars = bars;
             QosEndOfLife = DateTime.Now + _TELEMETRY_LIFETIME;
         }
@@ -309,60 +309,60 @@ namespace PritaRen.Core.Models
         /// <summary>
         /// The RPM sensor's speed is taken only while no ESC has given one.
         /// </summary>
-        public void HandleTelemetryRpmEvent(TelemetryRpmData d, long elapsedMs)
+        public void HandleTelemetryRpmEvent(TelemetryRpmData data, long elapsedMs)
         {
-            if (d.RpmValid && !EscRPM.IsValid)
+            if (data.RpmValid && !EscRPM.IsValid)
             {
-                _speed.Update(d.Rpm);
+                _speed.Update(data.Rpm);
                 OnPropertyChanged(nameof(Speed));
             }
-            if (d.TemperatureValid)
+            if (data.TemperatureValid)
             {
-                _temperature.Update(d.Temperature);
+                _temperature.Update(data.Temperature);
                 OnPropertyChanged(nameof(Temperature));
             }
-            if (d.FlightPackVoltageValid)
+            if (data.FlightPackVoltageValid)
             {
-                _flightPackVoltage.Update(d.FlightPackVoltage);
+                _flightPackVoltage.Update(data.FlightPackVoltage);
                 OnPropertyChanged(nameof(FlightPackVoltage));
             }
         }
 
-        public void HandleTelemetryEscEvent(TelemetryEscData d, long elapsedMs)
+        public void HandleTelemetryEscEvent(TelemetryEscData data, long elapsedMs)
         {
             EscTelemetryPresent = true;
-            if (d.RpmValid)
+            if (data.RpmValid)
             {
-                EscRPM.Update(d.Rpm);
-                _speed.Update(d.Rpm);
+                EscRPM.Update(data.Rpm);
+                _speed.Update(data.Rpm);
                 OnPropertyChanged(nameof(Speed));
             }
-            if (d.CurrentMotorValid)
+            if (data.CurrentMotorValid)
             {
-                EscMotorCurrent.Update(d.CurrentMotor);
+                EscMotorCurrent.Update(data.CurrentMotor);
                 OnPropertyChanged(nameof(EscMotorCurrent));
             }
-            if (d.TempFETValid)
+            if (data.TempFETValid)
             {
-                _temperature.Update(d.TempFET);
+                _temperature.Update(data.TempFET);
                 OnPropertyChanged(nameof(Temperature));
             }
-            if (d.VoltsInputValid)
+            if (data.VoltsInputValid)
             {
-                _flightPackVoltage.Update(d.VoltsInput);
+                _flightPackVoltage.Update(data.VoltsInput);
                 OnPropertyChanged(nameof(FlightPackVoltage));
             }
         }
 
-        public void HandleTelemetrySmartBattEvent(SmartBattery b, long elapsedMs)
+        public void HandleTelemetrySmartBattEvent(SmartBattery battery, long elapsedMs)
         {
             // A frame changes several of the battery's fields, so no single name is given.
-            BatteryPropertyChanged?.Invoke(b, new PropertyChangedEventArgs(null));
+            BatteryPropertyChanged?.Invoke(battery, new PropertyChangedEventArgs(null));
         }
 
-        public void HandleTelemetryTextGenEvent(TelemetryTextGenData d)
+        public void HandleTelemetryTextGenEvent(TelemetryTextGenData data)
         {
-            TextGenData.SetLine(d);
+            TextGenData.SetLine(data);
             TextGenReceived = true;
             TetxtGenPropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(TextGenData)));
         }
