@@ -6,9 +6,9 @@ namespace PritaRen.Core.Models
     /// </summary>
     public static class TrimmerHelper
     {
-        public static bool IsButton(this Trimmer t)
+        public static bool IsButton(this Trimmer trimmer)
         {
-            switch (t)
+            switch (trimmer)
             {
                 case Trimmer.EButton:
                 case Trimmer.HButton:
@@ -24,8 +24,8 @@ namespace PritaRen.Core.Models
         {
             // Clears the low bit so the reversed variant maps onto its normal member. For example,
             // 5 becomes 4. This relies on every normal member having an even value.
-            Trimmer t = (Trimmer)(((int)trimmer / 2) * 2);
-            switch (t)
+            Trimmer normal = (Trimmer)(((int)trimmer / 2) * 2);
+            switch (normal)
             {
                 case Trimmer.ATrimmerNorm:
                 case Trimmer.BTrimmerNorm:
