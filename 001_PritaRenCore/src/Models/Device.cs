@@ -11,8 +11,9 @@ namespace PritaRen.Core.Models
         public static Dictionary<int, string> LaunchSpeedDictionary() { 
             // Each key is about 182 divided by the launch time, rounded: 182 / 0.2 = 910, 182 /
             // 0.3 ≈ 607, 182 / 5.0 ≈ 36. Only these exact keys resolve, so a raw value between two
-            // entries has no label.
-            Dictionary<int, string> LaunchSpeedMap = new Dictionary<int, string> {
+            // entries has no label. A new dictionary is built on every call, so a caller that
+            // changes it does not affect other callers.
+            return new Dictionary<int, string> {
             [910] = "0.2 s",
             [607] = "0.3 s",
             [455] = "0.4 s",
@@ -63,9 +64,6 @@ namespace PritaRen.Core.Models
             [37] = "4.9 s",
             [36] = "5.0 s",
             };
-            // A new dictionary is built on every call, so a caller that changes it does not affect
-            // other callers.
-            return LaunchSpeedMap;
         }
     }
 
