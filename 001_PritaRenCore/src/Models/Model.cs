@@ -699,9 +699,9 @@ namespace PritaRen.Core.Models
             get { return Warnings.Count > 0; }
         }
 
-        public void RemoveWarning(EWarning w)
+        public void RemoveWarning(EWarning warning)
         {
-            Warnings.Remove(w);
+            Warnings.Remove(warning);
         }
     }
 }
