@@ -58,12 +58,11 @@ namespace PritaRen.Core.ViewModels
 
         private void UpdateMonitorValues()
         {
-            // The value read is the throttle input percentage, whatever the local name says.
-            var showBrakeVal = MonitorStatus.ThrottleInputPercent;
+            var throttleInput = MonitorStatus.ThrottleInputPercent;
             // The property is assigned only when the value differs.
-            if (showBrakeVal != InputMonitor)
+            if (throttleInput != InputMonitor)
             {
-                InputMonitor = showBrakeVal;               
+                InputMonitor = throttleInput;               
             }
         }
 
