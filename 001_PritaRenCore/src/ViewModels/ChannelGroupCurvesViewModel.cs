@@ -36,7 +36,7 @@ namespace PritaRen.Core.ViewModels
             {
                 // Compares references only, so an equal but distinct group still replaces the
                 // current one.
-                if ((object)Values == (object)value)
+                if (Values == value)
                 {
                     return;
                 }
