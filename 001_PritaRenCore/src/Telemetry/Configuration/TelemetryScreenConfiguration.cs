@@ -180,18 +180,18 @@ namespace PritaRen.Core.Telemetry.Configuration
         {
             int rows = arr.GetLength(0);
             int cols = arr.GetLength(1);
-            string str = Newtonsoft.Json.JsonConvert.SerializeObject(arr, Newtonsoft.Json.Formatting.Indented);
+            string json = Newtonsoft.Json.JsonConvert.SerializeObject(arr, Newtonsoft.Json.Formatting.Indented);
             SollazaLogger.WriteLine($"({tag}): {rows}x{cols}");
-            SollazaLogger.WriteLine($"{str}");
+            SollazaLogger.WriteLine($"{json}");
         }
         public DataType CellMap(int row, int col)
         {
             return this.CellMapArray[row, col];
         }
 
-        public void SetCellMap(int row, int col, DataType obj)
+        public void SetCellMap(int row, int col, DataType cell)
         {
-            this.CellMapArray[row, col] = obj;
+            this.CellMapArray[row, col] = cell;
             NotifyPropertyChanged("CellMapArray");
         }
 
@@ -230,15 +230,15 @@ namespace PritaRen.Core.Telemetry.Configuration
             int rowCount = CellMapArray.GetLength(0);
             int colCount = CellMapArray.GetLength(1);
 
-            Queue<DataType> objQueue = new Queue<DataType>();
+            Queue<DataType> cells = new Queue<DataType>();
             for (int c = 0; c < colCount; c++)
             {
                 for (int r = 0; r < rowCount; r++)
                 {
-                    objQueue.Enqueue(CellMapArray[r, c]);
+                    cells.Enqueue(CellMapArray[r, c]);
                 }
             }
-            AssignModels(objQueue);
+            AssignModels(cells);
         }
 
         /// <summary>
