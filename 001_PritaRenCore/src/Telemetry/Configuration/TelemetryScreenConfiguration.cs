@@ -247,8 +247,7 @@ namespace PritaRen.Core.Telemetry.Configuration
         /// </summary>
         public void SetItems(DataType[] items)
         {
-            Queue<DataType> objQueue = new Queue<DataType>(items);
-            AssignModels(objQueue);
+            AssignModels(new Queue<DataType>(items));
         }
 
         void AssignModels(Queue<DataType> models)
