@@ -171,7 +171,7 @@ namespace PritaRen.Core.Services
         /// </summary>
         void SetMixSourceInput(int mixIndex, Trimmer inputOtfButton, TrimmerBehavior behavior, int targetChannelGroup, bool trimInclude, int mixRight, int mixLeft);
         void SetMixSourceGroup(int mixIndex, int sourceChannelGroup, int targetChannelGroup, bool trimInclude, int mixRight, int mixLeft);
-        void SetMixAlwaysOn(int iD);
+        void SetMixAlwaysOn(int mixIndex);
 
         void SetFileLoggingTriggerButton(Trimmer trimmer);
         void SetDigitalToggle(Trimmer trimmer, bool isToggle);
