@@ -46,15 +46,15 @@ namespace PritaRen
 		}
 
 		// Use this to log all normal output messages
-		public static void Write(object obj)
+		public static void Write(object value)
 		{
-			Write(obj.ToString());
+			Write(value.ToString());
 		}
 
 		// Use this to log all normal output messages
-		public static void WriteLine(object obj)
+		public static void WriteLine(object value)
 		{
-			WriteLine(obj.ToString());
+			WriteLine(value.ToString());
 		}
 
 		// Use this to log all normal output messages
