@@ -46,15 +46,13 @@ namespace PritaRen.Core.Audio
         /// </summary>
         public IContent Copy()
         {
-            var result = new IContent
+            return new IContent
             {
                 type = this.type,
                 data = new string(data.ToCharArray()),
                 Volume = Volume,
                 dictValueStorage = new Dictionary<int, string>(dictValueStorage),
             };
-
-            return result;
         }
     }
 
