@@ -184,10 +184,10 @@ namespace PritaRen.UI.Views
     /// <param name="attrs">The attrs.</param>
     void GetAttributeValues(Context context, IAttributeSet attrs)
     {
-      var ta = context.Theme.ObtainStyledAttributes(attrs, Resource.Styleable.Battery, 0, 0);
+      var attributeValues = context.Theme.ObtainStyledAttributes(attrs, Resource.Styleable.Battery, 0, 0);
       // The label's vertical offset defaults to 15 when the attribute is not set.
-      _labelOffset = ta.GetInt(Resource.Styleable.Battery_batt_label_offset, 15);
-      ta.Recycle();
+      _labelOffset = attributeValues.GetInt(Resource.Styleable.Battery_batt_label_offset, 15);
+      attributeValues.Recycle();
     }
     #endregion
 

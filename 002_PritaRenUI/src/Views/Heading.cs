@@ -33,12 +33,12 @@ namespace PritaRen.UI.Views
 
         private void GetAttributeValues(Context context, IAttributeSet attrs)
         {
-            TypedArray a = context.Theme.ObtainStyledAttributes(attrs, Resource.Styleable.Heading, 0, 0);
+            TypedArray attributeValues = context.Theme.ObtainStyledAttributes(attrs, Resource.Styleable.Heading, 0, 0);
             // A missing attribute yields null, which leaves the text empty.
-            Title = a.GetString(0);
+            Title = attributeValues.GetString(Resource.Styleable.Heading_title);
 
             //call recycle for some reason, crash if you don't
-            a.Recycle();
+            attributeValues.Recycle();
         }
     }
 }

@@ -62,17 +62,17 @@ namespace PritaRen.UI.Views
 
         private void GetAttributeValues(Context context, IAttributeSet attrs)
         {
-            TypedArray a = context.Theme.ObtainStyledAttributes(attrs, Resource.Styleable.MonitorSlider, 0, 0);
+            TypedArray attributeValues = context.Theme.ObtainStyledAttributes(attrs, Resource.Styleable.MonitorSlider, 0, 0);
 
             // Without an attribute the title keeps the default; a null string from the attribute
             // also falls back to it.
-            if (a.HasValue(0))
+            if (attributeValues.HasValue(Resource.Styleable.MonitorSlider_title))
             {
-                _title = a.GetString(0) ?? _DEFAULT_TITLE;
+                _title = attributeValues.GetString(Resource.Styleable.MonitorSlider_title) ?? _DEFAULT_TITLE;
             }
 
             //call recycle for some reason, crash if you don't
-            a.Recycle();
+            attributeValues.Recycle();
         }
 
         private void SetupPaintObjects()

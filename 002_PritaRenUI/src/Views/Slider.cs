@@ -61,24 +61,24 @@ namespace PritaRen.UI.Views
 
         private void GetAttributeValues(Context context, IAttributeSet attrs)
         {
-            TypedArray a = context.Theme.ObtainStyledAttributes(attrs, Resource.Styleable.Slider, 0, 0);
-            _valueFormat = a.GetString(Resource.Styleable.Slider_valueFormat);
+            TypedArray attributeValues = context.Theme.ObtainStyledAttributes(attrs, Resource.Styleable.Slider, 0, 0);
+            _valueFormat = attributeValues.GetString(Resource.Styleable.Slider_valueFormat);
             
             // Adds thousands grouping with no decimals to the first placeholder. Without the
             // format attribute the value alone is shown.
             _valueFormat = (_valueFormat ?? "{0}").Replace("{0}", "{0:N0}");
 
-            _label = a.GetString(Resource.Styleable.Slider_label);
+            _label = attributeValues.GetString(Resource.Styleable.Slider_label);
 
             _labelLeft = string.Empty;
             _labelRight = string.Empty;
 
-            _minValue = a.GetFloat(Resource.Styleable.Slider_min_value, -10);
-            _maxValue = a.GetFloat(Resource.Styleable.Slider_max_value, 10);
-            _increment = a.GetFloat(Resource.Styleable.Slider_increment, 1);
+            _minValue = attributeValues.GetFloat(Resource.Styleable.Slider_min_value, -10);
+            _maxValue = attributeValues.GetFloat(Resource.Styleable.Slider_max_value, 10);
+            _increment = attributeValues.GetFloat(Resource.Styleable.Slider_increment, 1);
 
             //call recycle for some reason, crash if you don't
-            a.Recycle();
+            attributeValues.Recycle();
 
             
 

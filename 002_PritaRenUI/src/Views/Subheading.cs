@@ -26,11 +26,11 @@ namespace PritaRen.UI.Views
 
         private void GetAttributeValues(Context context, IAttributeSet attrs)
         {
-            TypedArray a = context.Theme.ObtainStyledAttributes(attrs, Resource.Styleable.Subheading, 0, 0);
-            Title = a.GetString(0);
+            TypedArray attributeValues = context.Theme.ObtainStyledAttributes(attrs, Resource.Styleable.Subheading, 0, 0);
+            Title = attributeValues.GetString(Resource.Styleable.Subheading_title);
 
             //call recycle for some reason, crash if you don't
-            a.Recycle();
+            attributeValues.Recycle();
         }
 
         private void SetTitle(View view)

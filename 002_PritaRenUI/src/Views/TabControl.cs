@@ -38,7 +38,7 @@ namespace PritaRen.UI.Views
                 Resource.Styleable.TabControl, 0, 0);
             // Attribute index 0 holds the tab count and defaults to 2. Only 2 and 3 get matching
             // drawables; any other count gets a single left tab.
-            TabsCount = attributeValues.GetInt(0, 2);
+            TabsCount = attributeValues.GetInt(Resource.Styleable.TabControl_tabsCount, 2);
             attributeValues.Recycle();
         }
 

@@ -27,8 +27,8 @@ namespace PritaRen.UI.Views
 
             // Attribute index 0 must name a TrimmerTypes member, or Enum.Parse throws; when it is
             // absent, All is used.
-            if (attValues.HasValue(0))
-                _types = (TrimmerTypes)Enum.Parse(typeof(TrimmerTypes), attValues.GetString(0));
+            if (attValues.HasValue(Resource.Styleable.TrimmerButton_trimmerTypes))
+                _types = (TrimmerTypes)Enum.Parse(typeof(TrimmerTypes), attValues.GetString(Resource.Styleable.TrimmerButton_trimmerTypes));
 
             attValues.Recycle();
         }
