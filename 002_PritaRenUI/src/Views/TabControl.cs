@@ -144,38 +144,38 @@ namespace PritaRen.UI.Views
             DrawGradients(canvas);
         }
 
-        void DrawTab(Canvas canvas, int leftEdge, int cnt, Drawable tab)
+        void DrawTab(Canvas canvas, int leftEdge, int tabIndex, Drawable tab)
         {
-            SetTabTint(cnt, tab);
+            SetTabTint(tabIndex, tab);
             tab.SetBounds(leftEdge, _GRADIENT_HEIGHT, leftEdge + tab.IntrinsicWidth, Height - _GRADIENT_HEIGHT);
             tab.Draw(canvas);
         }
 
-        void SetTabTint(int cnt, Drawable tab)
+        void SetTabTint(int tabIndex, Drawable tab)
         {
-            if (cnt == SelectedIndex)
+            if (tabIndex == SelectedIndex)
                 tab.SetTint(_accentColor);
             else
                 tab.SetTint(_defaultColor);
         }
 
-        void DrawTabLabel(Canvas canvas, int leftEdge, int cnt, Drawable tab)
+        void DrawTabLabel(Canvas canvas, int leftEdge, int tabIndex, Drawable tab)
         {
             var x = leftEdge + tab.IntrinsicWidth / 2;
             var y = Height - _TEXT_BASELINE - _GRADIENT_HEIGHT;
 
-            var label = GetLabelForTab(cnt);
+            var label = GetLabelForTab(tabIndex);
 
             canvas.DrawText(label, x, y, _paint);
         }
 
-        string GetLabelForTab(int cnt)
+        string GetLabelForTab(int tabIndex)
         {
             // Every drawn tab needs a label. Drawing throws if TabLabels is missing or too short.
-            if (TabLabels == null || TabLabels.Length <= cnt)
+            if (TabLabels == null || TabLabels.Length <= tabIndex)
                 throw new ArgumentException("No such label.");
 
-            return TabLabels[cnt];
+            return TabLabels[tabIndex];
         }
 
         void DrawGradients(Canvas canvas)
@@ -203,9 +203,9 @@ namespace PritaRen.UI.Views
         {
             // Hit testing splits the width evenly and ignores the drawn overlap; the pixels left
             // over by the division belong to the last tab. A TabsCount of 0 divides by zero here.
-            var m = (int)e.Event.GetX();
-            var tw = Width / TabsCount;
-            SelectedIndex = Math.Min(m / tw, TabsCount - 1);
+            var tapX = (int)e.Event.GetX();
+            var tabWidth = Width / TabsCount;
+            SelectedIndex = Math.Min(tapX / tabWidth, TabsCount - 1);
         }
         #endregion
     }
