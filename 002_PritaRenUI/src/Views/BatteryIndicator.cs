@@ -132,16 +132,16 @@ namespace PritaRen.UI.Views
     /// <summary>
     /// Handles the battery changed.
     /// </summary>
-    /// <param name="p">The p.</param>
-    /// <param name="v">The v.</param>
-    void HandleBatteryChanged(int p, decimal v)
+    /// <param name="percent">The percent.</param>
+    /// <param name="voltage">The voltage.</param>
+    void HandleBatteryChanged(int percent, decimal voltage)
     {
       // ClipDrawable levels run from 0 to 10000, so a percent maps by a factor of 100: 45% gives
       // level 4500.
-      _fill?.SetLevel(100 * p);
+      _fill?.SetLevel(100 * percent);
 
-      _currentPercent = p;
-      _currentVoltage = v;
+      _currentPercent = percent;
+      _currentVoltage = voltage;
 
       Invalidate();
     }
