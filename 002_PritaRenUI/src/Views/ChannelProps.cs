@@ -301,7 +301,7 @@ namespace PritaRen.UI.Views
       _stSlider.RightLabel = _hSlider.Label;
 
       // Important to run the bindings on the UI thread. Bindings should stack up in the UI queue as they were originated on the View thread.
-      ((Activity) _fragment.Activity).RunOnUiThread(() => set.Apply());
+      _fragment.Activity.RunOnUiThread(() => set.Apply());
     }
     #endregion
   }

@@ -774,8 +774,8 @@ namespace PritaRen.UI.Views
             float autoEndY = autoRadius * sinVal;
             float autoEndX = autoRadius * cosVal;
             float mStartCapRadius = autoRadius - _startCapLength;
-            float startCapEndY = mStartCapRadius * (float)sinVal;
-            float startCapEndX = mStartCapRadius * (float)cosVal;
+            float startCapEndY = mStartCapRadius * sinVal;
+            float startCapEndX = mStartCapRadius * cosVal;
 
             canvas.DrawLine(_center.X + startCapEndX, _center.Y + startCapEndY, _center.X + autoEndX, _center.Y + autoEndY, _dialPaint);
             // Negating x mirrors the cap from 225 degrees to 315 degrees, the far end of the arc.
@@ -798,8 +798,8 @@ namespace PritaRen.UI.Views
             float autoEndY = autoRadius * sinVal;
             float autoEndX = autoRadius * cosVal;
             float mStartCapRadius = autoRadius - _startCapLength;
-            float startCapEndY = mStartCapRadius * (float)sinVal;
-            float startCapEndX = mStartCapRadius * (float)cosVal;
+            float startCapEndY = mStartCapRadius * sinVal;
+            float startCapEndX = mStartCapRadius * cosVal;
 
             // Only the start of the RPM arc at 60 degrees gets a cap.
             canvas.DrawLine(_center.X + startCapEndX, _center.Y + startCapEndY, _center.X + autoEndX, _center.Y + autoEndY, _dialPaint);

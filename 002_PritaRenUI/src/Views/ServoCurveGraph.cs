@@ -91,8 +91,8 @@ namespace PritaRen.UI.Views
             _paint.Color = Context.GetColorExt(Resource.Color.ninetypercentlightgrey);
             _paint.StrokeWidth = 1;
 
-            int middleX = (int)Width / 2;
-            int middleY = (int)Height / 2;
+            int middleX = Width / 2;
+            int middleY = Height / 2;
 
             canvas.DrawLine(middleX, _MARGIN, middleX, Height - _MARGIN, _paint);
             canvas.DrawLine(_MARGIN, middleY, Width - _MARGIN, middleY, _paint);
