@@ -413,8 +413,7 @@ namespace PritaRen.UI.Views
         private static void DrawPoint(Canvas canvas, Point point, int pointNum, Paint circlePaint, Paint textPaint)
         {
             canvas.DrawCircle(point.X, point.Y, _DOT_RADIUS, circlePaint);
-            string textFormatted = pointNum.ToString();
-            canvas.DrawText(textFormatted, point.X, point.Y + _TEXT_OFC, textPaint);
+            canvas.DrawText(pointNum.ToString(), point.X, point.Y + _TEXT_OFC, textPaint);
         }
 
         #endregion
