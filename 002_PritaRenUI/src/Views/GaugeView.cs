@@ -214,13 +214,13 @@ namespace PritaRen.UI.Views
         {
             if (attributeValues.HasValue(Resource.Styleable.Gauge_style))
             {
-                var tempValue = attributeValues.GetString(Resource.Styleable.Gauge_style);
+                var styleValue = attributeValues.GetString(Resource.Styleable.Gauge_style);
 
-                if (tempValue != null)
+                if (styleValue != null)
                 {
                     // The style arrives as a string; any value that parses is cast straight to the
                     // enum, even numbers outside its range.
-                    if (!Int32.TryParse(tempValue, out var intValue))
+                    if (!Int32.TryParse(styleValue, out var intValue))
                     {
                         _style = _DEFAULT_STYLE;
                     }
@@ -568,12 +568,12 @@ namespace PritaRen.UI.Views
 
             // The RPM text is placed to the right of the pivot, 15 pixels short of the needle
             // radius.
-            var width = _center.X + _needleRadius - 15;
+            var textX = _center.X + _needleRadius - 15;
 
             float labelWidth = _valueLabelPaint.MeasureText(_rpmLabelStr);
 
-            canvas.DrawText(labelString, width, _center.Y - (_labelSize / 2) - 5, _valueLabelPaint);
-            canvas.DrawText(valueString, width, _center.Y + (_valueSize / 2), _valuePaint);
+            canvas.DrawText(labelString, textX, _center.Y - (_labelSize / 2) - 5, _valueLabelPaint);
+            canvas.DrawText(valueString, textX, _center.Y + (_valueSize / 2), _valuePaint);
         }
 
         /// <summary>
