@@ -101,18 +101,18 @@ namespace PritaRen.UI.Views
         private void DrawCurve(Canvas canvas)
         {
             float middleX = Width / 2f;
-            // Despite the names, these are half the distance from centre to the margin and serve
-            // as the base offset for the curve control points.
-            float rightEdgeX = (middleX - _MARGIN) / 2;
+            // These are half the distance from centre to the margin and serve as the base offset
+            // for the curve control points.
+            float controlOffsetX = (middleX - _MARGIN) / 2;
             float middleY = Height / 2f;
-            float topEdgeY = (middleY - _MARGIN) / 2;
+            float controlOffsetY = (middleY - _MARGIN) / 2;
 
             //expo affects direction
             float multiplePosXPercentExpo = -PosXPercentExpo / 100f;
 
-            float upperAngleX = multiplePosXPercentExpo * rightEdgeX;
-            float controlPoint1X = middleX + rightEdgeX - upperAngleX;
-            float controlPoint1Y = middleY - topEdgeY - upperAngleX;
+            float upperAngleX = multiplePosXPercentExpo * controlOffsetX;
+            float controlPoint1X = middleX + controlOffsetX - upperAngleX;
+            float controlPoint1Y = middleY - controlOffsetY - upperAngleX;
 
             Path upperCurve = new Path();
             upperCurve.MoveTo(middleX, middleY);
@@ -120,11 +120,11 @@ namespace PritaRen.UI.Views
 
             float multipleNegXPercentExpo = -NegXPercentExpo / 100f;
 
-            float lowerAngleX = multipleNegXPercentExpo * rightEdgeX;
+            float lowerAngleX = multipleNegXPercentExpo * controlOffsetX;
             // Mirrors the upper half through the centre so the negative side bends the same way
             // for the same expo sign.
-            float controlPoint2X = middleX - rightEdgeX + lowerAngleX;
-            float controlPoint2Y = middleY + topEdgeY + lowerAngleX;
+            float controlPoint2X = middleX - controlOffsetX + lowerAngleX;
+            float controlPoint2Y = middleY + controlOffsetY + lowerAngleX;
 
             Path lowerCurve = new Path();
             lowerCurve.MoveTo(middleX, middleY);
