@@ -181,15 +181,15 @@ namespace PritaRen.UI.Views
     string[] MakeTabLabels()
     {
       var labelStrings = Resources.GetStringArray(Resource.Array.channel_tabs);
-      var strArray = new string[_vm.Channels.Count];
+      var tabLabels = new string[_vm.Channels.Count];
       for ( int i = 0; i < _vm.Channels.Count; ++i )
       {
         // ServoNumber indexes the channel_tabs string array, so it must be below that array's
         // length.
-        strArray[i] = labelStrings[_vm.Channels[i].ServoNumber];
+        tabLabels[i] = labelStrings[_vm.Channels[i].ServoNumber];
       }
 
-      return strArray;
+      return tabLabels;
     }
 
     /// <summary>
