@@ -181,15 +181,15 @@ namespace PritaRen.UI.Views
     string[] MakeTabLabels()
     {
       var labelStrings = Resources.GetStringArray(Resource.Array.channel_tabs);
-      var strArray = new string[_vm.Channels.Count];
+      var tabLabels = new string[_vm.Channels.Count];
       for ( int i = 0; i < _vm.Channels.Count; ++i )
       {
         // ServoNumber indexes the channel_tabs string array, so it must be below that array's
         // length.
-        strArray[i] = labelStrings[_vm.Channels[i].ServoNumber];
+        tabLabels[i] = labelStrings[_vm.Channels[i].ServoNumber];
       }
 
-      return strArray;
+      return tabLabels;
     }
 
     /// <summary>
@@ -301,7 +301,7 @@ namespace PritaRen.UI.Views
       _stSlider.RightLabel = _hSlider.Label;
 
       // Important to run the bindings on the UI thread. Bindings should stack up in the UI queue as they were originated on the View thread.
-      ((Activity) _fragment.Activity).RunOnUiThread(() => set.Apply());
+      _fragment.Activity.RunOnUiThread(() => set.Apply());
     }
     #endregion
   }
