@@ -59,7 +59,7 @@ namespace PritaRen.UI.Common
                 // Case and surrounding whitespace are ignored. A title with no match, or a null
                 // title, makes First or ToLower throw, and the catch returns the input unchanged.
                 var pair = _sensorLangTitleList.Where(p => (p.Key.ToLower().Trim() == title.ToLower().Trim())).First();
-                return pair.Value as string; ;
+                return pair.Value;
             }
             catch (Exception)
             {
@@ -164,26 +164,26 @@ namespace PritaRen.UI.Common
             var currentLang = Locale.Default.Language;
             using (var reader = new StreamReader(Android.App.Application.Context.Assets.Open("macrojson.json")))
                 _response = reader.ReadToEnd();
-            var obj = JsonConvert.DeserializeObject<Dictionary<string, object>>(_response);
+            var categories = JsonConvert.DeserializeObject<Dictionary<string, object>>(_response);
             // Here the list is already filled, so this call does not recurse back into
             // InitJsonData.
             InitializeSensorDictionary();
-            foreach (var item in obj)
+            foreach (var item in categories)
             {
 
-                Dictionary<string, string> _dictionary1 = new Dictionary<string, string>();
+                Dictionary<string, string> macros = new Dictionary<string, string>();
                 // Outer keys are translated; if two JSON keys map to the same localized title, Add
                 // throws.
-                string key1 = GetSensorLangValue(item.Key);
+                string category = GetSensorLangValue(item.Key);
                 // Each value is expected to be a JSON object; its properties become the inner
                 // key/value pairs.
                 dynamic value = item.Value;
                 foreach (var subItem in value)
                 {
                     // Inner names are translated as well, and their values are cast to string.
-                    _dictionary1.Add((string)GetSensorLangValue(subItem.Name), (string)subItem.Value);
+                    macros.Add((string)GetSensorLangValue(subItem.Name), (string)subItem.Value);
                 }
-                _dictionary.Add(key1, _dictionary1);
+                _dictionary.Add(category, macros);
             }
 
             return _dictionary;
