@@ -3,6 +3,7 @@ using Android.Content;
 using Android.OS;
 using MvvmCross.Platform;
 using PritaRen.Core.Models;
+using PritaRen.UI.Dialogs;
 using System.Runtime.CompilerServices;
 
 namespace PritaRen.UI.Common
@@ -62,7 +63,7 @@ namespace PritaRen.UI.Common
         {
             this._state = state;
             // Handler message what 0 carries the new state as arg1; arg2 is unused (-1).
-            this._handler.ObtainMessage(0, (int)state, -1).SendToTarget();
+            this._handler.ObtainMessage((int)BluetoothMessageTypes.MESSAGE_STATE_CHANGE, (int)state, -1).SendToTarget();
         }
 
         /// <summary>
@@ -411,7 +412,7 @@ namespace PritaRen.UI.Common
                         int bytes = this.mmInStream.Read(buffer, 0, buffer.Length);
 
                         // Send the obtained bytes to the UI Activity
-                        this._service._handler.ObtainMessage(2, bytes, -1, buffer).SendToTarget();
+                        this._service._handler.ObtainMessage((int)BluetoothMessageTypes.MESSAGE_READ, bytes, -1, buffer).SendToTarget();
                     }
                     catch (System.Exception)
                     {
@@ -437,7 +438,7 @@ namespace PritaRen.UI.Common
                     this.mmOutStream.Write(buffer, 0, buffer.Length);
 
                     // Share the sent message back to the UI Activity
-                    this._service._handler.ObtainMessage(1, -1, -1, buffer).SendToTarget();
+                    this._service._handler.ObtainMessage((int)BluetoothMessageTypes.MESSAGE_WRITE, -1, -1, buffer).SendToTarget();
                 }
                 catch (System.Exception)
                 {
