@@ -35,7 +35,7 @@ namespace PritaRen.UI.Common
 
             if (uri == null)
             {
-                uri = ImageHelpers.GetDefaultImageUri(((View)view).Context);
+                uri = ImageHelpers.GetDefaultImageUri(view.Context);
             }
 
             // A URI that parses can still fail to load, so the drawable is checked afterwards
@@ -45,7 +45,7 @@ namespace PritaRen.UI.Common
             if (view.Drawable == null)
             {
                 // If we can not load the saved image, switch back to the default
-                uri = ImageHelpers.GetDefaultImageUri(((View)view).Context);
+                uri = ImageHelpers.GetDefaultImageUri(view.Context);
                 view.SetImageURI(uri);
             }
 
@@ -91,10 +91,10 @@ namespace PritaRen.UI.Common
 
         public static Uri ResolveUri(Context context, int imageId)
         {
-            var r = context.Resources;
+            var resources = context.Resources;
             return Android.Net.Uri.Parse(
-                "android.resource://" + r.GetResourcePackageName(imageId) + "/" +
-                r.GetResourceTypeName(imageId) + "/" + r.GetResourceEntryName(imageId)
+                "android.resource://" + resources.GetResourcePackageName(imageId) + "/" +
+                resources.GetResourceTypeName(imageId) + "/" + resources.GetResourceEntryName(imageId)
             );
         }
 
@@ -111,8 +111,8 @@ namespace PritaRen.UI.Common
             // aspect ratio; 400x200 with a limit of 100 gives 100x50.
             float ratio = Math.Min(maxImageSize / realImage.Width, maxImageSize / realImage.Height);
 
-            int width = (int)Math.Round((double)(ratio * realImage.Width));
-            int height = (int)Math.Round((double)(ratio * realImage.Height));
+            int width = (int)Math.Round(ratio * realImage.Width);
+            int height = (int)Math.Round(ratio * realImage.Height);
 
             return Bitmap.CreateScaledBitmap(realImage, width, height, filter);
         }
