@@ -330,14 +330,14 @@ namespace PritaRen.UI.Common
                 string fileName = GetLocalStorageFilePath(externalFile);
 
                 var bitmap = Android.Provider.MediaStore.Images.Media.GetBitmap(_context.ContentResolver, externalFile);
-                var bitmap2 = ImageHelpers.ResizeImage(bitmap, 146, true);
+                var resizedBitmap = ImageHelpers.ResizeImage(bitmap, 146, true);
 
 
 
                 Stream outputStream = _context.OpenFileOutput(fileName, Android.Content.FileCreationMode.WorldReadable);
                 // The image is always stored as JPEG at quality 90, whatever extension the kept
                 // file name has.
-                bitmap2.Compress(Bitmap.CompressFormat.Jpeg, 90, outputStream);
+                resizedBitmap.Compress(Bitmap.CompressFormat.Jpeg, 90, outputStream);
                 outputStream.Close();
 
                 // The returned Uri is a plain path under FilesDir, the same form
