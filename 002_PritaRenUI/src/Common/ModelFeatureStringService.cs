@@ -56,9 +56,7 @@ namespace PritaRen.UI.Common
         {
             // Handles names read from model files that still hold the literal "%1$s" token, which
             // GetString cannot format.
-            var newString = theString.Replace("%1$s", GetBrakeString(model));
-
-            return newString;
+            return theString.Replace("%1$s", GetBrakeString(model));
         }
         public string BrakeString
         {
