@@ -76,7 +76,7 @@ namespace PritaRen.UI.Common
 
         private void WriteModelInfoRecord()
         {
-            Model model = _settings.CurrentModel as Model;
+            Model model = _settings.CurrentModel;
 
             // A null or non-Model CurrentModel throws NullReferenceException here.
             TelemetryModelInfo info = new TelemetryModelInfo()
