@@ -150,7 +150,7 @@ namespace PritaRen.UI.Activities
                 this.Finish();
                 return;
             }
-            IFirmwareManager manager = MvvmCross.Platform.Mvx.Resolve<IFirmwareManager>() as IFirmwareManager;
+            IFirmwareManager manager = MvvmCross.Platform.Mvx.Resolve<IFirmwareManager>();
             if (manager == null)
             {
                 RunOnUiThread(DoCpUpdateFail);
