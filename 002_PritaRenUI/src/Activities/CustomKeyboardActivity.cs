@@ -177,12 +177,11 @@ namespace PritaRen.UI.Activities
         }
         private void BroadcastItemClick()
         {
-            var bci = new Android.Content.Intent(_itemChangedBroadcastId);
-            var data = setEditText;
+            var broadcastIntent = new Android.Content.Intent(_itemChangedBroadcastId);
             // The text is sent as a JSON string, so "ab" travels as "\"ab\"" and the receiver must
             // deserialize it.
-            bci.PutExtra(VoiceEditText.SELECTED_ITEM_INTENT_LABEL, JsonConvert.SerializeObject(data));
-            LocalBroadcastManager.GetInstance(this).SendBroadcast(bci);
+            broadcastIntent.PutExtra(VoiceEditText.SELECTED_ITEM_INTENT_LABEL, JsonConvert.SerializeObject(setEditText));
+            LocalBroadcastManager.GetInstance(this).SendBroadcast(broadcastIntent);
         }
         public override void OnWindowFocusChanged(bool hasFocus)
         {
