@@ -42,9 +42,8 @@ namespace PritaRen.UI.Activities
                 // ignored.
                 if ((((int)visibility) & (int)Android.Views.SystemUiFlags.HideNavigation) == 0)
                 {
-                    System.Action a = UpdateDecorSettings;
                     // The half-second delay lets the bars settle before they are hidden again.
-                    _Handler.PostDelayed(a, 500);
+                    _Handler.PostDelayed(UpdateDecorSettings, 500);
                 }
             }
             catch (Exception e)
