@@ -161,15 +161,15 @@ namespace PritaRen.UI.Common
 
         public void Write(byte[] @out)
         {
-            ConnectedThread r;
+            ConnectedThread thread;
             // Only the thread reference is taken under the lock, so a slow write never blocks
             // state changes; a silent return drops data when not connected.
             lock (this)
             {
                 if (this._state != BluetoothServiceStates.STATE_CONNECTED) return;
-                r = this.connectedThread;
+                thread = this.connectedThread;
             }
-            r.Write(@out);
+            thread.Write(@out);
         }
 
         /// <summary>
