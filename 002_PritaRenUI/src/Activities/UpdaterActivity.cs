@@ -76,13 +76,13 @@ namespace PritaRen.UI.Activities
 
         private void InitiateProcess()
         {
-            var files = getStorageDirectories(this);
+            var storageDirectories = getStorageDirectories(this);
             var searchPath = string.Empty;
             // The second storage root, usually removable storage, is preferred; otherwise the
             // picker uses its default path.
-            if (files.Count > 1)
+            if (storageDirectories.Count > 1)
             {
-                searchPath = files[1].ToString() + @"/";
+                searchPath = storageDirectories[1].ToString() + @"/";
             }
             FilePickerActivity.Show(this, searchPath, FilePickerActivity.Mode.SingleFile, PerformUpdate, false);
         }
