@@ -3,6 +3,7 @@ using Android.Content;
 using Android.OS;
 using MvvmCross.Platform;
 using PritaRen.Core.Models;
+using PritaRen.UI.Dialogs;
 using System.Runtime.CompilerServices;
 
 namespace PritaRen.UI.Common
@@ -62,7 +63,7 @@ namespace PritaRen.UI.Common
         {
             this._state = state;
             // Handler message what 0 carries the new state as arg1; arg2 is unused (-1).
-            this._handler.ObtainMessage(0, (int)state, -1).SendToTarget();
+            this._handler.ObtainMessage((int)BluetoothMessageTypes.MESSAGE_STATE_CHANGE, (int)state, -1).SendToTarget();
         }
 
         /// <summary>
@@ -160,15 +161,15 @@ namespace PritaRen.UI.Common
 
         public void Write(byte[] @out)
         {
-            ConnectedThread r;
+            ConnectedThread thread;
             // Only the thread reference is taken under the lock, so a slow write never blocks
             // state changes; a silent return drops data when not connected.
             lock (this)
             {
                 if (this._state != BluetoothServiceStates.STATE_CONNECTED) return;
-                r = this.connectedThread;
+                thread = this.connectedThread;
             }
-            r.Write(@out);
+            thread.Write(@out);
         }
 
         /// <summary>
@@ -411,7 +412,7 @@ namespace PritaRen.UI.Common
                         int bytes = this.mmInStream.Read(buffer, 0, buffer.Length);
 
                         // Send the obtained bytes to the UI Activity
-                        this._service._handler.ObtainMessage(2, bytes, -1, buffer).SendToTarget();
+                        this._service._handler.ObtainMessage((int)BluetoothMessageTypes.MESSAGE_READ, bytes, -1, buffer).SendToTarget();
                     }
                     catch (System.Exception)
                     {
@@ -437,7 +438,7 @@ namespace PritaRen.UI.Common
                     this.mmOutStream.Write(buffer, 0, buffer.Length);
 
                     // Share the sent message back to the UI Activity
-                    this._service._handler.ObtainMessage(1, -1, -1, buffer).SendToTarget();
+                    this._service._handler.ObtainMessage((int)BluetoothMessageTypes.MESSAGE_WRITE, -1, -1, buffer).SendToTarget();
                 }
                 catch (System.Exception)
                 {
