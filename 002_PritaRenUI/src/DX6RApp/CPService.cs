@@ -494,7 +494,7 @@ namespace PritaRen.UI.DX6RApp
 
         public void SetCustomChannelCurve(EDriveMode driveMode, int servoNumber, CurveShape shape, System.Collections.Generic.IEnumerable<Point> points)
         {
-            var steeringDevId = servoNumber == Model.STEERING_CHANNEL ? ECPSIDS.SteeringCurveType : ECPSIDS.ThrottleCurveType;
+            var devId = servoNumber == Model.STEERING_CHANNEL ? ECPSIDS.SteeringCurveType : ECPSIDS.ThrottleCurveType;
             // The points are sorted by X so both arrays list the curve left to right. OrderBy is
             // deferred, so each later enumeration sorts again.
             points = points.OrderBy(p => p.X);
@@ -528,8 +528,8 @@ namespace PritaRen.UI.DX6RApp
 
             lock (lockObj)
             {
-                if (CPApi.setChannelCurve(steeringDevId, driveMode, count, xs, ys) == CPServiceError.TimeoutError)
-                    ExWrap(CPApi.setChannelCurve(steeringDevId, driveMode, count, xs, ys), _MAX_TIMEOUT_ALLOWED);
+                if (CPApi.setChannelCurve(devId, driveMode, count, xs, ys) == CPServiceError.TimeoutError)
+                    ExWrap(CPApi.setChannelCurve(devId, driveMode, count, xs, ys), _MAX_TIMEOUT_ALLOWED);
             }
         }
 
@@ -637,12 +637,12 @@ namespace PritaRen.UI.DX6RApp
             var targetDevId = GetDevIDFromMixIndex(mixIndex);
             // Only the five drive modes checked below are turned into flags. Any other byte values
             // in the collection are ignored, and an empty collection gives no flags.
-            var driveMode = GetMixActivationDriveModeFlags(driveModes);
+            var driveModeFlags = GetMixActivationDriveModeFlags(driveModes);
 
             lock (lockObj)
             {
-                if (CPApi.setPMixDriveModeActivation(targetDevId, (ushort)driveMode) == CPServiceError.TimeoutError)
-                    ExWrap(CPApi.setPMixDriveModeActivation(targetDevId, (ushort)driveMode), _MAX_TIMEOUT_ALLOWED);
+                if (CPApi.setPMixDriveModeActivation(targetDevId, (ushort)driveModeFlags) == CPServiceError.TimeoutError)
+                    ExWrap(CPApi.setPMixDriveModeActivation(targetDevId, (ushort)driveModeFlags), _MAX_TIMEOUT_ALLOWED);
             }
         }
 
@@ -1266,7 +1266,7 @@ namespace PritaRen.UI.DX6RApp
 
         private void SetServoVSource(int servoNumber, int auxChannel)
         {
-            var vsrc = GetVSourceIDFromTrimmer(auxChannel);
+            var vsrc = GetVSourceIDFromAuxChannel(auxChannel);
             lock (lockObj)
             {
                 if (CPApi.setServoVSource((byte)servoNumber, vsrc) == CPServiceError.TimeoutError)
@@ -1476,7 +1476,7 @@ namespace PritaRen.UI.DX6RApp
         /// Aux channel numbers count from zero, so channel 0 gives Aux_1 and channel 2 gives Aux_1
         /// + 2.
         /// </summary>
-        private EVSource GetVSourceIDFromTrimmer(int auxChannel)
+        private EVSource GetVSourceIDFromAuxChannel(int auxChannel)
         {
             return (EVSource)(byte)((byte)EVSource.Aux_1 + (byte)auxChannel);
         }
