@@ -1493,8 +1493,8 @@ namespace PritaRen.UI.DX6RApp
             // ECPSIDS.
             lock (lockObj)
             {
-                if (CPApi.setSwitchIsToggle((byte)(int)devId, isToggle) == CPServiceError.TimeoutError)
-                    ExWrap(CPApi.setSwitchIsToggle((byte)(int)devId, isToggle), _MAX_TIMEOUT_ALLOWED);
+                if (CPApi.setSwitchIsToggle((byte)devId, isToggle) == CPServiceError.TimeoutError)
+                    ExWrap(CPApi.setSwitchIsToggle((byte)devId, isToggle), _MAX_TIMEOUT_ALLOWED);
             }
         }
 
