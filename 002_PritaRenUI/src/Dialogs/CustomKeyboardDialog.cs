@@ -22,7 +22,7 @@ namespace PritaRen.UI.Dialogs
     public class CustomKeyboardDialog : DialogFragment
     {
         ICustomKeyboardDataPass dataPasser;
-        List<string> dict;
+        List<string> categories;
         private static Dictionary<string, Dictionary<string, string>> dictionary = new Dictionary<string, Dictionary<string, string>>();
 
         private Dictionary<string, Dictionary<string, string>> _dictionaryData;
@@ -55,19 +55,18 @@ namespace PritaRen.UI.Dialogs
             LinearLayout scrollView = (LinearLayout)view.FindViewById(Resource.Id.scrollView);
             dialogClose.Click += _dialogClose_Click;
 
-            dict = new List<string>();
+            categories = new List<string>();
 
             // Grid items are the top-level keys of the macro data, in dictionary order.
             foreach (KeyValuePair<string, Dictionary<string, string>> entry in this._dictionaryData)
             {
-                string keys = entry.Key;
-                dict.Add(keys);
+                categories.Add(entry.Key);
             }
 
             _gridview = view.FindViewById<GridView>(Resource.Id.gridview);
             _gridview.NumColumns = 3;
 
-            _gridview.Adapter = new GridViewAdapter(Activity, dict, dictionary);
+            _gridview.Adapter = new GridViewAdapter(Activity, categories, dictionary);
             _gridview.ItemClick += _gridview_ItemClick;
             return view;
         }
@@ -121,7 +120,7 @@ namespace PritaRen.UI.Dialogs
                     }
                 }
             }
-            GridView _gridview = _dialog.FindViewById<GridView>(Resource.Id.gridview);
+            GridView subOptionsGridview = _dialog.FindViewById<GridView>(Resource.Id.gridview);
 
             // A single option gets a small fixed-size dialog of 300x200 with a 250-wide column,
             // instead of a stretched grid.
@@ -133,35 +132,35 @@ namespace PritaRen.UI.Dialogs
                 wmlp.Height = 200;
                 wmlp.Gravity = GravityFlags.Center;
                 _dialog.Window.Attributes = wmlp;
-                _gridview.SetColumnWidth(250);
-                _gridview.StretchMode = StretchMode.NoStretch;
+                subOptionsGridview.SetColumnWidth(250);
+                subOptionsGridview.StretchMode = StretchMode.NoStretch;
             }
 
             try
             {
-                _gridview.Adapter = new GridViewSubOptionAdapter(Activity, _subOptionsItems);
+                subOptionsGridview.Adapter = new GridViewSubOptionAdapter(Activity, _subOptionsItems);
             }
             catch (Exception)
             {
                 throw;
             }
 
-            _gridview.ItemClick += _gridview1_ItemClick;
+            subOptionsGridview.ItemClick += _subOptionsGridview_ItemClick;
             _dialog.Show();
         }
 
         // sub option item click
-        void _gridview1_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
+        void _subOptionsGridview_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
             foreach (KeyValuePair<string, Dictionary<string, string>> entry in this._dictionaryData)
             {
-                string keys = entry.Key;
+                string category = entry.Key;
                 Dictionary<string, string> items = entry.Value;
                 foreach (string _subOptions in items.Keys)
                 {
                     // The tag is rebuilt in the same "option:category" form as in the grid. Every
                     // match is passed on, then the sub-dialog is dismissed.
-                    if ((string)e.View.Tag == _subOptions + ":" + keys)
+                    if ((string)e.View.Tag == _subOptions + ":" + category)
                     {
                         string selectedItemString = items.FirstOrDefault(x => x.Key == _subOptions).Value; // get selectedItemString
                         dataPasser.OnDataPass(selectedItemString);
