@@ -15,8 +15,7 @@ namespace PritaRen.UI.Dialogs
         
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
-            var dlg = new BaseDialog(Activity, (InputMethodManager)Activity.GetSystemService(Context.InputMethodService));            
-            return dlg;
+            return new BaseDialog(Activity, (InputMethodManager)Activity.GetSystemService(Context.InputMethodService));
         }
 
         /// <summary>
