@@ -111,11 +111,11 @@ namespace PritaRen.UI.Dialogs
 
         private void StartWaitUiHelper()
         {
-            var delete = new Action<int>(dots =>
+            var completionCheck = new Action<int>(dots =>
             {
             });
 
-            _waitUiHelper = new WaitUiHelper(Activity, _textLinearLayout, delete);
+            _waitUiHelper = new WaitUiHelper(Activity, _textLinearLayout, completionCheck);
             _waitUiHelper.Start();
         }
 
@@ -622,9 +622,9 @@ namespace PritaRen.UI.Dialogs
         private class MyHandler : Handler
         {
             DialogBluetoothFragment _dialogBluetoothFragment;
-            public MyHandler(DialogBluetoothFragment chat)
+            public MyHandler(DialogBluetoothFragment frag)
             {
-                _dialogBluetoothFragment = chat;
+                _dialogBluetoothFragment = frag;
             }
 
             /// <summary>
