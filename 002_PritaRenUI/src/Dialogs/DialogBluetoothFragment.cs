@@ -140,9 +140,9 @@ namespace PritaRen.UI.Dialogs
             Activity.RegisterReceiver(_receiver, filter);
             filter = new IntentFilter(BluetoothAdapter.ActionStateChanged);
             Activity.RegisterReceiver(_receiver, filter);
-            // Service events come back through MyHandler, which drives SetStateAndUi and
-            // receiveModelInformation.
-            _bluetoothService = new BluetoothService(Activity.ApplicationContext, new MyHandler(this));
+            // Service events come back through BluetoothServiceHandler, which drives SetStateAndUi
+            // and receiveModelInformation.
+            _bluetoothService = new BluetoothService(Activity.ApplicationContext, new BluetoothServiceHandler(this));
         }
 
         private void StartBluetoothCommunication()
@@ -260,7 +260,7 @@ namespace PritaRen.UI.Dialogs
             }
             _adapter.StartDiscovery();
             _bluetoothService.Stop();
-            _bluetoothService = new BluetoothService(Activity.ApplicationContext, new MyHandler(this));
+            _bluetoothService = new BluetoothService(Activity.ApplicationContext, new BluetoothServiceHandler(this));
             // Only the receiver listens for incoming connections; the transmitter connects out
             // when a device is picked.
             if (_isReceiver) _bluetoothService.Start();
@@ -619,10 +619,10 @@ namespace PritaRen.UI.Dialogs
             }
         }
 
-        private class MyHandler : Handler
+        private class BluetoothServiceHandler : Handler
         {
             DialogBluetoothFragment _dialogBluetoothFragment;
-            public MyHandler(DialogBluetoothFragment frag)
+            public BluetoothServiceHandler(DialogBluetoothFragment frag)
             {
                 _dialogBluetoothFragment = frag;
             }
