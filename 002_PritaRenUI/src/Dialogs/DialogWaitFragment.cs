@@ -22,7 +22,7 @@ namespace PritaRen.UI.Dialogs
 		{
 			View view = inflater.Inflate(Resource.Layout.dialog_wait, container, false);
 
-			_waitHelper = new WaitUiHelper(Activity, view, (a) =>
+			_waitHelper = new WaitUiHelper(Activity, view, (rotations) =>
 				  {
 				  });
 			_waitHelper.Start();
