@@ -19,11 +19,11 @@ namespace PritaRen.UI
                 {
                     // The toast shows before launch so the user sees the app starting after boot.
                     Toast.MakeText(context, "Starting PritaRen", ToastLength.Long).Show();
-                    var intent1 = new Intent(context, typeof(SplashScreenActivity));
+                    var splashIntent = new Intent(context, typeof(SplashScreenActivity));
                     // NewTask is required to start an activity from a receiver's non-activity
                     // context.
-                    intent1.AddFlags(ActivityFlags.NewTask);
-                    context.StartActivity(intent1);
+                    splashIntent.AddFlags(ActivityFlags.NewTask);
+                    context.StartActivity(splashIntent);
                 }
                 else
                     System.Console.WriteLine("Syvania PritaRen - Already Started");
