@@ -85,8 +85,8 @@ namespace PritaRen.UI
             {
                 try
                 {
-                    var serving = _cpService.GetAllChannelData();
-                    _monitor.SetServoValues(serving);
+                    var channelData = _cpService.GetAllChannelData();
+                    _monitor.SetServoValues(channelData);
                     CheckAndUpdateInputs();
                     CheckAndUpdateTrims();
                     Thread.Sleep(50);
@@ -109,9 +109,9 @@ namespace PritaRen.UI
             {
                 // The CP answers these two ids with the wheel and throttle input percents; they are
                 // read only while a screen asks for them.
-                var tx = _cpService.GetInputValue(ECPSIDS.TX_BATT_VOLTAGE);
-                var rx = _cpService.GetInputValue(ECPSIDS.RX_BATT_VOLTAGE);
-                _monitor.SetInputValues(tx, rx);
+                var steering = _cpService.GetInputValue(ECPSIDS.TX_BATT_VOLTAGE);
+                var throttle = _cpService.GetInputValue(ECPSIDS.RX_BATT_VOLTAGE);
+                _monitor.SetInputValues(steering, throttle);
             }
         }
 
@@ -166,9 +166,9 @@ namespace PritaRen.UI
         private static byte[] TelemetryPayloadToByteArray(IntPtr payload)
         {
             int size = 16;
-            byte[] temp = new byte[size];
-            Marshal.Copy(payload, temp, 0, size);
-            return temp;
+            byte[] packet = new byte[size];
+            Marshal.Copy(payload, packet, 0, size);
+            return packet;
         }
 
         /// <summary>
@@ -291,8 +291,8 @@ namespace PritaRen.UI
                 // events for a different switch in between stop the merge.
                 while (_trimEventQ.TryDequeue(out evt))
                 {
-                    TrimEvent evt2;
-                    while (_trimEventQ.TryPeek(out evt2) && evt2.SwitchID == evt.SwitchID)
+                    TrimEvent nextEvt;
+                    while (_trimEventQ.TryPeek(out nextEvt) && nextEvt.SwitchID == evt.SwitchID)
                         _trimEventQ.TryDequeue(out evt);
                     var trimmer = GetNormTrimmerFromDevID(evt.SwitchID, evt.Direction);
                     _monitor.HandleTrimEvent(trimmer, evt.UpdatedValue);
