@@ -222,7 +222,7 @@ namespace PritaRen.UI
                     case ETelemetryId.GYRO_SENSOR_MODE1:
                         {
                             var txt = (TelemetryTextGenEvent)Marshal.PtrToStructure(payload, typeof(TelemetryTextGenEvent));
-                            _monitor.HandleTelemetryTextGenEvent(new TelemetryTextGenData { DeviceType = (int)txt.ID, DeviceAddress = (int)txt.SecondaryID, packet = txt.pkt });
+                            _monitor.HandleTelemetryTextGenEvent(new TelemetryTextGenData { DeviceType = txt.ID, DeviceAddress = txt.SecondaryID, packet = txt.pkt });
                             break;
                         }
                     case ETelemetryId.RPM:
@@ -275,7 +275,7 @@ namespace PritaRen.UI
             {
                 // Any failure is logged and swallowed so that the native callback never sees a
                 // managed exception.
-                System.Console.WriteLine("Telem Exception({0:X2}): {1}", (ushort)(int)eventID, e.Message);
+                System.Console.WriteLine("Telem Exception({0:X2}): {1}", (ushort)eventID, e.Message);
             }
         }
 
