@@ -195,7 +195,7 @@ namespace PritaRen.UI
                 PritaRen.Core.Services.TelemetryLogger.GetInstance().CurrentPacket = pkt;
                 // Ticks divided by 10000 gives milliseconds, e.g. 2,500,000 ticks is 250 ms since
                 // the previous packet.
-                long elapsedTime = (System.DateTime.Now.Ticks - _lastTelemetryTimeStamp) / 10000;
+                long elapsedTime = (System.DateTime.Now.Ticks - _lastTelemetryTimeStamp) / TimeSpan.TicksPerMillisecond;
                 switch ((ETelemetryId)eventID)
                 {
                     case ETelemetryId.QOS:
