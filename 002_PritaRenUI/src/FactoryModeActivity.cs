@@ -194,12 +194,12 @@ namespace PritaRen.UI
                 }
                 else if (trimmer.IsTrimmer() || trimmer == Trimmer.MICRO_CHANNEL)
                 {
-                    AddTrimmerRow(names[trimmerOrder[i]], trimmerRowLayout, (Trimmer)trimmerOrder[i], true);
+                    AddTrimmerRow(names[trimmerOrder[i]], trimmerRowLayout, trimmer, true);
                 }
 
                 else if (trimmer.IsButton())
                 {
-                    AddTrimmerRow(names[trimmerOrder[i]], buttonRowLayout, (Trimmer)trimmerOrder[i], false);
+                    AddTrimmerRow(names[trimmerOrder[i]], buttonRowLayout, trimmer, false);
                 }
             }
         }
