@@ -17,7 +17,7 @@ namespace PritaRen.UI
 		const int IMMERSIVE_MODE_FLAGS = 4096;
 		const int STICKY_IMMERSIVE_MODE_FLAGS = 4096;
 
-		public static readonly int _AW_VIS_NO_STICKY = (int)((SystemUiFlags)(IMMERSIVE_MODE_FLAGS | (int)SystemUiFlags.LayoutStable | (int)SystemUiFlags.LayoutHideNavigation | (int)SystemUiFlags.LayoutFullscreen | (int)SystemUiFlags.HideNavigation | (int)SystemUiFlags.Fullscreen));
+		public static readonly int _AW_VIS_NO_STICKY = IMMERSIVE_MODE_FLAGS | (int)SystemUiFlags.LayoutStable | (int)SystemUiFlags.LayoutHideNavigation | (int)SystemUiFlags.LayoutFullscreen | (int)SystemUiFlags.HideNavigation | (int)SystemUiFlags.Fullscreen;
 		public static readonly int _AW_VIS = _AW_VIS_NO_STICKY | STICKY_IMMERSIVE_MODE_FLAGS;
 		View _decorView;
 
