@@ -15,7 +15,7 @@ namespace PritaRen.UI
 		/// Both constants hold the same value, so the sticky and non-sticky flag sets are equal.
 		/// </summary>
 		const int IMMERSIVE_MODE_FLAGS = 4096;
-		const int STICKY_IMMERSIVE_MODE_FLAGS = 4096;
+		const int STICKY_IMMERSIVE_MODE_FLAGS = (int)SystemUiFlags.ImmersiveSticky;
 
 		public static readonly int _AW_VIS_NO_STICKY = IMMERSIVE_MODE_FLAGS | (int)SystemUiFlags.LayoutStable | (int)SystemUiFlags.LayoutHideNavigation | (int)SystemUiFlags.LayoutFullscreen | (int)SystemUiFlags.HideNavigation | (int)SystemUiFlags.Fullscreen;
 		public static readonly int _AW_VIS = _AW_VIS_NO_STICKY | STICKY_IMMERSIVE_MODE_FLAGS;
