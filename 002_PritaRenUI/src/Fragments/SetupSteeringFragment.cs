@@ -97,15 +97,15 @@ namespace PritaRen.UI.Fragments
         {
             // The rear slider is visible unless the mode is UseRear or UseBoth. The front slider
             // is visible unless the mode is UseBoth.
-            bool hideRear = awsMode != EAWSMode.UseRear && awsMode != EAWSMode.UseBoth;
-            bool hideFront = awsMode != EAWSMode.UseBoth;
+            bool showRear = awsMode != EAWSMode.UseRear && awsMode != EAWSMode.UseBoth;
+            bool showFront = awsMode != EAWSMode.UseBoth;
 
-            _frontRate.Visibility = hideFront ? ViewStates.Visible : ViewStates.Gone;
-            _rearRate.Visibility = hideRear ? ViewStates.Visible : ViewStates.Gone;
+            _frontRate.Visibility = showFront ? ViewStates.Visible : ViewStates.Gone;
+            _rearRate.Visibility = showRear ? ViewStates.Visible : ViewStates.Gone;
 
             // A top margin of 5 applies when only the rear slider is visible. Otherwise the margin
             // is 15.
-            if (hideRear && !hideFront)
+            if (showRear && !showFront)
             {
                 // Since the front rate is hidden, adjust rear view positioning
                 (_rearRate.LayoutParameters as ViewGroup.MarginLayoutParams).TopMargin = 5;
