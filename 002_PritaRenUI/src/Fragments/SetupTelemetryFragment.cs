@@ -178,12 +178,12 @@ namespace PritaRen.UI.Fragments
         {
             // The field holds inches. If it does not parse, the stored millimetre value converted
             // to inches is used, so the result is always in millimetres.
-            if (!float.TryParse(_editRollOut.Text, out float rollOutDigit))
+            if (!float.TryParse(_editRollOut.Text, out float rollOutInches))
             {
-                rollOutDigit = mm2in(ViewModel.CurrentModel.RollOut);
+                rollOutInches = mm2in(ViewModel.CurrentModel.RollOut);
             }
 
-            return in2mm(rollOutDigit);
+            return in2mm(rollOutInches);
         }
 
         private void SetSpinnerAdapter(Spinner spinner, int arrayId, int initItemIndex)
@@ -194,19 +194,19 @@ namespace PritaRen.UI.Fragments
             spinner.SetSelection(initItemIndex);
         }
 
-        protected float mm2in(float inVal)
+        protected float mm2in(float mmVal)
         {
             // Rounded to 3 decimals for display. For example, 63.5 mm / 25.4 = 2.5 in, and 100 mm
             // gives 3.937 in rather than 3.93700787.
-            return (float)Math.Round(inVal / _mm2inConvFactor, 3);
+            return (float)Math.Round(mmVal / _mm2inConvFactor, 3);
         }
 
         /// <summary>
-        /// The parameter holds inches despite its name. For example, 2.5 in * 25.4 = 63.5 mm.
+        /// For example, 2.5 in * 25.4 = 63.5 mm.
         /// </summary>
-        protected float in2mm(float mmVal)
+        protected float in2mm(float inVal)
         {
-            return mmVal * _mm2inConvFactor;
+            return inVal * _mm2inConvFactor;
         }
 
         private void PopulateFields()
