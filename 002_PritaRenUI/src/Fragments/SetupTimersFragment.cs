@@ -31,7 +31,7 @@ namespace PritaRen.UI.Fragments
         /// model.
         /// </summary>
         private EditText[] _editSeconds = new EditText[3];
-        private TimerManager _totalTimer;
+        private TimerManager _timerManager;
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
@@ -41,7 +41,7 @@ namespace PritaRen.UI.Fragments
             InitializeTimeTextInputs(MainView);
             // Resolved after the buttons are wired. This works because the click lambdas read the
             // field only when clicked.
-            _totalTimer = Mvx.Resolve<TimerManager>();
+            _timerManager = Mvx.Resolve<TimerManager>();
             return MainView;
         }
 
@@ -126,13 +126,13 @@ namespace PritaRen.UI.Fragments
             reset.Click += (s, e) =>
             {
                 // The reset runs only after the user picks Yes in the confirmation dialog.
-                HandleConfirmButtonClicked(Resource.String.title_confirm_totaltimerreset, () => { _totalTimer.ResetTotalDriveTime(); });
+                HandleConfirmButtonClicked(Resource.String.title_confirm_totaltimerreset, () => { _timerManager.ResetTotalDriveTime(); });
             };
 
             Button resetmodel = view.FindViewById<Button>(Resource.Id.setup_timers_confirm_resetmodeltimer);
             resetmodel.Click += (s, e) =>
             {
-                HandleConfirmButtonClicked(Resource.String.title_confirm_modeltimerreset, () => { _totalTimer.ResetModelDriveTime(); });
+                HandleConfirmButtonClicked(Resource.String.title_confirm_modeltimerreset, () => { _timerManager.ResetModelDriveTime(); });
             };
         }
 
