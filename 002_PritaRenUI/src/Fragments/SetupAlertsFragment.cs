@@ -92,7 +92,7 @@ namespace PritaRen.UI.Fragments
             // MainView is inflated through MvvmCross binding so the layout's bindings attach to
             // this fragment's ViewModel. It has no parent container; the fragment host attaches
             // it.
-            MainView = MainView = this.BindingInflate(Resource.Layout.Setup_Alerts, null);
+            MainView = this.BindingInflate(Resource.Layout.Setup_Alerts, null);
             // FindViews must run first. Every later step uses the spinner, speech and trimmer
             // fields it fills, and would hit a null reference otherwise.
             FindViews(MainView);
@@ -308,10 +308,10 @@ namespace PritaRen.UI.Fragments
         private void SetSpinnerAdapter(Spinner spinner, int arrayId, int initItemIndex, EventHandler<AdapterView.ItemSelectedEventArgs> onItemSelect)
         {
             // spinner_item styles the closed spinner and spinner_item_dropdown styles the open
-            // list. The variable name aside, this is used for every spinner.
-            var adapterIdleUp = ArrayAdapter.CreateFromResource(spinner.Context, arrayId, Resource.Layout.spinner_item);
-            adapterIdleUp.SetDropDownViewResource(Resource.Layout.spinner_item_dropdown);
-            spinner.Adapter = adapterIdleUp;
+            // list.
+            var adapter = ArrayAdapter.CreateFromResource(spinner.Context, arrayId, Resource.Layout.spinner_item);
+            adapter.SetDropDownViewResource(Resource.Layout.spinner_item_dropdown);
+            spinner.Adapter = adapter;
             // initItemIndex must be a valid position in the array, from 0 up to its length minus
             // 1.
             spinner.SetSelection(initItemIndex);
