@@ -79,20 +79,20 @@ namespace PritaRen.UI.Fragments
         /// </summary>
         private void WireUpFrameRateSpinner(View view)
         {
-            List<string> _FrameRatelist = new List<string>();
+            List<string> frameRates = new List<string>();
             if (SetupBindingViewModel.Supports_16_5ms_Framerate)
             {
-                _FrameRatelist.Add(_frameRate_16_5ms);
+                frameRates.Add(_frameRate_16_5ms);
             }
             else
             {
                 if (SetupBindingViewModel.Supports_5_5ms_Framerate)
                 {
-                    _FrameRatelist.Add(_frameRate_5_5ms);
+                    frameRates.Add(_frameRate_5_5ms);
                 }
 
-                _FrameRatelist.Add(_frameRate_11ms);
-                _FrameRatelist.Add(_frameRate_22ms);
+                frameRates.Add(_frameRate_11ms);
+                frameRates.Add(_frameRate_22ms);
             }
 
             _spinner = view.FindViewById<Spinner>(Resource.Id.framerateSpinner);
@@ -100,7 +100,7 @@ namespace PritaRen.UI.Fragments
             ArrayAdapter adapter = new ArrayAdapter<string>(
                 _spinner.Context,
                 Resource.Layout.color_spinner_layout,
-                _FrameRatelist.ToArray());
+                frameRates.ToArray());
 
             adapter.SetDropDownViewResource(Resource.Layout.color_spinner_dropdown_layout);
             _spinner.Adapter = adapter;
