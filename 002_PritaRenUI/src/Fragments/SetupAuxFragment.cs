@@ -44,8 +44,8 @@ namespace PritaRen.UI.Fragments
 
 			MainView = this.BindingInflate(Resource.Layout.Screen_SetupInputs_Fragment);
 
-			var rgMappings = Resources.GetStringArray(Resource.Array.Configure_InputRange_Options);
-			_helper = new ChannelGroupViewHelper(this, MainView, rgMappings);
+			var rangeLabels = Resources.GetStringArray(Resource.Array.Configure_InputRange_Options);
+			_helper = new ChannelGroupViewHelper(this, MainView, rangeLabels);
 
 			// Find the views
 			FindViews(MainView);
