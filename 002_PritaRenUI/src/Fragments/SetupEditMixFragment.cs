@@ -331,7 +331,7 @@ namespace PritaRen.UI.Fragments
             for (int i = 0; i < ViewModel.AuxFeatureCount; i++)
             {
                 // Aux feature i is placed at position i + 2.
-                items[i + 2] = ViewModel.GetAuxFeatureName((int)i);
+                items[i + 2] = ViewModel.GetAuxFeatureName(i);
             }
 
             return items;
