@@ -34,8 +34,8 @@ namespace PritaRen.UI.Fragments
 
 			MainView = this.BindingInflate(Resource.Layout.Screen_SetupMappings_Fragment);
 
-			var st = MainView.FindViewById<UI.Views.MappingsView>(Resource.Id.modelStatusView1);
-			st.SetModel(ViewModel.CurrentModel);
+			var mappingsView = MainView.FindViewById<UI.Views.MappingsView>(Resource.Id.modelStatusView1);
+			mappingsView.SetModel(ViewModel.CurrentModel);
 
 			AddTrimmerMapppings(MainView);
 
@@ -65,21 +65,21 @@ namespace PritaRen.UI.Fragments
 
 		public static int[] GetTrimmerOrderSorted()
 		{
-			var temp = new List<Tuple<string, int>>();
-			var val = Enum.GetValues(typeof(Trimmer));
-			for (int i = 0; i < val.Length; ++i)
+			var namedTrimmers = new List<Tuple<string, int>>();
+			var trimmerValues = Enum.GetValues(typeof(Trimmer));
+			for (int i = 0; i < trimmerValues.Length; ++i)
 			{
-				var tnum = (Trimmer)val.GetValue(i);
+				var tnum = (Trimmer)trimmerValues.GetValue(i);
 				// Only even, assigned enum values are listed, giving one row per trimmer; rows are
 				// ordered by enum name, not value.
 				if ((int)tnum % 2 == 0 && tnum != Trimmer.NotAssigned)
 				{
 					var tname = Enum.GetName(typeof(Trimmer), tnum);
-					temp.Add(new Tuple<string, int>(tname, (int)tnum));
+					namedTrimmers.Add(new Tuple<string, int>(tname, (int)tnum));
 				}
 			}
 
-			return temp.OrderBy(x => x.Item1)
+			return namedTrimmers.OrderBy(x => x.Item1)
 				.Select(x => x.Item2)
 				.Distinct()
 				.ToArray();
