@@ -196,9 +196,9 @@ namespace PritaRen.UI.Fragments
             (sender as DriveModeView).SetSortOrder((sender as DriveModeView).DriveMode.SortOrder + 1);
 
             var index = (sender as DriveModeView).DriveMode.SortOrder - 1;
-            var temp = _driveModesList.GetChildAt(index);
+            var movedView = _driveModesList.GetChildAt(index);
             _driveModesList.RemoveViewAt(index);
-            _driveModesList.AddView(temp, index - 1);
+            _driveModesList.AddView(movedView, index - 1);
             ToggleAllSortArrows();
             ViewModel.ForceDriveModeRefresh();
         }
@@ -211,9 +211,9 @@ namespace PritaRen.UI.Fragments
             (sender as DriveModeView).SetSortOrder((sender as DriveModeView).DriveMode.SortOrder - 1);
 
             var index = (sender as DriveModeView).DriveMode.SortOrder - 1;
-            var temp = _driveModesList.GetChildAt(index);
+            var movedView = _driveModesList.GetChildAt(index);
             _driveModesList.RemoveViewAt(index);
-            _driveModesList.AddView(temp, index + 1);
+            _driveModesList.AddView(movedView, index + 1);
             ToggleAllSortArrows();
             ViewModel.ForceDriveModeRefresh();
         }
