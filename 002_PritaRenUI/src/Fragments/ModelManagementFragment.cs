@@ -217,14 +217,14 @@ namespace PritaRen.UI.Fragments
 		{
 			for (int i = 0; i < _modelsList.ChildCount; ++i)
 			{
-				var v = _modelsList.GetChildAt(i) as ModelView;
+				var modelView = _modelsList.GetChildAt(i) as ModelView;
 				// a little uneeded, but helps if out of order - shouldn't really happen
-				if (v.Model.SortOrder != i + 1)
-					v.SetSortOrder(i + 1);
-				v.ToggleSortArrows(i == 0, i == _modelsList.ChildCount - 1);
+				if (modelView.Model.SortOrder != i + 1)
+					modelView.SetSortOrder(i + 1);
+				modelView.ToggleSortArrows(i == 0, i == _modelsList.ChildCount - 1);
 
 				// Reference comparison: only the model object held as current is marked equipped.
-				v.IsEquipped = ViewModel.Settings.CurrentModel == v.Model;
+				modelView.IsEquipped = ViewModel.Settings.CurrentModel == modelView.Model;
 			}
 		}
 
@@ -236,10 +236,10 @@ namespace PritaRen.UI.Fragments
 			// is the view taken and moved up one place to fill the gap; for example moving row 2
 			// (index 1) down gives swapPos 2, the row at index 2 goes to index 1.
 			var swapPos = (sender as ModelView).Model.SortOrder - 1;
-			var v1 = _modelsList.GetChildAt(swapPos);
+			var movedView = _modelsList.GetChildAt(swapPos);
 
 			_modelsList.RemoveViewAt(swapPos);
-			_modelsList.AddView(v1, swapPos - 1);
+			_modelsList.AddView(movedView, swapPos - 1);
 
 			ToggleViewsElements();
 		}
@@ -251,10 +251,10 @@ namespace PritaRen.UI.Fragments
 			// Same swap the other way: after moving up, the row now taking the new index is moved
 			// one place down.
 			var swapPos = (sender as ModelView).Model.SortOrder - 1;
-			var v1 = _modelsList.GetChildAt(swapPos);
+			var movedView = _modelsList.GetChildAt(swapPos);
 
 			_modelsList.RemoveViewAt(swapPos);
-			_modelsList.AddView(v1, swapPos + 1);
+			_modelsList.AddView(movedView, swapPos + 1);
 
 			ToggleViewsElements();
 		}
