@@ -138,8 +138,7 @@ namespace PritaRen.UI.Fragments
 			foreach (var uri in args.SelectedModelUris)
 			{
 				var json = _storage.ReadTextFile(uri);
-				var result = ViewModel.ImportModel(json);
-				if (!result)
+				if (!ViewModel.ImportModel(json))
 					failures++;
 			}
 
@@ -163,8 +162,7 @@ namespace PritaRen.UI.Fragments
 			if (args.Result != DialogResult.Ok)
 				return;
 
-			var result = ViewModel.ImportModel(args.modelJSON);
-			if (!result)
+			if (!ViewModel.ImportModel(args.modelJSON))
 				new DialogYesNoFragment { Message = Resource.String.Management_ReceiveFromFailure, YesButtonText = Resource.String.Shared_Ok }
 					.Show(FragmentManager, "UnableToImportDialog");
 
@@ -261,8 +259,7 @@ namespace PritaRen.UI.Fragments
 
 		void HandleEditClicked(object sender, EventArgs e)
 		{
-			var model = (sender as ModelView).Model;
-			ViewModel.EditModel(model);
+			ViewModel.EditModel((sender as ModelView).Model);
 		}
 
 		void HandleActivateClicked(object sender, EventArgs e)
