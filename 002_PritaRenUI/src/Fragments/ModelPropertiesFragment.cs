@@ -138,11 +138,11 @@ namespace PritaRen.UI.Fragments
             {
                 // Shows the part of the last path segment after the first colon; empty if there is
                 // none.
-                var temp = uri.LastPathSegment.Split(':').Skip(1).FirstOrDefault();
+                var savedPath = uri.LastPathSegment.Split(':').Skip(1).FirstOrDefault();
 
                 var message = "Model saved to SD card:" +
                                "\r\n" +
-                               temp;
+                               savedPath;
 
                 var dialog_save = new DialogModelExportNoticeFragment()
                 {
@@ -305,8 +305,7 @@ namespace PritaRen.UI.Fragments
         private void DuplicateModel()
         {
             // False means there was no room for another copy.
-            var dup = ViewModel.Duplicate();
-            if (dup)
+            if (ViewModel.Duplicate())
             {
                 ShowConfirmDialog(Resource.String.duplicating, Resource.String.ok, false, () =>
                 {
@@ -328,7 +327,7 @@ namespace PritaRen.UI.Fragments
             {
                 Message = stringId,
                 YesButtonText = buttonId,
-                NoButtonText = confirmRequired ? (int?)Resource.String.back : (int?)null
+                NoButtonText = confirmRequired ? (int?)Resource.String.back : null
             };
             dialog_confirm.Dismissed += x =>
             {
