@@ -151,8 +151,8 @@ namespace PritaRen.UI.Fragments
             {
                 Version version = Assembly.GetExecutingAssembly().GetName().Version;
                 // Minor is padded to two digits, e.g. version 2.3 shows as "2.03".
-                string V = $"{version.Major}.{version.Minor:D2}";
-                label.SetText(V, TextView.BufferType.Normal);
+                string versionText = $"{version.Major}.{version.Minor:D2}";
+                label.SetText(versionText, TextView.BufferType.Normal);
             }
         }
 
@@ -163,8 +163,8 @@ namespace PritaRen.UI.Fragments
             {
                 Version version = Assembly.GetExecutingAssembly().GetName().Version;
                 // Adds the build number, e.g. 2.3.7 shows as "2.03.07".
-                string V = $"{version.Major}.{version.Minor:D2}.{version.Build:D2}";
-                label.SetText(V, TextView.BufferType.Normal);
+                string versionText = $"{version.Major}.{version.Minor:D2}.{version.Build:D2}";
+                label.SetText(versionText, TextView.BufferType.Normal);
             }
         }
     }
