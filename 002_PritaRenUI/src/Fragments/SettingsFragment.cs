@@ -250,12 +250,12 @@ namespace PritaRen.UI.Fragments
         {            
             // The file name uses the local time plus the backup suffix. "hh" is 12-hour time, so
             // AM and PM backups of the same minute look the same.
-            string now = DateTime.Now.ToString("yyyy-MM-dd-hh-mm-ss") + Storage.SYSTEM_BACKUP_SUFFIX;
+            string fileName = DateTime.Now.ToString("yyyy-MM-dd-hh-mm-ss") + Storage.SYSTEM_BACKUP_SUFFIX;
             string json = ViewModel.GetBackupAsJson();
 
             // The picked folder's grant is kept, so the restore lists the backup afterwards.
             _storage.SavePermissions(data);
-            _storage.WriteSystemBackupTextFile(now,json,data);
+            _storage.WriteSystemBackupTextFile(fileName,json,data);
             InformUserDialog(Resource.String.BACKUP_GLOBAL_OK);
         }
 
