@@ -49,10 +49,9 @@ namespace PritaRen.UI.Fragments
 
             SetupRFActivityButton(MainView);
 
-            var modelNameString = Mvx.Resolve<ModelFeatureStringService>();
-            var view2 = MainView.FindViewById<Button>(Resource.Id.row1_btn2);
-            var espTxt = (TextView)view2;
-            espTxt.Text = modelNameString.FormatBrakeString(Resource.String.proBrakeInfo);
+            var stringSvc = Mvx.Resolve<ModelFeatureStringService>();
+            var throttleBrakeButton = MainView.FindViewById<Button>(Resource.Id.row1_btn2);
+            throttleBrakeButton.Text = stringSvc.FormatBrakeString(Resource.String.proBrakeInfo);
 
             // start timer to check telemetry
             if (ViewModel.CurrentModel.SupportsTelemetry)
