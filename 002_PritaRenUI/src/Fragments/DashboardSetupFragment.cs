@@ -109,7 +109,7 @@ namespace PritaRen.UI.Fragments
 
             if (_textButtonVisible)
             {
-                var btnText = (_textButton as TextView).Text;
+                var btnText = _textButton.Text;
                 var textGenText = ViewModel.MonitorStatus.TextGenData.Line(0);
                 // Nothing to do when the button already shows the first line.
                 if (btnText.Equals(textGenText))
@@ -225,12 +225,12 @@ namespace PritaRen.UI.Fragments
         {
             if (_textButton != null)
             {
-                var currentBtnText = (_textButton as TextView).Text;
+                var currentBtnText = _textButton.Text;
                 var newBtnText = ViewModel.MonitorStatus.TextGenData.Line(0);
 
                 if (!currentBtnText.Equals(newBtnText))
                 {
-                    (_textButton as TextView).Text = newBtnText;
+                    _textButton.Text = newBtnText;
                 }
 
                 _textButton.Visibility = makeVisible ? ViewStates.Visible : ViewStates.Gone;
