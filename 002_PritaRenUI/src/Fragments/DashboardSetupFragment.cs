@@ -305,48 +305,48 @@ namespace PritaRen.UI.Fragments
         /// </summary>
         private void SetupAuxButtons(View view)
         {
-            var ckBtn = view.FindViewById<Button>(Resource.Id.aux1btn);
+            var auxButton = view.FindViewById<Button>(Resource.Id.aux1btn);
             if (ViewModel.AuxChannels.Count < 1)
             {
-                ckBtn.Visibility = ViewStates.Gone;
+                auxButton.Visibility = ViewStates.Gone;
             }
             else
             {
-                ckBtn.Visibility = ViewStates.Visible;
-                ckBtn.Text = ViewModel.AuxChannels[0].Name;
+                auxButton.Visibility = ViewStates.Visible;
+                auxButton.Text = ViewModel.AuxChannels[0].Name;
             }
 
-            ckBtn = view.FindViewById<Button>(Resource.Id.aux2btn);
+            auxButton = view.FindViewById<Button>(Resource.Id.aux2btn);
             if (ViewModel.AuxChannels.Count < 2)
             {
-                ckBtn.Visibility = ViewStates.Gone;
+                auxButton.Visibility = ViewStates.Gone;
             }
             else
             {
-                ckBtn.Visibility = ViewStates.Visible;
-                ckBtn.Text = ViewModel.AuxChannels[1].Name;
+                auxButton.Visibility = ViewStates.Visible;
+                auxButton.Text = ViewModel.AuxChannels[1].Name;
             }
 
-            ckBtn = view.FindViewById<Button>(Resource.Id.aux3btn);
+            auxButton = view.FindViewById<Button>(Resource.Id.aux3btn);
             if (ViewModel.AuxChannels.Count < 3)
             {
-                ckBtn.Visibility = ViewStates.Gone;
+                auxButton.Visibility = ViewStates.Gone;
             }
             else
             {
-                ckBtn.Visibility = ViewStates.Visible;
-                ckBtn.Text = ViewModel.AuxChannels[2].Name;
+                auxButton.Visibility = ViewStates.Visible;
+                auxButton.Text = ViewModel.AuxChannels[2].Name;
             }
 
-            ckBtn = view.FindViewById<Button>(Resource.Id.aux4btn);
+            auxButton = view.FindViewById<Button>(Resource.Id.aux4btn);
             if (ViewModel.AuxChannels.Count < 4)
             {
-                ckBtn.Visibility = ViewStates.Gone;
+                auxButton.Visibility = ViewStates.Gone;
             }
             else
             {
-                ckBtn.Visibility = ViewStates.Visible;
-                ckBtn.Text = ViewModel.AuxChannels[3].Name;
+                auxButton.Visibility = ViewStates.Visible;
+                auxButton.Text = ViewModel.AuxChannels[3].Name;
             }
 
             var layout = view.FindViewById(Resource.Id.auxLayout);
