@@ -31,8 +31,7 @@ namespace PritaRen.UI.Fragments
             _pager.OffscreenPageLimit = ViewModel.Pages.Count;
             if (ViewModel.DefaultPage != null)
             {
-                var page = ViewModel.DefaultPage.Value;
-                SetPagerPage(page);
+                SetPagerPage(ViewModel.DefaultPage.Value);
                 // Cleared so the default page is applied only on the first view creation, not
                 // after every rebuild.
                 ViewModel.DefaultPage = null;
@@ -46,14 +45,13 @@ namespace PritaRen.UI.Fragments
 
         private int PageActionToIndex(DashboardPageChangeAction page)
         {
-            int fragmentIndex = 0;
             switch (page)
             {
                 case DashboardPageChangeAction.Dashboard: return 0;
                 // The telemetry page comes right after the home page (DashboardViewModel.Pages).
                 case DashboardPageChangeAction.Telemetry: return 1;
             }
-            return fragmentIndex;
+            return 0;
         }
 
         private void SetPagerPage(DashboardPageChangeAction page)
