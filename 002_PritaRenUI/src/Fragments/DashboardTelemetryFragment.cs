@@ -1347,13 +1347,13 @@ namespace PritaRen.UI.Fragments
                 {
                     _voltElements[ind].SetImage(Resource.Drawable.atom_battery_locked);
                     _voltElements[ind].SetTextColor(_batteryUninhibitedColor);
-                    var CapacityLevel = (battery.CapacityLevel.IsValid) ? GetCapacityResource(battery.CapacityLevel.Value) : Resource.Drawable.atom_battery_unknown;
-                    _batteryCapacities[ind].SetImageResource(CapacityLevel);
-                    var Volts = battery.Voltage.Value;
+                    var capacityDrawable = (battery.CapacityLevel.IsValid) ? GetCapacityResource(battery.CapacityLevel.Value) : Resource.Drawable.atom_battery_unknown;
+                    _batteryCapacities[ind].SetImageResource(capacityDrawable);
+                    var volts = battery.Voltage.Value;
                     // This is read even when the capacity level is invalid, but it is shown only
                     // when the voltage is valid.
-                    var CpctyLvl = battery.CapacityLevel.Value;
-                    _voltElements[ind].SetValue(battery.Voltage.IsValid ? string.Format("{0} V ({1}%)", Volts.ToString("0.00"), CpctyLvl) : "--- V");
+                    var capacityLevel = battery.CapacityLevel.Value;
+                    _voltElements[ind].SetValue(battery.Voltage.IsValid ? string.Format("{0} V ({1}%)", volts.ToString("0.00"), capacityLevel) : "--- V");
                     // Stopping and then starting resets the 5000 ms countdown, so a battery is
                     // greyed out only after 5 s with no update.
                     _batteryTimers[ind].Stop();
