@@ -525,14 +525,14 @@ namespace PritaRen.UI.Fragments
             return mechRpm;
         }
 
-        private float guit_rpm2kph(float rawRPM, float mmPerRotation)
+        private float RpmToKph(float rawRPM, float mmPerRotation)
         {
             // RPM × 60 gives rotations per hour, times mm per rotation, divided by 10^6 gives
             // km/h. For example, 10000 RPM with a 50 mm rollout gives 30 km/h.
             return rawRPM * 60 * mmPerRotation / (1000 * 1000);
         }
 
-        private float guim_makeMPH(float kmh)
+        private float KphToMph(float kmh)
         {
             // 1 km is 0.6213712 miles, so km/h times this value gives mph.
             return kmh * 0.6213712f;
@@ -585,9 +585,9 @@ namespace PritaRen.UI.Fragments
                         if (ViewModel.ShowRpmAsSpeed)
                         {
                             //convert to speed
-                            float displayRawKph    = guit_rpm2kph(dispSpeed, model.RollOut);
-                            float displayRawKphMin = guit_rpm2kph(dispSpeedMin, model.RollOut);
-                            float displayRawKphMax = guit_rpm2kph(dispSpeedMax, model.RollOut);
+                            float displayRawKph    = RpmToKph(dispSpeed, model.RollOut);
+                            float displayRawKphMin = RpmToKph(dispSpeedMin, model.RollOut);
+                            float displayRawKphMax = RpmToKph(dispSpeedMax, model.RollOut);
 
                             if (ViewModel.UnitsMode == Units.Metric)
                             {
@@ -598,9 +598,9 @@ namespace PritaRen.UI.Fragments
                             else
                             {
                                 //fix it for miles
-                                dispSpeed    = guim_makeMPH(displayRawKph);
-                                dispSpeedMin = guim_makeMPH(displayRawKphMin);
-                                dispSpeedMax = guim_makeMPH(displayRawKphMax);
+                                dispSpeed    = KphToMph(displayRawKph);
+                                dispSpeedMin = KphToMph(displayRawKphMin);
+                                dispSpeedMax = KphToMph(displayRawKphMax);
                             }
                             
                         }
