@@ -65,7 +65,7 @@ namespace PritaRen.UI.Fragments
             base.OnCreateView(inflater, container, savedInstanceState);
             View view = this.BindingInflate(Resource.Layout.fragment_dashboard_home, null);
             _primaryAccentColor = container.Context.GetPrimaryAccentColor();
-            SetupBrakeStringService(view);
+            SetBrakeLabel(view);
             SetupTimers();
             FindViews(container, view);
             ChangeRatePanelVisibility(view);
@@ -75,7 +75,7 @@ namespace PritaRen.UI.Fragments
             return view;
         }
 
-        private void SetupBrakeStringService(View view)
+        private void SetBrakeLabel(View view)
         {
             var brakeStringService = MvvmCross.Platform.Mvx.Resolve<ModelFeatureStringService>();
             var brakeLabel = view.FindViewById<TextView>(Resource.Id.brakeLabel);
@@ -122,7 +122,7 @@ namespace PritaRen.UI.Fragments
 
         private void FindViews(ViewGroup container, View view)
         {
-            FindButtonsAndConfigure(view);
+            FindButtons(view);
             _progressBar = view.FindViewById<ProgressBar>(Resource.Id.timerProgressBar);
             _currentTimerIcon = view.FindViewById<ImageView>(Resource.Id.currentTimerIcon);
             _timerTargetOutlineView = view.FindViewById<ImageView>(Resource.Id.timerTargetIcon);
@@ -137,7 +137,7 @@ namespace PritaRen.UI.Fragments
             _battery = view.FindViewById<BatteryIndicator>(Resource.Id.battery);
         }
 
-        private void FindButtonsAndConfigure(View view)
+        private void FindButtons(View view)
         {
             _timer1Button = view.FindViewById<Button>(Resource.Id.timer1Button);
             _timer2Button = view.FindViewById<Button>(Resource.Id.timer2Button);
