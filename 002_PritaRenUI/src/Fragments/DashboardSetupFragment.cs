@@ -49,10 +49,9 @@ namespace PritaRen.UI.Fragments
 
             SetupRFActivityButton(MainView);
 
-            var modelNameString = Mvx.Resolve<ModelFeatureStringService>();
-            var view2 = MainView.FindViewById<Button>(Resource.Id.row1_btn2);
-            var espTxt = (TextView)view2;
-            espTxt.Text = modelNameString.FormatBrakeString(Resource.String.proBrakeInfo);
+            var stringSvc = Mvx.Resolve<ModelFeatureStringService>();
+            var throttleBrakeButton = MainView.FindViewById<Button>(Resource.Id.row1_btn2);
+            throttleBrakeButton.Text = stringSvc.FormatBrakeString(Resource.String.proBrakeInfo);
 
             // start timer to check telemetry
             if (ViewModel.CurrentModel.SupportsTelemetry)
@@ -110,7 +109,7 @@ namespace PritaRen.UI.Fragments
 
             if (_textButtonVisible)
             {
-                var btnText = (_textButton as TextView).Text;
+                var btnText = _textButton.Text;
                 var textGenText = ViewModel.MonitorStatus.TextGenData.Line(0);
                 // Nothing to do when the button already shows the first line.
                 if (btnText.Equals(textGenText))
@@ -226,12 +225,12 @@ namespace PritaRen.UI.Fragments
         {
             if (_textButton != null)
             {
-                var currentBtnText = (_textButton as TextView).Text;
+                var currentBtnText = _textButton.Text;
                 var newBtnText = ViewModel.MonitorStatus.TextGenData.Line(0);
 
                 if (!currentBtnText.Equals(newBtnText))
                 {
-                    (_textButton as TextView).Text = newBtnText;
+                    _textButton.Text = newBtnText;
                 }
 
                 _textButton.Visibility = makeVisible ? ViewStates.Visible : ViewStates.Gone;
@@ -306,48 +305,48 @@ namespace PritaRen.UI.Fragments
         /// </summary>
         private void SetupAuxButtons(View view)
         {
-            var ckBtn = view.FindViewById<Button>(Resource.Id.aux1btn);
+            var auxButton = view.FindViewById<Button>(Resource.Id.aux1btn);
             if (ViewModel.AuxChannels.Count < 1)
             {
-                ckBtn.Visibility = ViewStates.Gone;
+                auxButton.Visibility = ViewStates.Gone;
             }
             else
             {
-                ckBtn.Visibility = ViewStates.Visible;
-                ckBtn.Text = ViewModel.AuxChannels[0].Name;
+                auxButton.Visibility = ViewStates.Visible;
+                auxButton.Text = ViewModel.AuxChannels[0].Name;
             }
 
-            ckBtn = view.FindViewById<Button>(Resource.Id.aux2btn);
+            auxButton = view.FindViewById<Button>(Resource.Id.aux2btn);
             if (ViewModel.AuxChannels.Count < 2)
             {
-                ckBtn.Visibility = ViewStates.Gone;
+                auxButton.Visibility = ViewStates.Gone;
             }
             else
             {
-                ckBtn.Visibility = ViewStates.Visible;
-                ckBtn.Text = ViewModel.AuxChannels[1].Name;
+                auxButton.Visibility = ViewStates.Visible;
+                auxButton.Text = ViewModel.AuxChannels[1].Name;
             }
 
-            ckBtn = view.FindViewById<Button>(Resource.Id.aux3btn);
+            auxButton = view.FindViewById<Button>(Resource.Id.aux3btn);
             if (ViewModel.AuxChannels.Count < 3)
             {
-                ckBtn.Visibility = ViewStates.Gone;
+                auxButton.Visibility = ViewStates.Gone;
             }
             else
             {
-                ckBtn.Visibility = ViewStates.Visible;
-                ckBtn.Text = ViewModel.AuxChannels[2].Name;
+                auxButton.Visibility = ViewStates.Visible;
+                auxButton.Text = ViewModel.AuxChannels[2].Name;
             }
 
-            ckBtn = view.FindViewById<Button>(Resource.Id.aux4btn);
+            auxButton = view.FindViewById<Button>(Resource.Id.aux4btn);
             if (ViewModel.AuxChannels.Count < 4)
             {
-                ckBtn.Visibility = ViewStates.Gone;
+                auxButton.Visibility = ViewStates.Gone;
             }
             else
             {
-                ckBtn.Visibility = ViewStates.Visible;
-                ckBtn.Text = ViewModel.AuxChannels[3].Name;
+                auxButton.Visibility = ViewStates.Visible;
+                auxButton.Text = ViewModel.AuxChannels[3].Name;
             }
 
             var layout = view.FindViewById(Resource.Id.auxLayout);

@@ -525,14 +525,14 @@ namespace PritaRen.UI.Fragments
             return mechRpm;
         }
 
-        private float guit_rpm2kph(float rawRPM, float mmPerRotation)
+        private float RpmToKph(float rawRPM, float mmPerRotation)
         {
             // RPM × 60 gives rotations per hour, times mm per rotation, divided by 10^6 gives
             // km/h. For example, 10000 RPM with a 50 mm rollout gives 30 km/h.
             return rawRPM * 60 * mmPerRotation / (1000 * 1000);
         }
 
-        private float guim_makeMPH(float kmh)
+        private float KphToMph(float kmh)
         {
             // 1 km is 0.6213712 miles, so km/h times this value gives mph.
             return kmh * 0.6213712f;
@@ -585,9 +585,9 @@ namespace PritaRen.UI.Fragments
                         if (ViewModel.ShowRpmAsSpeed)
                         {
                             //convert to speed
-                            float displayRawKph    = guit_rpm2kph(dispSpeed, model.RollOut);
-                            float displayRawKphMin = guit_rpm2kph(dispSpeedMin, model.RollOut);
-                            float displayRawKphMax = guit_rpm2kph(dispSpeedMax, model.RollOut);
+                            float displayRawKph    = RpmToKph(dispSpeed, model.RollOut);
+                            float displayRawKphMin = RpmToKph(dispSpeedMin, model.RollOut);
+                            float displayRawKphMax = RpmToKph(dispSpeedMax, model.RollOut);
 
                             if (ViewModel.UnitsMode == Units.Metric)
                             {
@@ -598,9 +598,9 @@ namespace PritaRen.UI.Fragments
                             else
                             {
                                 //fix it for miles
-                                dispSpeed    = guim_makeMPH(displayRawKph);
-                                dispSpeedMin = guim_makeMPH(displayRawKphMin);
-                                dispSpeedMax = guim_makeMPH(displayRawKphMax);
+                                dispSpeed    = KphToMph(displayRawKph);
+                                dispSpeedMin = KphToMph(displayRawKphMin);
+                                dispSpeedMax = KphToMph(displayRawKphMax);
                             }
                             
                         }
@@ -1347,13 +1347,13 @@ namespace PritaRen.UI.Fragments
                 {
                     _voltElements[ind].SetImage(Resource.Drawable.atom_battery_locked);
                     _voltElements[ind].SetTextColor(_batteryUninhibitedColor);
-                    var CapacityLevel = (battery.CapacityLevel.IsValid) ? GetCapacityResource(battery.CapacityLevel.Value) : Resource.Drawable.atom_battery_unknown;
-                    _batteryCapacities[ind].SetImageResource(CapacityLevel);
-                    var Volts = battery.Voltage.Value;
+                    var capacityDrawable = (battery.CapacityLevel.IsValid) ? GetCapacityResource(battery.CapacityLevel.Value) : Resource.Drawable.atom_battery_unknown;
+                    _batteryCapacities[ind].SetImageResource(capacityDrawable);
+                    var volts = battery.Voltage.Value;
                     // This is read even when the capacity level is invalid, but it is shown only
                     // when the voltage is valid.
-                    var CpctyLvl = battery.CapacityLevel.Value;
-                    _voltElements[ind].SetValue(battery.Voltage.IsValid ? string.Format("{0} V ({1}%)", Volts.ToString("0.00"), CpctyLvl) : "--- V");
+                    var capacityLevel = battery.CapacityLevel.Value;
+                    _voltElements[ind].SetValue(battery.Voltage.IsValid ? string.Format("{0} V ({1}%)", volts.ToString("0.00"), capacityLevel) : "--- V");
                     // Stopping and then starting resets the 5000 ms countdown, so a battery is
                     // greyed out only after 5 s with no update.
                     _batteryTimers[ind].Stop();
