@@ -214,7 +214,7 @@ namespace PritaRen.Tests
         {
             var monitor = new MonitorStatus();
             var notices = 0;
-            monitor.TetxtGenPropertyChanged += (s, e) => notices++;
+            monitor.TextGenPropertyChanged += (s, e) => notices++;
 
             // The packet's bytes come in swapped pairs: the line number is byte 1.
             monitor.HandleTelemetryTextGenEvent(new TelemetryTextGenData { packet = TextPacket(0, "ROSS") });

@@ -54,7 +54,7 @@ namespace PritaRen.Core.Models
         /// </summary>
         public event PropertyChangedEventHandler BatteryPropertyChanged;
 
-        public event PropertyChangedEventHandler TetxtGenPropertyChanged;
+        public event PropertyChangedEventHandler TextGenPropertyChanged;
 
         /// <summary>
         /// One notice per trim step, per trim passing its centre, and per button click (short or
@@ -364,7 +364,7 @@ namespace PritaRen.Core.Models
         {
             TextGenData.SetLine(data);
             TextGenReceived = true;
-            TetxtGenPropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(TextGenData)));
+            TextGenPropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(TextGenData)));
         }
 
         public void MarkTelemetryActivity()

@@ -81,8 +81,8 @@ namespace PritaRen.UI.Fragments
             if (ViewModel.CurrentModel.SupportsTelemetry)
             {
                 // Remove before add so repeated resumes never attach the handler twice.
-                ViewModel.MonitorStatus.TetxtGenPropertyChanged -= OnTextGenUpdate;
-                ViewModel.MonitorStatus.TetxtGenPropertyChanged += OnTextGenUpdate;
+                ViewModel.MonitorStatus.TextGenPropertyChanged -= OnTextGenUpdate;
+                ViewModel.MonitorStatus.TextGenPropertyChanged += OnTextGenUpdate;
                 _telemTimer?.Change(INIT_TIMER_INTERVAL, INIT_TIMER_INTERVAL);
             }
         }
@@ -91,7 +91,7 @@ namespace PritaRen.UI.Fragments
         {
             base.OnPause();
 
-            ViewModel.MonitorStatus.TetxtGenPropertyChanged -= OnTextGenUpdate;
+            ViewModel.MonitorStatus.TextGenPropertyChanged -= OnTextGenUpdate;
             // -1, -1 stops the timer without disposing it so OnResume can restart it.
             _telemTimer?.Change(-1, -1);
         }

@@ -79,8 +79,8 @@ namespace PritaRen.UI.Fragments
             UpdateUI();
             // Removing the handler before adding it keeps a single subscription, even if OnResume
             // runs twice without OnPause.
-            ViewModel.MonitorStatus.TetxtGenPropertyChanged -= OnTextGenUpdate;
-            ViewModel.MonitorStatus.TetxtGenPropertyChanged += OnTextGenUpdate;
+            ViewModel.MonitorStatus.TextGenPropertyChanged -= OnTextGenUpdate;
+            ViewModel.MonitorStatus.TextGenPropertyChanged += OnTextGenUpdate;
         }
 
         public override void OnPause()
@@ -88,7 +88,7 @@ namespace PritaRen.UI.Fragments
             base.OnPause();
             // Unsubscribes while paused so updates never touch views of a fragment that is not
             // visible.
-            ViewModel.MonitorStatus.TetxtGenPropertyChanged -= OnTextGenUpdate;
+            ViewModel.MonitorStatus.TextGenPropertyChanged -= OnTextGenUpdate;
         }
 
 
