@@ -8,6 +8,6 @@ namespace PritaRen.Core.Services
     public interface IMessageService
     {
         void AddListener(object listener);
-        void Publish<TListener>(TListener eventToPublish);
+        void Publish<TMessage>(TMessage eventToPublish);
     }
 }

@@ -48,10 +48,10 @@ namespace PritaRen.UI.Common
             return listeners;
         }
 
-        public void Publish<TListener>(TListener eventToPublish) {
+        public void Publish<TMessage>(TMessage eventToPublish) {
 
             List<WeakReference> listeners = null;
-            var listenerType = typeof(IListener<>).MakeGenericType (typeof(TListener));
+            var listenerType = typeof(IListener<>).MakeGenericType (typeof(TMessage));
 
             var listenerGarbage = new List<WeakReference> ();
 
@@ -60,7 +60,7 @@ namespace PritaRen.UI.Common
             lock (eventListeners) {
                 listeners = GetListeners (listenerType);
                 foreach (var wRef in listeners) {
-                    var listener = (IListener<TListener>)wRef.Target;
+                    var listener = (IListener<TMessage>)wRef.Target;
                     if(listener != null){
 
                         // Delivery is posted to the caller's context, such as the UI thread, and
