@@ -78,7 +78,7 @@ namespace PritaRen.UI.Common
         {
             Model model = _settings.CurrentModel;
 
-            // A null or non-Model CurrentModel throws NullReferenceException here.
+            // A null CurrentModel throws NullReferenceException here.
             TelemetryModelInfo info = new TelemetryModelInfo()
             {
                 Number = model.ModelMatch,
