@@ -161,9 +161,18 @@ namespace PritaRen.UI.Views
       if (!e.PropertyName.Contains("ReverseChannel"))
         return;
 
+      ShowReverseLabels();
+    }
+
+    /// <summary>
+    /// Shows the selected channel's direction on the monitor; when reversed, the low and high
+    /// labels swap, and the subtrim ends follow them. Without range labels, the slider labels
+    /// stay as they are.
+    /// </summary>
+    void ShowReverseLabels()
+    {
       _monitor.ReverseLabels = _vm.Channels[_channelIndex].ReverseChannel;
 
-      // When reversed, the low and high labels swap, and the subtrim ends follow them.
       if ( this._rangeLabels != null )
       {
         _lSlider.Label = _vm.Channels[_channelIndex].ReverseChannel ? _rangeLabels[2] : _rangeLabels[0];
@@ -288,17 +297,7 @@ namespace PritaRen.UI.Views
       }
 
       // These calls have to go here instead else where.
-      _monitor.ReverseLabels = _vm.Channels[_channelIndex].ReverseChannel;
-
-      // As in the block above, the labels are set only when there are range labels.
-      if ( this._rangeLabels != null )
-      {
-        _lSlider.Label = _vm.Channels[_channelIndex].ReverseChannel ? _rangeLabels[2] : _rangeLabels[0];
-        _hSlider.Label = _vm.Channels[_channelIndex].ReverseChannel ? _rangeLabels[0] : _rangeLabels[2];
-      }
-
-      _stSlider.LeftLabel = _lSlider.Label;
-      _stSlider.RightLabel = _hSlider.Label;
+      ShowReverseLabels();
 
       // Important to run the bindings on the UI thread. Bindings should stack up in the UI queue as they were originated on the View thread.
       _fragment.Activity.RunOnUiThread(() => set.Apply());
